@@ -1,0 +1,11 @@
+using EloixClient.Address;
+
+namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.CacheDatabase
+{
+    public class User
+    {
+        public User()
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using EloixClient.IndexServer;
+
+namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Flows
+{
+    public class ELOFlowEdge
+    {
+    }
+}

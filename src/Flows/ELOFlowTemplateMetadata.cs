@@ -1,0 +1,6 @@
+namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Flows
+{
+    class ELOFlowTemplateMetadata
+    {
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Xml.Serialization;
+
+namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
+{
+    public class ELODBFieldAttribute : Attribute
+    {
+        public ELODBFieldAttribute(string fieldName, string nameField = null)
+        {
+            FieldName = fieldName;
+            NameField = nameField;
+        }
+
+        public string FieldName { get; set; }
+        public string NameField { get; set; }
+
+        public static Dictionary<ELODBFieldAttribute,PropertyInfo> GetAttributes(Type type)
+        {
+            var map = new Dictionary<ELODBFieldAttribute,PropertyInfo>();
+            var flags = BindingFlags.Instance | BindingFlags.Public;
+            foreach (var prop in type.GetProperties())
+            {
+                var xmlAttr = prop.GetCustomAttribute<ELODBFieldAttribute>();
+                if (xmlAttr != null)
+                {
+                    map[xmlAttr] = prop; // Nome del campo DB | Nome della proprietà C#
+                }
+            }
+            return map;
+        }
+
+        public override string ToString()
+        {
+            return FieldName;
+        }
+    }
+}

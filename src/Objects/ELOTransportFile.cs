@@ -1,0 +1,9 @@
+namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
+{
+    using System.Xml.Serialization;
+    
+    public class ELOTransportFile
+    {
+
+    }
+}
