@@ -13,7 +13,6 @@ using System.Reflection;
 using System.Xml;
 
 using EloixClient.IndexServer;
-using Belveza.Runtime.Wrappers.ECM.Exceptions;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using System.Collections;
 

@@ -1,28 +1,19 @@
 using System;
 using System.Text;
-using System.Text.Json;
 using System.Collections;
 using System.Collections.Generic;
-using Belveza.IO;
-using Belveza.Runtime.Wrappers.ECM;
-using Belveza.Tools;
-using Belveza.Data.Xml;
 using Belveza.Parsers.Expressions;
 using System.Runtime.InteropServices;
-using Belveza.Net;
 using System.Net;
 using EloixClient.IndexServer;
-using Belveza.Runtime.Wrappers.ECM.Objects;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Forms;
-using Belveza.Runtime.Wrappers.ELOIndexServerBS.Workflow;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Shared.Objects;
 using NetException = System.Net.WebException;
 
 using Logger = log4net.ILog;
 using Newtonsoft.Json.Serialization;
 using Newtonsoft.Json;
-using Belveza.Runtime.Wrappers.ELOIndexServerBS.Jobs.RepositoryMonitoring;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS 
 {
@@ -155,7 +146,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             return GetWorkflowDiagram(flowid, WorkflowType.Active);
         }
 
-        public ELOWorkflowDiagram GetWorkflowDiagram(string flowid, ECM.WorkflowType wfType)
+        public ELOWorkflowDiagram GetWorkflowDiagram(string flowid, WorkflowType wfType)
         {
             ELOWorkflowDiagram retVal = null;
 
@@ -400,7 +391,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 		/// <param name="groupNames">Names of the ELO groups.</param>
 		/// <param name="recursive">Recursive flag.</param>
 		/// <returns>An object representing an ELO-user.</returns>
-		public ELOUserInfo[] GetGroupMembers(string[] groupNames, bool recursive)
+		public override ELOUserInfo[] GetGroupMembers(string[] groupNames, bool recursive)
 		{
             ELOUserInfoList userList = new ELOUserInfoList();
 			List<int> addedUsers = new List<int>();

@@ -7,7 +7,6 @@ using System.Web;
 using System.Xml.XPath;
 using EloixClient.IndexServer;
 using log4net;
-using Belveza.Runtime.Wrappers.ECM;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS

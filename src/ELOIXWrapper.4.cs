@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using EloixClient.IndexServer;
 using log4net;
-using Belveza.Documents;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {

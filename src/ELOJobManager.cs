@@ -2,7 +2,6 @@
  * Keeps a process-wide list of job states, each with a cleanup flag, in a BindingList so that
  * bound views see additions.
  */
-using Belveza.Runtime.Wrappers.ECM;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using EloixClient.IndexServer;
 using System.ComponentModel;

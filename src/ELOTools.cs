@@ -28,7 +28,6 @@ using Ionic.Zip;
 
 using Microsoft.Win32;
 
-using Belveza.Runtime.Wrappers.ELOIndexServerBS.Enums;
 using Belveza.Security;
 
 namespace  Belveza.Runtime.Wrappers.ELOIndexServerBS

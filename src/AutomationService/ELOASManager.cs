@@ -1,4 +1,3 @@
-using EloixClient.DocMask;
 using HtmlAgilityPack;
 using System;
 using System.Net;

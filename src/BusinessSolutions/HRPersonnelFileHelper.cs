@@ -1,4 +1,3 @@
-using EloixClient.DocMask;
 using EloixClient.IndexServer;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.BusinessSolutions

@@ -1,4 +1,3 @@
-using EloixClient.Address;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.CacheDatabase
 {

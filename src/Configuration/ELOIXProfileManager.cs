@@ -1,4 +1,3 @@
-using Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration.v1;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime;
 using System.Runtime.InteropServices;
-using EloTools.n4m;
 
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Exchange

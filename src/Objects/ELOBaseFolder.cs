@@ -1,5 +1,4 @@
 using System;
-using DevExpress.Xpo;
 using System.Xml.Serialization;
 using System.Data.SqlTypes;
 using EloixClient.IndexServer;

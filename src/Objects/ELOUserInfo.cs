@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Belveza.Runtime.Scripting;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects

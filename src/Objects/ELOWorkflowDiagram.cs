@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using System;
-using Belveza.Runtime.Scripting;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 {

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using System.Buffers.Text;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
 {

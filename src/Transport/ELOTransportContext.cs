@@ -1,4 +1,3 @@
-using EloTools.n4m;
 using EloixClient.IndexServer;
 using System;
 using System.Collections;

@@ -1,0 +1,9 @@
+namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
+{
+    public enum ArchivingMode
+    {
+        Undefined,
+        Version,
+        Attachment,
+    }
+}
