@@ -47,7 +47,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Builders
                 baseUrl += "/";
             }
 
-            string toReturn = baseUrl + fileName + "?";
+            List<string> query = new List<string>();
+            foreach (KeyValuePair<string, string> parameter in parameters)
+                query.Add(parameter.Key + "=" + Uri.EscapeDataString(parameter.Value));
+
+            string toReturn = baseUrl + fileName + "?" + String.Join("&", query.ToArray());
 
             return toReturn;
         }

@@ -382,6 +382,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration
                     case "retrytimeout":
                         cfg.RetryTimeout = Convert.ToInt32(tagValue);
                         break;
+                    case "pollinginterval":
+                        cfg.PollingInterval = Convert.ToInt32(tagValue);
+                        break;
+                    case "structuremaskid":
+                        cfg.StructureMaskID = tagValue;
+                        break;
                     case "runas":
                         cfg.RunAs = tagValue;
                         break;
