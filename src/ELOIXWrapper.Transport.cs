@@ -17,7 +17,24 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
     {
         public override void DeleteNotes(string[] noteIds)
         {
-            throw new NotImplementedException();
+            if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::DeleteNotes({0}) entering", string.Join(",", noteIds));
+            try
+            {
+                lock (IndexServer)
+                {
+                    Note[] notes = m_eloix.checkoutNotes(null, noteIds, NoteC.mbAll, LockC.YES);
+                    foreach (Note note in notes)
+                        note.deleted = true;
+                    m_eloix.checkinNotes(null, notes, NoteC.mbAll, LockC.YES);
+                }
+            }
+            catch (Exception ex)
+            {
+                if (log.IsErrorEnabled) log.Error("DeleteNotes() error occured: ", ex);
+                checkException(ex);
+                throw;
+            }
+            if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::DeleteNotes() leaving");
         }
 
         public void TransportMask(string maskId, ELOIXWrapper targetWrapper)

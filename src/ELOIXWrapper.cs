@@ -521,9 +521,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             else if (!"".Equals(password)) profile.Password = password;
 
             profile.Name = GetArcName();
-            profile.Server = null;
+            profile.Server = webServerURL;
 
-            return null;
+            return profile.ToJson();
         }
 
         /* Creates a subfolder within a valid directory and returns that ELO object ID to the caller. */

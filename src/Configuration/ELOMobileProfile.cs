@@ -37,7 +37,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration
 
         public void SaveToDir(string dirName)
         {
-            if (!String.IsNullOrEmpty(Name))
+            if (String.IsNullOrEmpty(Name))
                 throw new ArgumentException("Profile name is empty");
 
             if (!Directory.Exists(dirName))
