@@ -30,6 +30,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             string[] formFolders = new string[] { "Forms", "Forms Custom" };
             string wfBasePath = "ARCPATH[(E10E1000-E100-E100-E100-E10E10E10E00)]:/ELOwf Base";
             FormDefinition form = new FormDefinition();
+            form.Name = formName;
             for (int i = 0; i < formFolders.Length; i++)
             {
                 ELOFindOptions findOptions = new ELOFindOptions();
@@ -41,7 +42,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     if (parentDoc.refPaths != null && parentDoc.refPaths.Length > 0)
                     {
                         ArcPath arcPath = (ArcPath)parentDoc.refPaths[0];
-                        if (arcPath.path[arcPath.path.Length - 4].name.ToLower().Contains("business solutions"))
+                        if (arcPath.path.Length >= 4 && arcPath.path[arcPath.path.Length - 4].name.ToLower().Contains("business solutions"))
                         {
                             string solutionName = arcPath.path[arcPath.path.Length - 3].name;
                             form.SolutionName = solutionName;
@@ -96,16 +97,16 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     }
                     form.IsValid = true;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    form.IsValid = false;
+                    // not in this folder; a form found in another folder stays valid
                 }
             }
             if (!form.IsValid & throwEx)
             {
                 throw new ArgumentException("Cannot find webform " + formName + " in repository");
             }
-            return form;
+            return form.IsValid ? form : null;
         }
 
         public string[] GetWebFormNames(string solutionName = null)
@@ -124,6 +125,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     foreach (var node in wfFormResults.Nodes)
                         if (!wfFormNames.Contains(node.ShortName)) wfFormNames.Add(node.ShortName);
                     if (!wfFormResults.MoreResults) break;
+                    count += wfFormResults.Nodes.Count;
                     FindNextSords(wfFormResults, count, wfOptions.FindStep);
                 }
             }

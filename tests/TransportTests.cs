@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Forms;
 using EloixClient.IndexServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -57,6 +58,42 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal("Administrator", reminder.ReceiverName);
                 Assert.ThrowsAny<Exception>(() => wrapper.CreateReminder("1", DateTime.Now, "Administrator", "Nobody", "x"));
             }
+        }
+    }
+
+    public class FormTests
+    {
+        internal const string Html =
+            "<div class='mainheader'><elowf:text>form.title</elowf:text></div><table>" +
+            "<tr><td><elowf:text>field.name</elowf:text></td><td><input name='IX_GRP_NAME' type='text' title='Name'/></td></tr>" +
+            "<tr><td><elowf:text>field.amount</elowf:text></td><td><input name='IX_MAP_AMOUNT1' eloverify='amount' readonly/></td></tr>" +
+            "<tr><td><textarea name='IX_DESC' rows='4' cols='30'></textarea></td><td><select name='IX_GRP_KIND'></select></td></tr></table>";
+
+        internal const string Properties = "# captions\nform.title=Bestellung\nfield.name = Name\\: voll\nfield.amount:Betrag\n";
+
+        [Fact]
+        public void TemplateFieldsGetCaptionsAndSortByName()
+        {
+            var template = FormTemplate.FromHtml(Html);
+            var form = new FormDefinition();
+            form.Templates.Add(template);
+            Assert.Equal("de", FormPropertiesFile.DetectLanguage("order_de.properties"));
+            Assert.Equal("en", FormPropertiesFile.DetectLanguage("order.properties"));
+            form.ApplyFieldLanguageCaptions("de", FormPropertiesFile.Parse(Properties));
+            var fields = form.GetFormFields();
+            Assert.Equal(new[] { "IX_DESC", "IX_GRP_KIND", "IX_GRP_NAME", "IX_MAP_AMOUNT1" }, fields.Select(f => f.Name));
+            Assert.Equal("Bestellung", template.Caption);
+            Assert.Equal("Name: voll", form.GetFormField("ix_grp_name").LanguageCaptions["de"]);
+            var amount = form.GetFormField("IX_MAP_AMOUNT1");
+            Assert.True(amount.IsReadonly);
+            Assert.Equal("Betrag", amount.Caption);
+            Assert.Equal(4, form.GetFormField("IX_DESC").Rows);
+            Assert.Equal("select", form.GetFormField("IX_GRP_KIND").InputType);
+            Assert.Equal(new[] { "IX_GRP_NAME", "IX_GRP_KIND" }, template.FormFields.GetGroupFields().Select(f => f.Name));
+            Assert.Equal(new[] { "IX_GRP_NAME" }, template.FormFields.GetGroupFields("NA").Select(f => f.Name));
+            Assert.Equal(new[] { "IX_MAP_AMOUNT1" }, fields.GetMapFields("AMOUNT", true).Select(f => f.Name));
+            Assert.Equal(new[] { "IX_MAP_AMOUNT1" }, fields.GetDecimalFields().Select(f => f.Name));
+            Assert.Contains("\"Bestellung\"", form.ToJson());
         }
     }
 
