@@ -17,26 +17,86 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
     {
         public static string ELODelimiter = "¶";
 
-        public ELODocMaskCache MaskCache => throw new NotImplementedException();
+        private ELODocMaskCache m_maskCache;
+
+        /// <summary>The masks read so far; a mask is read from the repository on first use.</summary>
+        public ELODocMaskCache MaskCache
+        {
+            get
+            {
+                if (m_maskCache == null) m_maskCache = new ELODocMaskCache(this);
+                return m_maskCache;
+            }
+        }
 
         public ELORepositoryNode ReadNode(string objectId)
         {
-            throw new NotImplementedException();
+            return ReadNode(objectId, ReadNodeFlags.None);
         }
 
+        /// <summary>Reads a node; with ReadNodeFlags.Lock it is locked for the active user, with Localized it carries its captions.</summary>
         public ELORepositoryNode ReadNode(string objectId, ReadNodeFlags flags)
         {
-            throw new NotImplementedException();
+            if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::ReadNode({0}, {1}) entering", objectId, flags);
+            ELORepositoryNode repNode = null;
+            try
+            {
+                Sord sord;
+                lock (IndexServer)
+                {
+                    sord = m_eloix.checkoutSord(objectId, SordC.mbAll, (flags & ReadNodeFlags.Lock) != 0 ? LockC.YES : LockC.NO);
+                }
+                if ((flags & ReadNodeFlags.Localized) != 0)
+                    repNode = new ELORepositoryNodeLocalized(sord, SordC.mbAll, this);
+                else
+                    repNode = new ELORepositoryNode(sord, SordC.mbAll, this);
+                repNode.IXWrapper = this;
+                repNode.ReadNodeFlags = flags;
+                repNode.SetClean();
+            }
+            catch (Exception generalError)
+            {
+                if (log.IsErrorEnabled) log.Error("ELOIXWrapper::ReadNode() error occured: ", generalError);
+                checkException(generalError);
+                throw;
+            }
+            if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::ReadNode() leaving");
+            return repNode;
         }
 
+        /// <summary>Checks a node in; a new node gets its id. The node is clean afterwards.</summary>
         public void WriteNode(ELORepositoryNode node)
         {
-            throw new NotImplementedException();
+            if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::WriteNode({0}) entering", node.GUID);
+            try
+            {
+                Sord sord = (Sord)node;
+                node.SetAclItems();
+                lock (IndexServer)
+                {
+                    sord.id = m_eloix.checkinSord(sord, (SordZ)node, LockC.NO);
+                    setIxOmitFlag();
+                }
+                node.SetClean();
+            }
+            catch (Exception generalError)
+            {
+                if (log.IsErrorEnabled) log.Error("ELOIXWrapper::WriteNode() error occured: ", generalError);
+                checkException(generalError);
+                throw;
+            }
+            if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::WriteNode() leaving");
         }
 
+        /// <summary>Reads a mask by id, name or GUID; an unknown mask is an error.</summary>
         public ELODocMask ReadMask(string maskId)
         {
-            throw new NotImplementedException();
+            DocMask docMask;
+            lock (IndexServer)
+            {
+                docMask = m_eloix.checkoutDocMask(maskId, DocMaskC.mbAll, LockC.NO);
+            }
+            return new ELODocMask(docMask, this);
         }
 
         public void WriteMask(ELODocMask mask)
@@ -44,14 +104,25 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             throw new NotImplementedException();
         }
 
+        /// <summary>The id of a mask, or -1 if there is no such mask.</summary>
         public int LookupMaskName(string maskName)
         {
-            throw new NotImplementedException();
+            try
+            {
+                ELODocMask mask = MaskCache[maskName];
+                return mask != null ? mask.Number : -1;
+            }
+            catch (Exception)
+            {
+                return -1;
+            }
         }
 
+        /// <summary>The name of a mask.</summary>
         public string LookupMaskNumber(int maskId)
         {
-            throw new NotImplementedException();
+            ELODocMask mask = MaskCache[maskId];
+            return mask != null ? mask.Name : null;
         }
 
         public ELOAspect QueryAspect(string maskId, string aspectName)
@@ -86,12 +157,18 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
         public int GetSordID(string objectId)
         {
-            throw new NotImplementedException();
+            lock (IndexServer)
+            {
+                return m_eloix.checkoutSord(objectId, SordC.mbOnlyId, LockC.NO).id;
+            }
         }
 
         public int GetSordType(string objectId)
         {
-            throw new NotImplementedException();
+            lock (IndexServer)
+            {
+                return m_eloix.checkoutSord(objectId, SordC.mbMin, LockC.NO).type;
+            }
         }
 
         public int GetCounter(string counterName, bool increment)

@@ -23,7 +23,41 @@ namespace EloixClient.IndexServer
 
         public int checkinSord(Sord sord, SordZ sordZ, LockZ lockZ)
         {
-            throw new NotImplementedException();
+            lock (server.sync)
+            {
+                Sord stored = sord.id > 0 ? server.getSord(sord.id.ToString()) : server.findSord(sord.guid);
+                if (stored == null)
+                {
+                    server.getSord(sord.parentId.ToString());
+                    server.getMask(sord.mask.ToString());
+                    stored = IXServer.copy(sord);
+                    stored.id = server.nextId++;
+                    if (string.IsNullOrEmpty(stored.guid)) stored.guid = IXServer.newGuid();
+                    if (string.IsNullOrEmpty(stored.IDateIso)) stored.IDateIso = IXServer.isoNow();
+                    stored.ownerId = userId;
+                    stored.ownerName = server.users[userId].name;
+                }
+                else
+                {
+                    server.checkLock(stored.id, userId);
+                    if (sordZ != null && (sordZ.bset & SordC.MB_ONLY_UNLOCK) != 0)
+                    {
+                        server.sordLocks.Remove(stored.id);
+                        return stored.id;
+                    }
+                    server.getMask(sord.mask.ToString());
+                    Sord next = IXServer.copy(sord);
+                    next.id = stored.id;
+                    next.guid = stored.guid;
+                    next.parentId = stored.parentId;
+                    if (next.deleted && !stored.deleted) next.delDateIso = IXServer.isoNow();
+                    stored = next;
+                }
+                stored.TStamp = IXServer.isoNow();
+                server.sords[stored.id] = stored;
+                server.sordLocks.Remove(stored.id);
+                return stored.id;
+            }
         }
 
         public Aspect checkoutAspect(string aspectId, AspectZ aspectZ, LockZ lockZ)
@@ -38,17 +72,28 @@ namespace EloixClient.IndexServer
 
         public DocMask checkoutDocMask(string maskId, DocMaskZ docMaskZ, LockZ lockZ)
         {
-            throw new NotImplementedException();
+            lock (server.sync)
+            {
+                return IXServer.copy(server.getMask(maskId));
+            }
         }
 
         public EditInfo checkoutSord(string objId, EditInfoZ editInfoZ, LockZ lockZ)
         {
-            throw new NotImplementedException();
+            lock (server.sync)
+            {
+                return new EditInfo { sord = checkoutSord(objId, (SordZ)null, lockZ), maskNames = server.maskNames() };
+            }
         }
 
         public Sord checkoutSord(string objId, SordZ sordZ, LockZ lockZ)
         {
-            throw new NotImplementedException();
+            lock (server.sync)
+            {
+                Sord stored = server.getSord(objId);
+                server.lockSord(stored.id, userId, lockZ);
+                return server.sordOut(stored);
+            }
         }
 
         public DocMask createDocMask(string maskId)
@@ -58,7 +103,10 @@ namespace EloixClient.IndexServer
 
         public EditInfo createSord(string parentId, string maskId, EditInfoZ editInfoZ)
         {
-            throw new NotImplementedException();
+            lock (server.sync)
+            {
+                return new EditInfo { sord = server.newSord(userId, parentId, maskId), maskNames = server.maskNames() };
+            }
         }
 
         public void refSord(string oldParentId, string newParentId, string objId, int manSortIdx)
