@@ -90,7 +90,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             try
             {
                 ci = IndexServer.checkoutCounters(new string[] { counterName }, false, LockC.YES);
-                int value = GetCounter(groupName, true);
+                int value = GetCounter(counterName, true);
 
                 if ( string.IsNullOrEmpty(valueTemplate) )
                 {

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using EloixClient.IndexServer;
 using Belveza.Parsers.Expressions;
@@ -99,9 +100,25 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             return new ELODocMask(docMask, this);
         }
 
+        /// <summary>Checks a mask in with its lines; a new mask gets its number. The mask cache is cleared.</summary>
         public void WriteMask(ELODocMask mask)
         {
-            throw new NotImplementedException();
+            if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::WriteMask({0}) entering", mask.Name);
+            try
+            {
+                lock (IndexServer)
+                {
+                    mask.Number = m_eloix.checkinDocMask(mask.ToDocMask(), DocMaskC.mbAll, LockC.NO);
+                }
+                MaskCache.Clear();
+            }
+            catch (Exception generalError)
+            {
+                if (log.IsErrorEnabled) log.Error("ELOIXWrapper::WriteMask() error occured: ", generalError);
+                checkException(generalError);
+                throw;
+            }
+            if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::WriteMask() leaving");
         }
 
         /// <summary>The id of a mask, or -1 if there is no such mask.</summary>
@@ -125,34 +142,72 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             return mask != null ? mask.Name : null;
         }
 
+        /// <summary>The aspect that a mask associates under a name; null if there is none.</summary>
         public ELOAspect QueryAspect(string maskId, string aspectName)
         {
-            throw new NotImplementedException();
+            ELODocMask mask = MaskCache[maskId];
+            return mask != null ? mask.GetAspect(aspectName) : null;
         }
 
         public ELOMapData GetMapData(string objectId)
         {
-            throw new NotImplementedException();
+            return GetMapData(objectId, ELOMapName.Objekte);
         }
 
+        /// <summary>The map data of an object in a map domain.</summary>
         public ELOMapData GetMapData(string objectId, ELOMapName mapName)
         {
-            throw new NotImplementedException();
+            MapData mapData;
+            lock (IndexServer)
+            {
+                mapData = m_eloix.checkoutMap(mapName.ToString().ToLower(), objectId, null, LockC.NO);
+            }
+            ELOMapData result = new ELOMapData();
+            result.ObjectId = objectId;
+            result.DomainName = mapData.domainName;
+            result.KeyValues = (mapData.items ?? new KeyValue[0]).Select(kv => new ELOKeyValue(kv)).ToArray();
+            return result;
         }
 
+        /// <summary>Writes the pairs of a map data object; a pair with an empty value is removed.</summary>
         public void WriteMap(ELOMapData mapData)
         {
-            throw new NotImplementedException();
+            lock (IndexServer)
+            {
+                m_eloix.checkinMap(mapData.DomainName, mapData.ObjectId, mapData.ObjectId, (mapData.KeyValues ?? new ELOKeyValue[0]).Select(kv => kv.InnerValue).ToArray(), LockC.NO);
+                setIxOmitFlag();
+            }
         }
 
+        /// <summary>The names of the folders above an object, each after the delimiter; with includeLast the object's own name too.</summary>
         public override string GetArcPath(string guidObject, string delimiter, bool includeLast)
         {
-            throw new NotImplementedException();
+            Sord sord;
+            lock (IndexServer)
+            {
+                sord = m_eloix.checkoutSord(guidObject, SordC.mbLean, LockC.NO);
+            }
+            StringBuilder path = new StringBuilder();
+            if (sord.refPaths != null && sord.refPaths.Length > 0)
+            {
+                foreach (IdName element in sord.refPaths[0].path) path.Append(delimiter).Append(element.name);
+            }
+            if (includeLast) path.Append(delimiter).Append(sord.name);
+            return path.ToString();
         }
 
+        /// <summary>The short name of an object, with the path above it and the extension of its document if asked.</summary>
         public string GetShortDescription(string objectId, bool withPath, bool withExtension)
         {
-            throw new NotImplementedException();
+            Sord sord;
+            lock (IndexServer)
+            {
+                sord = m_eloix.checkoutSord(objectId, SordC.mbLean, LockC.NO);
+            }
+            string description = withPath ? GetArcPath(objectId, ELODelimiter, true) : sord.name;
+            if (withExtension && sord.docVersion != null && !string.IsNullOrEmpty(sord.docVersion.ext))
+                description += "." + sord.docVersion.ext;
+            return description;
         }
 
         public int GetSordID(string objectId)
@@ -171,59 +226,163 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             }
         }
 
+        /// <summary>The value of a counter; with increment the counter moves on by one and the value before is returned.</summary>
         public int GetCounter(string counterName, bool increment)
         {
-            throw new NotImplementedException();
+            CounterInfo[] counterInfos;
+            lock (IndexServer)
+            {
+                counterInfos = m_eloix.checkoutCounters(new string[] { counterName }, increment, LockC.NO);
+            }
+            if (counterInfos == null || counterInfos.Length == 0)
+                throw new Exception(string.Format("Counter '{0}' not available", counterName));
+            return counterInfos[0].value;
         }
 
+        /// <summary>
+        /// The id of the last folder of a path below startParent (the root without one); an element that is
+        /// missing is created when asked, else the result is empty. With folderCheck documents do not count.
+        /// </summary>
         public override string LookupRepositoryPath(string arcPath, string delimiter, bool create, string sortOrder, string arcIndex, string startParent, bool folderCheck)
         {
-            throw new NotImplementedException();
+            if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::LookupRepositoryPath({0}, {1}, {2}) entering", arcPath, delimiter, create);
+            string currentId = string.IsNullOrEmpty(startParent) ? "1" : startParent;
+            try
+            {
+                lock (IndexServer)
+                {
+                    currentId = m_eloix.checkoutSord(currentId, SordC.mbOnlyId, LockC.NO).id.ToString();
+                    foreach (string name in arcPath.Split(new string[] { delimiter }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        Sord sord = null;
+                        try
+                        {
+                            sord = m_eloix.checkoutSord("ARCPATH[" + currentId + "]:" + ELODelimiter + name, SordC.mbMin, LockC.NO);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        if (sord != null && (!folderCheck || sord.type < SordC.LBT_DOCUMENT))
+                        {
+                            currentId = sord.id.ToString();
+                            continue;
+                        }
+                        if (!create) return string.Empty;
+
+                        EditInfo ei = m_eloix.createSord(currentId, string.IsNullOrEmpty(arcIndex) ? m_config.StructureMaskID : arcIndex, EditInfoC.mbSord);
+                        ei.sord.name = name;
+                        int order;
+                        if (int.TryParse(sortOrder, out order)) ei.sord.details.sortOrder = order;
+                        currentId = m_eloix.checkinSord(ei.sord, SordC.mbAll, LockC.NO).ToString();
+                    }
+                    setIxOmitFlag();
+                }
+            }
+            catch (Exception generalError)
+            {
+                if (log.IsErrorEnabled) log.Error("ELOIXWrapper::LookupRepositoryPath() error occured: ", generalError);
+                checkException(generalError);
+                throw;
+            }
+            if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::LookupRepositoryPath() leaving: {0}", currentId);
+            return currentId;
         }
 
+        /// <summary>Moves an object from its parent into another folder.</summary>
         public override void MoveObject(string guidObject, string guidParent, int manSortIndex)
         {
-            throw new NotImplementedException();
+            if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::MoveObject({0}, {1}) entering", guidObject, guidParent);
+            try
+            {
+                lock (IndexServer)
+                {
+                    Sord sord = m_eloix.checkoutSord(guidObject, SordC.mbMin, LockC.NO);
+                    m_eloix.refSord(sord.parentId.ToString(), guidParent, guidObject, manSortIndex);
+                    setIxOmitFlag();
+                }
+            }
+            catch (Exception generalError)
+            {
+                if (log.IsErrorEnabled) log.Error("ELOIXWrapper::MoveObject() error occured: ", generalError);
+                checkException(generalError);
+                throw;
+            }
         }
 
         private static string getISODate(DateTime date)
         {
-            throw new NotImplementedException();
+            return ELOTools.GetISODate(date);
         }
 
         public static string GetISODate(DateTime date)
         {
-            throw new NotImplementedException();
+            return ELOTools.GetISODate(date);
         }
 
         private static bool isNumeric(string text)
         {
-            throw new NotImplementedException();
+            return ELOTools.IsNumeric(text);
         }
 
+        /// <summary>The element of the 64 replication words that holds a replication set's bit.</summary>
         private static int getReplIndex(int replSetId)
         {
-            throw new NotImplementedException();
+            return replSetId / 32;
         }
 
+        /// <summary>The bit of a replication set within its word.</summary>
         private static int getReplPow(int replSetId)
         {
-            throw new NotImplementedException();
+            return replSetId % 32;
         }
 
+        /// <summary>0 when both arrays hold the same numbers, else the order of the first difference.</summary>
         private static int compareIntArray(int[] first, int[] second)
         {
-            throw new NotImplementedException();
+            if (first.Length != second.Length) return first.Length.CompareTo(second.Length);
+            for (int i = 0; i < first.Length; i++)
+            {
+                if (first[i] != second[i]) return first[i].CompareTo(second[i]);
+            }
+            return 0;
         }
 
+        /// <summary>
+        /// ACL items of "user or group|rights" texts; the rights are a number or the letters R(ead), W(rite),
+        /// D(elete), E(dit), L(ist), P(ermission).
+        /// </summary>
         private AclItem[] castToAclItems(string[] aclTexts)
         {
-            throw new NotImplementedException();
+            List<AclItem> items = new List<AclItem>();
+            foreach (string aclText in aclTexts)
+            {
+                string[] parts = aclText.Split('|');
+                int access;
+                if (!int.TryParse(parts[1], out access))
+                {
+                    foreach (char right in parts[1].ToUpper())
+                    {
+                        int bit = "RWDELP".IndexOf(right);
+                        if (bit >= 0) access |= 1 << bit;
+                    }
+                }
+                UserInfo user = m_eloix.checkoutUsers(new string[] { parts[0] }, CheckoutUsersC.BY_IDS_RAW, LockC.NO)[0];
+                AclItem item = new AclItem();
+                item.id = user.id;
+                item.name = user.name;
+                item.type = user.type == 0 ? 0 : 1;
+                item.access = access;
+                items.Add(item);
+            }
+            return items.ToArray();
         }
 
+        /// <summary>The number at the end of a text, or -1; number gets the count of its digits.</summary>
         private static int extractNumberRight(string text, ref int number)
         {
-            throw new NotImplementedException();
+            System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(text ?? string.Empty, @"\d+$");
+            number = match.Length;
+            return match.Success ? int.Parse(match.Value) : -1;
         }
     }
 }

@@ -6,6 +6,7 @@ using EloixClient.IndexServer;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 {
+    [System.Serializable]
     public class ELOACLItemCollection : List<AclItem>
     {
         public ELOACLItemCollection()

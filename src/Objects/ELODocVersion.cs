@@ -21,6 +21,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         public int UserID { get; private set; }
     }
 
+    [Serializable]
     public class ELODocVersionCollection : List<ELODocVersion>
     {
     }

@@ -240,6 +240,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 
 
 
+    [Serializable]
     public class ELOObjectKeyCollection : ICollection
     {
         EloixClient.IndexServer.Sord m_innerSord = null;

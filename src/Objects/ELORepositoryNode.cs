@@ -36,6 +36,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         /// call SetDirty instead, so listeners hear only about changes that callers announce
         /// themselves.
         /// </summary>
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
@@ -116,6 +117,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         /// Needed by ReadMemo, QueryMapData, WriteMapData, GetChildNodes, DownloadAsStream,
         /// SetMetaData for new keys, and WriteNode. Each of these throws when it is null.
         /// </summary>
+        [NonSerialized]
         protected IELOIXWrapper m_ixWrapper = null;
         /// <summary>
         /// Kept on the wrapper, not in the Sord. MaskID and MaskName use the Sord's fields, and

@@ -73,9 +73,11 @@ namespace EloixClient.IndexServer
         public static Any fromObject(object value) { return new Any { value = value }; }
     }
 
+    [Serializable]
     public class IndexValue
     {
         public int type;
+        [Newtonsoft.Json.JsonProperty("value")]
         private object m_value;
 
         public object GetIndexValue() { return m_value; }

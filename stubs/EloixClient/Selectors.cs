@@ -16,6 +16,7 @@ namespace EloixClient.IndexServer
         public static readonly LockZ FORCE = new LockZ(2);
     }
 
+    [System.Serializable]
     public class SordZ
     {
         public long bset;

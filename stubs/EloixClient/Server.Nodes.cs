@@ -7,6 +7,31 @@ using System.Text.RegularExpressions;
 
 namespace EloixClient.IndexServer
 {
+    public partial class CounterInfo
+    {
+        public string name;
+    }
+
+    /// <summary>The key/value pairs of one object in one map domain.</summary>
+    public partial class MapData
+    {
+        public string domainName;
+        public string id;
+        public KeyValue[] items;
+    }
+
+    // The records a node carries, so that nodes can be deep-copied.
+    [Serializable] public partial class Sord { }
+    [Serializable] public partial class AclItem { }
+    [Serializable] public partial class ObjKey { }
+    [Serializable] public partial class IdName { }
+    [Serializable] public partial class IdPath { }
+    [Serializable] public partial class ArcPath { }
+    [Serializable] public partial class SordDetails { }
+    [Serializable] public partial class DocVersion { }
+    [Serializable] public partial class ReplSetCombination { }
+    [Serializable] public partial class KeyValue { }
+
     public partial class IXServer
     {
         /// <summary>The delimiter of archive path strings.</summary>
@@ -17,6 +42,16 @@ namespace EloixClient.IndexServer
 
         /// <summary>References: object id to the ids of its further parents.</summary>
         internal readonly Dictionary<int, List<int>> sordRefs = new Dictionary<int, List<int>>();
+
+        /// <summary>Aspect definitions by id.</summary>
+        internal readonly Dictionary<int, Aspect> aspects = new Dictionary<int, Aspect>();
+
+        /// <summary>Counters by name, and who holds their locks.</summary>
+        internal readonly Dictionary<string, int> counters = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+        internal readonly Dictionary<string, int> counterLocks = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Map data: "domain/id" to the object's key/value pairs.</summary>
+        internal readonly Dictionary<string, Dictionary<string, string>> mapData = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
 
         private static readonly Regex s_arcPath = new Regex(@"^ARCPATH(\[(?<start>[^\]]+)\])?:(?<path>.*)$", RegexOptions.IgnoreCase);
 
@@ -49,14 +84,15 @@ namespace EloixClient.IndexServer
             return sord;
         }
 
-        /// <summary>Walks a path whose first character is its delimiter, by child names, from a start folder.</summary>
+        /// <summary>Walks a path whose first character is its delimiter, by child names (folders first), from a start folder.</summary>
         private Sord findPath(string startId, string path)
         {
             Sord current = findSord(startId);
             if (current == null || path.Length == 0) return current;
             foreach (string name in path.Substring(1).Split(new string[] { path.Substring(0, 1) }, StringSplitOptions.RemoveEmptyEntries))
             {
-                current = childrenOf(current.id, false).FirstOrDefault(c => string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase));
+                current = childrenOf(current.id, false).Where(c => string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase))
+                    .OrderBy(c => c.type >= SordC.LBT_DOCUMENT ? 1 : 0).FirstOrDefault();
                 if (current == null) return null;
             }
             return current;
@@ -134,19 +170,32 @@ namespace EloixClient.IndexServer
             return new ArcPath { path = path.ToArray(), pathAsString = string.Concat(path.Select(p => PathDelimiter + p.name)) };
         }
 
-        /// <summary>Takes or checks a sord lock: YES refuses a lock of another user, FORCE takes it anyway.</summary>
-        internal void lockSord(int objId, int userId, LockZ lockZ)
+        /// <summary>Defines an aspect, as the server's administration does; gives its id. Masks refer to it by id in their aspect associations.</summary>
+        public int DefineAspect(Aspect aspect)
         {
-            if (lockZ == null || lockZ.kind == 0) return;
-            if (lockZ.kind == 1) checkLock(objId, userId);
-            sordLocks[objId] = userId;
+            lock (sync)
+            {
+                Aspect stored = copy(aspect);
+                stored.id = aspects.Count == 0 ? 1 : aspects.Keys.Max() + 1;
+                if (string.IsNullOrEmpty(stored.guid)) stored.guid = newGuid();
+                aspects[stored.id] = stored;
+                return stored.id;
+            }
         }
 
-        /// <summary>Refuses when another user holds the sord's lock.</summary>
-        internal void checkLock(int objId, int userId)
+        /// <summary>Takes or checks a lock in a table of locks: YES refuses a lock of another user, FORCE takes it anyway.</summary>
+        internal void takeLock<TKey>(Dictionary<TKey, int> locks, TKey key, int userId, LockZ lockZ)
         {
-            if (sordLocks.TryGetValue(objId, out int owner) && owner != userId)
-                throw new IXException("[ELOIX:2013] Object " + objId + " is locked by " + (users.ContainsKey(owner) ? users[owner].name : owner.ToString()));
+            if (lockZ == null || lockZ.kind == 0) return;
+            if (lockZ.kind == 1) checkLock(locks, key, userId);
+            locks[key] = userId;
+        }
+
+        /// <summary>Refuses when another user holds the lock.</summary>
+        internal void checkLock<TKey>(Dictionary<TKey, int> locks, TKey key, int userId)
+        {
+            if (locks.TryGetValue(key, out int owner) && owner != userId)
+                throw new IXException("[ELOIX:2013] " + key + " is locked by " + (users.ContainsKey(owner) ? users[owner].name : owner.ToString()));
         }
     }
 }

@@ -1,24 +1,67 @@
 // Stand-in for the index server: the service calls on sords, masks, aspects, counters.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace EloixClient.IndexServer
 {
+    public partial interface IXConnIXServicePortIF_2
+    {
+        MapData checkoutMap(string domainName, string id, string[] keyNames, LockZ lockZ);
+        void checkinMap(string domainName, string id, string objId, KeyValue[] items, LockZ lockZ);
+    }
+
     public partial class IXServicePort
     {
         public EditInfo changeSordMask(Sord sord, string maskId, EditInfoZ editInfoZ)
         {
-            throw new NotImplementedException();
+            lock (server.sync)
+            {
+                DocMask mask = server.getMask(maskId);
+                Sord changed = IXServer.copy(sord);
+                changed.mask = mask.id;
+                changed.maskName = mask.name;
+                changed.objKeys = (mask.lines ?? new DocMaskLine[0]).Select(l =>
+                {
+                    ObjKey old = (sord.objKeys ?? new ObjKey[0]).FirstOrDefault(k => string.Equals(k.name, l.key, StringComparison.OrdinalIgnoreCase));
+                    return new ObjKey { id = l.id, name = l.key, data = old != null && old.data != null ? old.data : new string[0] };
+                }).ToArray();
+                return new EditInfo { sord = changed, maskNames = server.maskNames() };
+            }
         }
 
         public void checkinCounters(CounterInfo[] counterInfos, LockZ lockZ)
         {
-            throw new NotImplementedException();
+            lock (server.sync)
+            {
+                foreach (CounterInfo info in counterInfos)
+                    server.checkLock(server.counterLocks, info.name, userId);
+                foreach (CounterInfo info in counterInfos)
+                {
+                    server.counters[info.name] = info.value;
+                    server.counterLocks.Remove(info.name);
+                }
+            }
         }
 
         public int checkinDocMask(DocMask docMask, DocMaskZ docMaskZ, LockZ lockZ)
         {
-            throw new NotImplementedException();
+            lock (server.sync)
+            {
+                if (string.IsNullOrEmpty(docMask.name)) throw new IXException("[ELOIX:2000] A mask needs a name");
+                DocMask same = server.findMask(docMask.name);
+                if (same != null && same.id != docMask.id) throw new IXException("[ELOIX:2000] Mask name already exists: " + docMask.name);
+                DocMask stored = IXServer.copy(docMask);
+                if (!server.masks.ContainsKey(stored.id))
+                {
+                    stored.id = server.masks.Keys.Max() + 1;
+                    if (string.IsNullOrEmpty(stored.guid)) stored.guid = IXServer.newGuid();
+                }
+                if (stored.lines == null) stored.lines = new DocMaskLine[0];
+                if (stored.aspectAssocs == null) stored.aspectAssocs = new Dictionary<string, AspectAssoc>();
+                server.masks[stored.id] = stored;
+                return stored.id;
+            }
         }
 
         public int checkinSord(Sord sord, SordZ sordZ, LockZ lockZ)
@@ -39,7 +82,7 @@ namespace EloixClient.IndexServer
                 }
                 else
                 {
-                    server.checkLock(stored.id, userId);
+                    server.checkLock(server.sordLocks, stored.id, userId);
                     if (sordZ != null && (sordZ.bset & SordC.MB_ONLY_UNLOCK) != 0)
                     {
                         server.sordLocks.Remove(stored.id);
@@ -62,12 +105,28 @@ namespace EloixClient.IndexServer
 
         public Aspect checkoutAspect(string aspectId, AspectZ aspectZ, LockZ lockZ)
         {
-            throw new NotImplementedException();
+            lock (server.sync)
+            {
+                Aspect aspect = server.aspects.Values.FirstOrDefault(a => a.id.ToString() == aspectId || string.Equals(a.name, aspectId, StringComparison.OrdinalIgnoreCase) || IXServer.sameGuid(a.guid, aspectId));
+                if (aspect == null) throw new IXException("[ELOIX:5022] Aspect not found: " + aspectId);
+                return IXServer.copy(aspect);
+            }
         }
 
         public CounterInfo[] checkoutCounters(string[] counterNames, bool incrementCounters, LockZ lockZ)
         {
-            throw new NotImplementedException();
+            lock (server.sync)
+            {
+                List<CounterInfo> result = new List<CounterInfo>();
+                foreach (string name in counterNames)
+                {
+                    if (!server.counters.TryGetValue(name, out int value)) continue;
+                    server.takeLock(server.counterLocks, name, userId, lockZ);
+                    if (incrementCounters) server.counters[name] = value + 1;
+                    result.Add(new CounterInfo { name = name, value = value });
+                }
+                return result.ToArray();
+            }
         }
 
         public DocMask checkoutDocMask(string maskId, DocMaskZ docMaskZ, LockZ lockZ)
@@ -91,14 +150,20 @@ namespace EloixClient.IndexServer
             lock (server.sync)
             {
                 Sord stored = server.getSord(objId);
-                server.lockSord(stored.id, userId, lockZ);
+                server.takeLock(server.sordLocks, stored.id, userId, lockZ);
                 return server.sordOut(stored);
             }
         }
 
         public DocMask createDocMask(string maskId)
         {
-            throw new NotImplementedException();
+            lock (server.sync)
+            {
+                DocMask mask = string.IsNullOrEmpty(maskId) ? new DocMask { name = "", lines = new DocMaskLine[0], aspectAssocs = new Dictionary<string, AspectAssoc>() } : IXServer.copy(server.getMask(maskId));
+                mask.id = -1;
+                mask.guid = IXServer.newGuid();
+                return mask;
+            }
         }
 
         public EditInfo createSord(string parentId, string maskId, EditInfoZ editInfoZ)
@@ -111,12 +176,70 @@ namespace EloixClient.IndexServer
 
         public void refSord(string oldParentId, string newParentId, string objId, int manSortIdx)
         {
-            throw new NotImplementedException();
+            lock (server.sync)
+            {
+                Sord sord = server.getSord(objId);
+                Sord newParent = server.getSord(newParentId);
+                server.checkLock(server.sordLocks, sord.id, userId);
+                for (Sord p = newParent; p != null; p = p.parentId > 0 ? server.findSord(p.parentId.ToString()) : null)
+                    if (p.id == sord.id) throw new IXException("[ELOIX:2000] An object cannot be moved below itself");
+                if (!server.sordRefs.TryGetValue(sord.id, out List<int> refs)) server.sordRefs[sord.id] = refs = new List<int>();
+                if (string.IsNullOrEmpty(oldParentId))
+                {
+                    if (newParent.id == sord.parentId || refs.Contains(newParent.id))
+                        throw new IXException("[ELOIX:2000] The relation to ixparent " + newParent.id + " already exists");
+                    refs.Add(newParent.id);
+                    return;
+                }
+                int oldParent = server.getSord(oldParentId).id;
+                if (oldParent == sord.parentId) sord.parentId = newParent.id;
+                else if (refs.Contains(oldParent)) refs[refs.IndexOf(oldParent)] = newParent.id;
+                else throw new IXException("[ELOIX:5022] Object " + sord.id + " is not below " + oldParentId);
+                refs.Remove(sord.parentId);
+            }
         }
 
         public void restoreSord(string objId, RestoreOptions restoreOptions)
         {
-            throw new NotImplementedException();
+            lock (server.sync)
+            {
+                List<Sord> todo = new List<Sord> { server.getSord(objId) };
+                for (int i = 0; i < todo.Count; i++)
+                {
+                    todo[i].deleted = false;
+                    todo[i].delDateIso = "";
+                    if (restoreOptions == null || !restoreOptions.singleObject)
+                        todo.AddRange(server.sords.Values.Where(s => s.parentId == todo[i].id && s.deleted));
+                }
+            }
+        }
+    
+        /// <summary>The map data of an object in a domain; all keys, or those named.</summary>
+        public MapData checkoutMap(string domainName, string id, string[] keyNames, LockZ lockZ)
+        {
+            lock (server.sync)
+            {
+                server.mapData.TryGetValue(domainName + "/" + server.getSord(id).id, out Dictionary<string, string> map);
+                IEnumerable<KeyValuePair<string, string>> items = map ?? new Dictionary<string, string>();
+                if (keyNames != null) items = items.Where(i => keyNames.Contains(i.Key, StringComparer.OrdinalIgnoreCase));
+                return new MapData { domainName = domainName, id = id, items = items.Select(i => new KeyValue { key = i.Key, value = i.Value }).ToArray() };
+            }
+        }
+
+        /// <summary>Writes map data of an object: each item is set; an item without a value is removed.</summary>
+        public void checkinMap(string domainName, string id, string objId, KeyValue[] items, LockZ lockZ)
+        {
+            lock (server.sync)
+            {
+                string mapKey = domainName + "/" + server.getSord(objId ?? id).id;
+                if (!server.mapData.TryGetValue(mapKey, out Dictionary<string, string> map))
+                    server.mapData[mapKey] = map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                foreach (KeyValue item in items)
+                {
+                    if (string.IsNullOrEmpty(item.value)) map.Remove(item.key);
+                    else map[item.key] = item.value;
+                }
+            }
         }
     }
 }
