@@ -437,8 +437,8 @@ namespace  Belveza.Runtime.Wrappers.ELOIndexServerBS
     }
     /// <summary>
     /// Names containing no lowercase letter are returned as they are. Any other name is rebuilt in
-    /// buf with its lowercase letters uppercased and underscores added once an uppercase letter is
-    /// met after the first position.
+    /// buf with its lowercase letters uppercased and an underscore before each uppercase letter
+    /// after the first position, so "CustomerName" gives "CUSTOMER_NAME".
     /// </summary>
     public static string TranslateToEloFieldName(string propertyName)
     {
@@ -461,7 +461,7 @@ namespace  Belveza.Runtime.Wrappers.ELOIndexServerBS
         StringBuilder buf = new StringBuilder();
         for (int i = 0; i < propertyName.Length; i++)
         {
-          if (firstWasUpper)
+          if (i != 0 && Char.IsUpper(propertyName[i]))
             buf.Append("_");
 
           char ch = propertyName[i];

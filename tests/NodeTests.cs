@@ -1,36 +1,66 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.MaskGenerator;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using EloixClient.IndexServer;
 using Xunit;
+using Wrapper = Belveza.Runtime.Wrappers.ELOIndexServerBS.ELOIXWrapper;
 
 namespace ELOIXWrapper.Tests
 {
     public class NodeTests
     {
-        static Belveza.Runtime.Wrappers.ELOIndexServerBS.ELOIXWrapper login()
+        /// <summary>A fresh repository whose new folders take the default mask, with a mask "Invoice" (AMOUNT number, DATE, INVNO).</summary>
+        static Wrapper login(out ELOIXConfig config)
         {
-            ELOIXConfig config = TestRepo.NewConfig();
+            config = TestRepo.NewConfig();
             config.StructureMaskID = "0";
-            return TestRepo.Login(config);
+            Wrapper wrapper = TestRepo.Login(config);
+            ELODocMask mask = new ELODocMask { Name = "Invoice" };
+            mask.Lines.AddLine("AMOUNT", "Amount", LineType.Number_F2);
+            mask.Lines.AddLine("DATE", "Date", LineType.ISODate);
+            mask.Lines.AddLine("INVNO", "Number");
+            wrapper.WriteMask(mask);
+            return wrapper;
+        }
+
+        static Wrapper login()
+        {
+            return login(out ELOIXConfig config);
+        }
+
+        static ELORepositoryNode newNode(Wrapper wrapper, string parent, string name, string amount = "12.50")
+        {
+            ELORepositoryNode node = wrapper.CreateNode(parent, false, "Invoice");
+            node.ShortName = name;
+            node.Keys.SetValue("AMOUNT", amount);
+            wrapper.WriteNode(node);
+            return node;
         }
 
         [Fact]
-        public void CreateFolderAndNodeReadBack()
+        public void CreateFoldersPathAndNodeReadBack()
         {
             using (var wrapper = login())
             {
-                string folderGuid = wrapper.CreateFolder("1", "Invoices", "Freie Eingabe");
+                string pathId = wrapper.CreateRepositoryPath("¶Finance¶2024", "¶");
+                Assert.Equal(pathId, wrapper.LookupRepositoryPath("Finance|2024", "|"));
+                Assert.Equal(pathId, wrapper.CreateRepositoryPath("¶Finance¶2024", "¶"));
+                Assert.Equal("", wrapper.LookupRepositoryPath("¶Finance¶2025", "¶"));
+
+                string folderGuid = wrapper.CreateFolder(pathId, "Invoices", "Invoice");
                 ELORepositoryNode folder = wrapper.ReadNode(folderGuid);
                 Assert.Equal("Invoices", folder.ShortName);
-                Assert.Equal(1, folder.ParentID);
-                Assert.Equal(0, folder.MaskID);
+                Assert.Equal("Invoice", folder.MaskName);
                 Assert.True(folder.IsFolder);
 
-                ELORepositoryNode node = wrapper.CreateNode(folderGuid);
-                node.ShortName = "Invoice 4711";
-                node.Keys.SetValue("AMOUNT", "12.50");
-                wrapper.WriteNode(node);
+                ELORepositoryNode node = newNode(wrapper, folderGuid, "Invoice 4711");
                 Assert.True(node.ID > 0);
                 Assert.False(node.IsDirty);
 
@@ -39,9 +69,247 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(node.GUID, read.GUID);
                 Assert.Equal(folder.ID, read.ParentID);
                 Assert.Equal("12.50", read.Keys.GetValue("AMOUNT"));
+                Assert.Equal(new[] { "AMOUNT", "DATE", "INVNO" }, read.Keys.Cast<ELOObjectKey>().Select(k => k.Name));
                 Assert.Equal(1, wrapper.ReadNode(folderGuid).ChildCount);
-                Assert.Equal(folder.ID, wrapper.GetSordID("ARCPATH:¶Invoices"));
+                Assert.Equal("¶Finance¶2024¶Invoices¶Invoice 4711", wrapper.GetArcPath(node.GUID, "¶", true));
+                Assert.Equal("Invoice 4711", wrapper.GetShortDescription(node.GUID, false, false));
+                wrapper.SetSordType(node.GUID, SordC.LBT_DOCUMENT);
+                Assert.Equal(node.ID.ToString(), wrapper.LookupRepositoryPath("¶Finance¶2024¶Invoices¶Invoice 4711", "¶", false, null, null, null, false));
+                Assert.Equal("", wrapper.LookupRepositoryPath("¶Finance¶2024¶Invoices¶Invoice 4711", "¶"));
+                Assert.True(wrapper.GetSordType(folderGuid) < SordC.LBT_DOCUMENT);
+                Assert.ThrowsAny<Exception>(() => wrapper.ReadNode("99999"));
             }
+        }
+
+        [Fact]
+        public void ChangeNodesThroughWrapperCalls()
+        {
+            using (var wrapper = login())
+            {
+                string folderA = wrapper.CreateFolder("1", "A", "Freie Eingabe");
+                string folderB = wrapper.CreateFolder("1", "B", "Freie Eingabe");
+                ELORepositoryNode plain = wrapper.CreateNode(folderA);
+                plain.ShortName = "Plain";
+                wrapper.WriteNode(plain);
+
+                wrapper.SetKeywordingForm(plain.GUID, "Invoice");
+                wrapper.SetKeywordingFormElement(plain.GUID, "invno", "R-1");
+                var ex = Assert.ThrowsAny<Exception>(() => wrapper.SetKeywordingFormElement(plain.GUID, new[] { "AMOUNT", "NOSUCH" }, new[] { "3", "x" }));
+                Assert.Contains("NOSUCH", ex.Message);
+                wrapper.SetSordType(plain.GUID, 5);
+                wrapper.SetShortDescription(plain.GUID, "Renamed");
+                ELORepositoryNode read = wrapper.ReadNode(plain.GUID);
+                Assert.Equal("Invoice", read.MaskName);
+                Assert.Equal("R-1", read.Keys.GetValue("INVNO"));
+                Assert.Equal("3", read.Keys.GetValue("AMOUNT"));
+                Assert.Equal(5, read.Type);
+                Assert.Equal("Renamed", read.ShortName);
+
+                ELORepositoryNode source = newNode(wrapper, folderA, "Source", "99.00");
+                wrapper.CopyMetaData(source.ID, read.ID, new[] { "AMOUNT", "DATE" });
+                Assert.Equal("99.00", wrapper.ReadNode(plain.GUID).Keys.GetValue("AMOUNT"));
+                Assert.Equal("R-1", wrapper.ReadNode(plain.GUID).Keys.GetValue("INVNO"));
+
+                wrapper.MoveObject(plain.GUID, folderB);
+                wrapper.CreateReference(plain.GUID, folderA);
+                wrapper.CreateReference(plain.GUID, folderA);
+                read = wrapper.ReadNode(plain.GUID);
+                Assert.Equal(wrapper.GetSordID(folderB), read.ParentID);
+                Assert.True(read.IsInPath("B") && read.IsInPath("¶A"));
+                Assert.False(read.IsInPath("C"));
+                Assert.Equal(2, wrapper.ReadNode(folderA).ChildCount);
+                Assert.ThrowsAny<Exception>(() => wrapper.MoveObject(folderB, plain.GUID));
+
+                read.IsDeleted = true;
+                wrapper.WriteNode(read);
+                Assert.True(wrapper.ReadNode(plain.GUID).IsDeleted);
+                Assert.Equal(0, wrapper.ReadNode(folderB).ChildCount);
+                wrapper.UndeleteSord(plain.GUID);
+                Assert.False(wrapper.ReadNode(plain.GUID).IsDeleted);
+
+                wrapper.SetReplInfo(plain.GUID, new[] { 1, 33 }, ReplSetMode.Add, false, false);
+                wrapper.SetReplInfo(plain.GUID, new[] { 33, 2 }, ReplSetMode.Remove, false, false);
+                int[] dw = ((Sord)wrapper.ReadNode(plain.GUID)).replSet.dw;
+                Assert.Equal(2, dw[0]);
+                Assert.Equal(0, dw[1]);
+                wrapper.SetReplInfo(plain.GUID, new[] { 4 }, ReplSetMode.Replace, false, false);
+                Assert.Equal(16, ((Sord)wrapper.ReadNode(plain.GUID)).replSet.dw[0]);
+            }
+        }
+
+        [Fact]
+        public void LockAndUnlockOwnLock()
+        {
+            using (var wrapper = login())
+            {
+                string folder = wrapper.CreateFolder("1", "Locked", "Freie Eingabe");
+                wrapper.LockSord(folder);
+                ELORepositoryNode node = wrapper.ReadNode(folder);
+                Assert.True(node.IsLocked);
+                Assert.Equal(wrapper.ActiveUserId, node.LockID);
+                wrapper.UnlockSord(folder);
+                Assert.False(wrapper.ReadNode(folder).IsLocked);
+                wrapper.ReadNode(folder, ReadNodeFlags.Lock);
+                Assert.Equal("Administrator", wrapper.ReadNode(folder).LockName);
+                wrapper.WriteNode(wrapper.ReadNode(folder));
+                Assert.False(wrapper.ReadNode(folder).IsLocked);
+            }
+        }
+
+        [Fact]
+        public void CountersSetAndNumberObjects()
+        {
+            using (var wrapper = login())
+            {
+                wrapper.IndexServer.checkinCounters(new[] { new CounterInfo { name = "INVOICES", value = 5 } }, LockC.NO);
+                wrapper.SetCounter("INVOICES", 10, 4);
+                Assert.Equal(5, wrapper.GetCounter("INVOICES", false));
+                wrapper.SetCounter("INVOICES", 10, 5);
+                Assert.Equal(10, wrapper.GetCounter("INVOICES", false));
+
+                ELORepositoryNode node = newNode(wrapper, "1", "Numbered");
+                Assert.Equal("R-10", wrapper.SetCounterValueOnObject(node.GUID, "INVNO", "INVOICES", false, "R-{0}"));
+                Assert.Equal("R-10", wrapper.ReadNode(node.GUID).Keys.GetValue("INVNO"));
+                Assert.Equal(11, wrapper.GetCounter("INVOICES", true));
+                Assert.Equal(12, wrapper.GetCounter("INVOICES", false));
+                Assert.ThrowsAny<Exception>(() => wrapper.SetCounterValueOnObject(node.GUID, "INVNO", "INVOICES", false, null));
+                Assert.ThrowsAny<Exception>(() => wrapper.GetCounter("NOSUCH", false));
+            }
+        }
+
+        [Fact]
+        public void MasksReadWriteCacheAndSapFields()
+        {
+            using (var wrapper = login())
+            {
+                ELODocMask mask = wrapper.ReadMask("Invoice");
+                Assert.Equal(3, mask.Lines.Count);
+                Assert.Equal(LineType.Number_F2, mask.Lines["amount"].Type);
+                Assert.Equal("Date", mask.Lines["DATE"].Caption);
+                Assert.Equal(mask.Number, wrapper.ReadMask(mask.GUID).Number);
+                Assert.Equal(mask.Number, wrapper.LookupMaskName("invoice"));
+                Assert.Equal("Invoice", wrapper.LookupMaskNumber(mask.Number));
+                Assert.Equal(-1, wrapper.LookupMaskName("NoSuchMask"));
+                Assert.Same(wrapper.MaskCache["Invoice"], wrapper.MaskCache[mask.Number]);
+                Assert.Equal(mask.Number, wrapper.MaskCache.ResolveMaskIds(new[] { "INVOICE" })[0].ID);
+                Assert.ThrowsAny<Exception>(() => wrapper.MaskCache.ResolveMaskIds(new[] { "NoSuchMask" }));
+
+                mask.Lines.AddLine("CUSTOMER", "Customer");
+                wrapper.WriteMask(mask);
+                Assert.Equal(4, wrapper.MaskCache["Invoice"].Lines.Count);
+                Assert.ThrowsAny<Exception>(() => wrapper.WriteMask(new ELODocMask { Name = "invoice" }));
+
+                ELODocMaskGenerator generator = new ELODocMaskGenerator(wrapper);
+                ELODocMask sap = generator.AppendSapDataFields();
+                Assert.Equal("SAPDATA", sap.Name);
+                Assert.True(sap.Number > mask.Number);
+                Assert.Equal(7, wrapper.ReadMask("SAPDATA").Lines.Count);
+                Assert.Equal(11, generator.AppendSapDataFields("Invoice").Lines.Count);
+                Assert.ThrowsAny<Exception>(() => generator.AppendSapDataFields("Other", false));
+            }
+        }
+
+        [Fact]
+        public void AspectsOnMaskAndNode()
+        {
+            using (var wrapper = login(out ELOIXConfig config))
+            {
+                ELOPackage package = new ELOPackage { Namespace = "shop", Guid = "(P1)" };
+                ELOAspect order = package.NewAspect("orders");
+                order.NewLine("item");
+                order.NewLine("qty", AspectLineType.Integer);
+                Aspect aspect = (Aspect)order;
+                foreach (var line in order.Lines) aspect.lines[line.Key] = (AspectLine)line.Value;
+                order.Id = IXServer.ForUrl(config.IndexServerURL).DefineAspect(aspect);
+                Assert.Equal("shop.ORDERS", order.Name);
+                Assert.Equal("INSERT INTO asp_1(parentid,ITEM, QTY) VALUES (7, 'O''Neil', 3)", order.GetInsertStatment("7", new Dictionary<string, string> { { "ITEM", "O'Neil" }, { "QTY", "3" } }));
+                Assert.Equal("SELECT ITEM, QTY FROM asp_1 WHERE parentid = 'x'", order.GetSelectStatement("x"));
+
+                ELODocMask mask = wrapper.ReadMask("Invoice");
+                mask.InnerMask.aspectAssocs["ORDERS"] = new AspectAssoc { aspectId = order.Id, name = "ORDERS", cardinality = Cardinality.CARDINALITY_ONE_TO_MANY };
+                wrapper.WriteMask(mask);
+                Assert.Equal("shop.ORDERS", wrapper.QueryAspect("Invoice", "orders").Name);
+                Assert.Null(wrapper.QueryAspect("Invoice", "NONE"));
+                Assert.Single(wrapper.MaskCache["Invoice"].GetAspects());
+
+                ELORepositoryNode node = newNode(wrapper, "1", "Order");
+                node.SetMetaData("ORDERS.ITEM", "Pen");
+                node.SetMetaData("qty", 3, "orders", 1);
+                Assert.ThrowsAny<Exception>(() => node.SetMetaData("ORDERS.PRICE", "1"));
+                wrapper.WriteNode(node);
+
+                ELORepositoryNode read = wrapper.ReadNode(node.GUID);
+                Assert.Equal(2, read.GetAspectLineCount("orders"));
+                Assert.Equal("Pen", read.GetMetaKey("ORDERS.ITEM"));
+                Assert.Equal(3L, Convert.ToInt64(read.GetMetaData(IndexValueType.AspectValues, "ORDERS", 1)["ORDERS.QTY"]));
+                Dictionary<string, object> all = read.GetMetaData();
+                Assert.Equal("Pen", all["ORDERS.ITEM"]);
+                Assert.Equal("12.50", all["AMOUNT"]);
+                Assert.True(read.TestMetaData(new Hashtable { { "ORDERS.ITEM", "Pen" }, { "AMOUNT", "12.50" } }));
+                Assert.False(read.TestMetaData(new Hashtable { { "ORDERS.ITEM", "Ink" }, { "AMOUNT", "12.50" } }));
+                Assert.False(read.TestMetaData(new Hashtable { { "AMOUNT", "12.50" } }));
+            }
+        }
+
+        [Fact]
+        public void NodeMapDataExpressionsJsonAndClone()
+        {
+            using (var wrapper = login())
+            {
+                ELORepositoryNode node = newNode(wrapper, "1", "Mapped");
+                ELOMapData map = wrapper.GetMapData(node.GUID);
+                map.KeyValues = new[] { new ELOKeyValue(new KeyValue { key = "ITEM1", value = "Pen" }), new ELOKeyValue(new KeyValue { key = "ITEM2", value = "" }) };
+                wrapper.WriteMap(map);
+                node.QueryMapData();
+                Assert.True(node.HasMapData());
+                Assert.False(node.HasMapData("other"));
+                ELOKeyValue item = wrapper.GetMapData(node.ID.ToString(), ELOMapName.Objekte).GetKeyValues(false).Single();
+                Assert.Equal("ITEM", item.BaseName);
+                Assert.Equal(1, item.LineIndex);
+
+                node.Keys.SetValue("DATE", "20240131");
+                Assert.Equal(string.Format("Mapped: {0} on {1}", 12.50m, new DateTime(2024, 1, 31)), node.FormatObjectString("{Object.ShortName}: [AMOUNT] on [DATE]"));
+                var dic = node.FillExpressionDic();
+                Assert.Equal(12.50m, dic["[AMOUNT]"]);
+                Assert.Equal(new DateTime(2024, 1, 31), dic["[DATE]"]);
+
+                ELORepositoryNode copy = ELORepositoryNode.FromJson(node.ToJson());
+                Assert.Equal(node.GUID, copy.GUID);
+                Assert.Equal("20240131", copy.Keys.GetValue("DATE"));
+
+                ELORepositoryNode clone = (ELORepositoryNode)node.Clone();
+                clone.Keys.SetValue("AMOUNT", "1.00");
+                Assert.Equal("12.50", node.Keys.GetValue("AMOUNT"));
+                Assert.Equal(node.ShortName, clone.ShortName);
+            }
+        }
+
+        [Fact]
+        public void LinksMultiValuesAndTools()
+        {
+            using (var wrapper = login())
+            {
+                ELORepositoryNode node = newNode(wrapper, "1", "Linked");
+                Assert.Equal("EP\r\nA" + wrapper.GetArcName() + "\r\nG" + node.GUID + "\r\nI" + node.ID + "\r\nWTOP\r\nT\r\n", wrapper.CreateECDLink(node).Replace(Environment.NewLine, "\r\n"));
+                Assert.Equal("¶¶a¶b", wrapper.ConvertToMultiValueString(new[] { "a", "b" }));
+                Assert.Equal(new[] { "a", "b" }, wrapper.ConvertToMultiValueArray("¶¶a¶b"));
+                Assert.Equal(new[] { "a" }, wrapper.ConvertToMultiValueArray(wrapper.ConvertToMultiValueString(new[] { "a" })));
+            }
+            DateTime date = new DateTime(2024, 2, 29, 13, 5, 7);
+            Assert.Equal(date, ELOTools.ConvertISODate(ELOTools.GetISODate(date)));
+            Assert.Equal(new DateTime(2024, 2, 29), ELOTools.ConvertISODateNullable("20240229"));
+            Assert.Null(ELOTools.ConvertISODateNullable("2024-02-29"));
+            Assert.Equal(date.AddSeconds(-7), ELOTools.ConvertELODate(ELOTools.GetELODate(date)));
+            Assert.Equal(1234.5m, ELOTools.ConvertToDecimalSafe("1.234,5"));
+            Assert.Equal(1234.5m, ELOTools.ConvertToDecimalSafe("1,234.5"));
+            Assert.Equal("AB", ELOTools.CalcKeywordingId(1));
+            Assert.Equal("CUSTOMER_NAME", ELOTools.TranslateToEloFieldName("CustomerName"));
+            Assert.Equal("CustomerName", ELOTools.TranslateToObjectPropertyName("CUSTOMER_NAME1"));
+            Assert.True(ELOTools.IsGUID(ELOTools.NewGuid()) && !ELOTools.IsGUID("12"));
+            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", ELOTools.MD5(new MemoryStream(Encoding.ASCII.GetBytes("abc"))));
+            Assert.Equal("900150983CD24FB0D6963F7D28E17F72", ELOTools.MD5String("abc"));
+            Assert.Equal(0x00332211, ELOTools.ConvertRGBToBGR(0x00112233));
+            Assert.Equal(0, ELOTools.SimpleWildcardCompare("Invoice_1", "inv*", true));
         }
     }
 }

@@ -7,6 +7,7 @@ using EloixClient.IndexServer;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 {
+    [Serializable]
     public class ELODocVersion
     {
         public ELODocVersion(DocVersion innerVersion)

@@ -2180,7 +2180,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
                     if(o is DictionaryEntry)
                     {
                         DictionaryEntry entry = (DictionaryEntry)o;
-
+                        object value;
+                        ret = map.TryGetValue(Convert.ToString(entry.Key), out value) && Convert.ToString(value) == Convert.ToString(entry.Value);
                     }
 
                     if (ret == false)
@@ -2188,6 +2189,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
                 }
 
             }
+            else
+                ret = false;
 
             return ret;
         }

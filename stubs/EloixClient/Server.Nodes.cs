@@ -122,6 +122,21 @@ namespace EloixClient.IndexServer
             return mask;
         }
 
+        /// <summary>
+        /// The index fields of a sord under a mask: one per mask line, with the value of the field of the same
+        /// name, then the fields that are no mask line (such as the file name).
+        /// </summary>
+        internal static ObjKey[] alignKeys(DocMask mask, ObjKey[] keys)
+        {
+            DocMaskLine[] lines = mask.lines ?? new DocMaskLine[0];
+            keys = keys ?? new ObjKey[0];
+            return lines.Select(l =>
+            {
+                ObjKey old = keys.FirstOrDefault(k => string.Equals(k.name, l.key, StringComparison.OrdinalIgnoreCase));
+                return new ObjKey { id = l.id, name = l.key, data = old != null && old.data != null ? old.data : new string[0] };
+            }).Concat(keys.Where(k => !lines.Any(l => string.Equals(k.name, l.key, StringComparison.OrdinalIgnoreCase)))).ToArray();
+        }
+
         internal MaskName[] maskNames()
         {
             return masks.Values.OrderBy(m => m.id).Select(m => new MaskName { id = m.id, name = m.name, guid = m.guid, folderMask = true, documentMask = true, searchMask = true }).ToArray();
@@ -136,10 +151,10 @@ namespace EloixClient.IndexServer
             {
                 id = -1, parentId = parent.id, guid = newGuid(), name = "", desc = "", type = 1,
                 mask = mask.id, maskName = mask.name,
-                objKeys = (mask.lines ?? new DocMaskLine[0]).Select(l => new ObjKey { id = l.id, name = l.key, data = new string[0] }).ToArray(),
+                objKeys = alignKeys(mask, null),
                 ownerId = userId, ownerName = users[userId].name, IDateIso = isoNow(), XDateIso = "",
                 lockId = -1, lockIdDoc = -1, lockIdSord = -1, aclItems = new AclItem[0],
-                details = new SordDetails(), replSet = new ReplSetCombination()
+                details = new SordDetails(), replSet = new ReplSetCombination(), aspects = new Dictionary<string, IList<IDictionary<string, IndexValue>>>()
             };
         }
 
@@ -158,6 +173,7 @@ namespace EloixClient.IndexServer
             sord.refPaths = parents.Where(p => p > 0).Select(arcPathOf).ToArray();
             if (sord.details == null) sord.details = new SordDetails();
             if (sord.replSet == null) sord.replSet = new ReplSetCombination();
+            if (sord.aspects == null) sord.aspects = new Dictionary<string, IList<IDictionary<string, IndexValue>>>();
             return sord;
         }
 

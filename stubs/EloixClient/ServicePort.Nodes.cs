@@ -21,11 +21,7 @@ namespace EloixClient.IndexServer
                 Sord changed = IXServer.copy(sord);
                 changed.mask = mask.id;
                 changed.maskName = mask.name;
-                changed.objKeys = (mask.lines ?? new DocMaskLine[0]).Select(l =>
-                {
-                    ObjKey old = (sord.objKeys ?? new ObjKey[0]).FirstOrDefault(k => string.Equals(k.name, l.key, StringComparison.OrdinalIgnoreCase));
-                    return new ObjKey { id = l.id, name = l.key, data = old != null && old.data != null ? old.data : new string[0] };
-                }).ToArray();
+                changed.objKeys = IXServer.alignKeys(mask, changed.objKeys);
                 return new EditInfo { sord = changed, maskNames = server.maskNames() };
             }
         }
@@ -72,7 +68,6 @@ namespace EloixClient.IndexServer
                 if (stored == null)
                 {
                     server.getSord(sord.parentId.ToString());
-                    server.getMask(sord.mask.ToString());
                     stored = IXServer.copy(sord);
                     stored.id = server.nextId++;
                     if (string.IsNullOrEmpty(stored.guid)) stored.guid = IXServer.newGuid();
@@ -88,7 +83,6 @@ namespace EloixClient.IndexServer
                         server.sordLocks.Remove(stored.id);
                         return stored.id;
                     }
-                    server.getMask(sord.mask.ToString());
                     Sord next = IXServer.copy(sord);
                     next.id = stored.id;
                     next.guid = stored.guid;
@@ -96,6 +90,9 @@ namespace EloixClient.IndexServer
                     if (next.deleted && !stored.deleted) next.delDateIso = IXServer.isoNow();
                     stored = next;
                 }
+                DocMask mask = server.getMask(stored.mask.ToString());
+                stored.maskName = mask.name;
+                stored.objKeys = IXServer.alignKeys(mask, stored.objKeys);
                 stored.TStamp = IXServer.isoNow();
                 server.sords[stored.id] = stored;
                 server.sordLocks.Remove(stored.id);
