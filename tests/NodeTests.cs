@@ -311,5 +311,38 @@ namespace ELOIXWrapper.Tests
             Assert.Equal(0x00332211, ELOTools.ConvertRGBToBGR(0x00112233));
             Assert.Equal(0, ELOTools.SimpleWildcardCompare("Invoice_1", "inv*", true));
         }
+
+        [Fact]
+        public void ResultWrappersPathsAndTimestamps()
+        {
+            using (var wrapper = login())
+            {
+                ServerInfo info = wrapper.IndexServer.getServerInfo();
+                info.indexServers = info.indexServers.Concat(info.indexServers).ToArray();
+                ELOServerInfo server = new ELOServerInfo { InnerInfo = info };
+                Assert.Equal(new[] { wrapper.GetArcName() }, server.GetArchiveNames());
+                Assert.True(server.IsMajorGreaterOrEqual(20) && !server.IsMajorGreaterOrEqual(21));
+            }
+            Assert.True(new ELOSordType(new SordType { extensions = new[] { "pdf", "TIF" } }).HasExtension(".tif"));
+            Assert.False(new ELOSordType(new SordType { extensions = new[] { "pdf" } }).HasExtension("doc"));
+
+            var kwl = new ELODynKwlListResult(new KeywordsDynamicResult { title = "Customers", keyNames = new[] { "NO", "" }, header = new[] { "Number" }, table = new List<IList<string>> { new[] { "1", "Smith" } } });
+            Assert.Equal("Number", kwl.DataTable.Columns["NO"].Caption);
+            Assert.Equal("Smith", kwl.DataTable.Rows[0][1]);
+            Assert.Equal("1", kwl.Hashtable[0]["NO"]);
+            Assert.Equal("[{\"NO\":\"1\",\"Empty1\":\"Smith\"}]", kwl.ToJson().Replace(" ", "").Replace("\r", "").Replace("\n", ""));
+
+            ELODocPath docPath = new ELODocPath("Basis", "smb://user:secret@srv/arc/basis");
+            Assert.Equal(@"\\srv\arc\basis", docPath.Path);
+            Assert.Equal("secret", docPath.Password);
+            Assert.Equal(@"\\srv\arc\preview", docPath.GetFullPreviewPath());
+            Assert.Equal("/abs/fulltext", docPath.GetFullPath("/abs/fulltext"));
+            Assert.Equal("2024.01.31.10.00.00", new ELOTimestamp("2024.01.31.10.00.00").ToUTCTimestamp());
+
+            IdNameGuid path = new IdNameGuid("ARCPATH[12]:/a/b");
+            Assert.Equal(12, path.ID);
+            Assert.Equal("/a/b", path.Path);
+            Assert.Equal("Name", new IdNameGuid("Name").ToString());
+        }
     }
 }
