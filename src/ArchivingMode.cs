@@ -3,7 +3,5 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
     public enum ArchivingMode
     {
         Undefined,
-        Version,
-        Attachment,
     }
 }

@@ -527,7 +527,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                         webReqFs.Write(buffer, 0, read);
                         if (md5Hash != null)
                         {
-                            if (bytesRead != fileLen)
+                            if (bytesRead + read != fileLen)
                                 md5Hash.TransformBlock(buffer, read);
                             else
                                 md5Hash.TransformFinalBlock(buffer, read);

@@ -11,14 +11,18 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
     {
         public ELODocVersion(DocVersion innerVersion)
         {
-            throw new NotImplementedException();
+            InnerVersion = innerVersion;
         }
 
         public DocVersion InnerVersion { get; private set; }
-        public string DocumentMD5 { get; private set; }
-        public string Extension { get; private set; }
-        public string URL { get; private set; }
-        public int UserID { get; private set; }
+        /// <summary>MD5 of the content as hex digits.</summary>
+        public string DocumentMD5 { get { return InnerVersion.md5; } }
+        /// <summary>File extension without the dot, e.g. "pdf".</summary>
+        public string Extension { get { return InnerVersion.ext; } }
+        /// <summary>Download URL of the content.</summary>
+        public string URL { get { return InnerVersion.url; } }
+        /// <summary>Id of the user who stored the version.</summary>
+        public int UserID { get { return InnerVersion.ownerId; } }
     }
 
     public class ELODocVersionCollection : List<ELODocVersion>
