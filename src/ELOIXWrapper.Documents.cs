@@ -44,12 +44,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
                     ELOMD5Hash md5Hash = parameters.BuildCheckSum ? new ELOMD5Hash() : null;
                     DocVersion docVersion = new DocVersion { ext = Path.GetExtension(parameters.AltFileName ?? parameters.DocFileName), comment = parameters.VersionComment, version = parameters.VersionNumber };
-                    Document document = checkinVersion(editInfo, docVersion, parameters.DocFileName, parameters.DocFileStream, parameters.TransferStatus, md5Hash, LockC.NO);
+                    checkinVersion(editInfo, docVersion, parameters.DocFileName, parameters.DocFileStream, parameters.TransferStatus, md5Hash, LockC.NO);
                     if (md5Hash != null)
                         parameters.MD5CheckSum = md5Hash.MD5;
                     setIxOmitFlag();
                     if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::StoreDocument() leaving");
-                    return m_eloix.checkoutSord(document.objId.ToString(), SordC.mbOnlyGuid, LockC.NO).guid;
+                    return sord.guid;
                 }
             }
             catch (Exception exc)

@@ -26,7 +26,6 @@ namespace EloixClient.IndexServer
     public partial class Document
     {
         public DocVersion[] atts;
-        public int objId;
     }
 
     public partial class IXServer

@@ -44,7 +44,7 @@ namespace EloixClient.IndexServer
             {
                 int id = checkinSord(sord, sordZ, lockZ);
                 Sord stored = server.sords[id];
-                Document result = new Document { objId = id, docs = new DocVersion[0], atts = new DocVersion[0] };
+                Document result = new Document { docs = new DocVersion[0], atts = new DocVersion[0] };
                 foreach (DocVersion dv in document.docs ?? new DocVersion[0])
                 {
                     if (dv.id != 0)
@@ -99,7 +99,7 @@ namespace EloixClient.IndexServer
             lock (server.sync)
             {
                 EditInfo ei = checkoutSord(objId, editInfoZ, lockZ);
-                ei.document = new Document { objId = ei.sord.id, docs = versionsOf(server.docVersions, ei.sord.id, docId), atts = new DocVersion[0] };
+                ei.document = new Document { docs = versionsOf(server.docVersions, ei.sord.id, docId), atts = new DocVersion[0] };
                 if ((editInfoZ.bset & 4L) != 0)
                     ei.document.atts = versionsOf(server.attVersions, ei.sord.id, docId == "-1" ? docId : null);
                 return ei;
