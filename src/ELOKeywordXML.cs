@@ -91,16 +91,17 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     XmlElement entryElement = (XmlElement)node;
                     string text = entryElement.GetAttribute("text");
                     Keyword kw = new Keyword();
-                    // A leading "+" sets add and is removed from the text. Enabled is set unless
-                    // the remaining text starts with "!".
+                    // Undoes Export's prefixes from the outside in: a leading "!" clears enabled,
+                    // then a "+" sets add; both are removed from the text.
+                    if (!text.StartsWith("!"))
+                    {
+                        kw.enabled = true;
+                    }
+                    else text = text.Substring(1);
                     if (text.StartsWith("+"))
                     {
                         kw.add = true;
                         text = text.Substring(1);
-                    }
-                    if (!text.StartsWith("!"))
-                    {
-                        kw.enabled = true;
                     }
                     kw.text = text;
 

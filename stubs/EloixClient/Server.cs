@@ -29,7 +29,7 @@ namespace EloixClient.IndexServer
         {
             this.url = url;
             arcName = arcNameFromUrl(url);
-            users[0] = new UserInfo { id = 0, name = AdminName, pwd = AdminPassword, type = 0, groupList = new int[0], guid = Guid.NewGuid().ToString("B").ToUpper() };
+            users[0] = new UserInfo { id = 0, name = AdminName, pwd = AdminPassword, type = 1, groupList = new int[0], guid = Guid.NewGuid().ToString("B").ToUpper() };
             masks[0] = new DocMask { id = 0, name = "Freie Eingabe", guid = Guid.NewGuid().ToString("B").ToUpper(), lines = new DocMaskLine[0], aspectAssocs = new Dictionary<string, AspectAssoc>() };
             Sord root = new Sord { id = 1, parentId = 0, name = arcName, type = 1, mask = 0, maskName = masks[0].name, guid = Guid.NewGuid().ToString("B").ToUpper(), ownerId = 0, ownerName = AdminName };
             root.IDateIso = isoNow();
