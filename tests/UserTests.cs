@@ -1,0 +1,212 @@
+using System;
+using System.IO;
+using System.Linq;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using EloixClient.IndexServer;
+using Xunit;
+using Wrapper = Belveza.Runtime.Wrappers.ELOIndexServerBS.ELOIXWrapper;
+
+namespace ELOIXWrapper.Tests
+{
+    public class UserTests
+    {
+        private readonly ELOIXConfig m_config = TestRepo.NewConfig();
+
+        /// <summary>Creates a user (type 1) or group (type 0) as an administrator would, through the client API.</summary>
+        private static int NewUser(Wrapper wrapper, string name, int type, string pwd = null, int flags = 0, params int[] groups)
+        {
+            UserInfo user = wrapper.IndexServer.createUser(null);
+            user.name = name;
+            user.type = type;
+            user.pwd = pwd;
+            user.flags = flags;
+            user.groupList = groups;
+            return wrapper.IndexServer.checkinUser(user, CheckinUsersC.NEW_USER, LockC.NO);
+        }
+
+        private Wrapper LoginAs(string name, string pwd)
+        {
+            ELOIXConfig config = TestRepo.NewConfig();
+            config.IndexServerURL = m_config.IndexServerURL;
+            config.UserName = name;
+            config.Password = pwd;
+            return TestRepo.Login(config);
+        }
+
+        /// <summary>Staff (group) holds alice and the group Sales, which holds bob.</summary>
+        private Wrapper SetupStaff(out int staff, out int sales, out int alice, out int bob)
+        {
+            Wrapper admin = TestRepo.Login(m_config);
+            staff = NewUser(admin, "Staff", 0);
+            sales = NewUser(admin, "Sales", 0, null, 0, staff);
+            alice = NewUser(admin, "alice", 1, "a1", 0, staff);
+            bob = NewUser(admin, "bob", 1, "b1", 0, sales);
+            return admin;
+        }
+
+        [Fact]
+        public void GetUserInfosReadsUsersAndHandlesUnknownNames()
+        {
+            using (Wrapper admin = SetupStaff(out int staff, out _, out int alice, out _))
+            {
+                ELOUserInfo info = admin.GetUserInfo("alice");
+                Assert.Equal(alice, info.ID);
+                Assert.False(info.IsGroup);
+                Assert.Equal(new[] { staff }, info.GroupList);
+                Assert.True(admin.GetUserInfo(staff.ToString()).IsGroup);
+                Assert.Equal(new[] { "Administrator", "Staff", "Sales", "alice", "bob" }, admin.GetUserInfos().ToUserNameArray());
+
+                Assert.ThrowsAny<Exception>(() => admin.GetUserInfos(new[] { "alice", "nobody" }));
+                Assert.Equal(new[] { "alice" }, admin.GetUserInfos(new[] { "alice", "nobody" }, true).ToUserNameArray());
+                Assert.Equal("alice", admin.LookupUserID(alice));
+                Assert.Equal(-1, admin.LookupUserName("nobody"));
+            }
+        }
+
+        [Fact]
+        public void GroupMembershipPlainAndRecursive()
+        {
+            using (Wrapper admin = SetupStaff(out _, out _, out _, out _))
+            {
+                Assert.Equal(new[] { "Sales", "alice" }, admin.GetGroupMembers("Staff").Select(u => u.UserName));
+                Assert.Equal(new[] { "Sales", "alice", "bob" }, admin.GetGroupMembers("Staff", true).Select(u => u.UserName));
+                Assert.Equal(new[] { "Sales", "alice", "bob" }, admin.GetGroupMembers(new[] { "Staff", "Sales" }, false).Select(u => u.UserName));
+
+                Assert.Equal(new[] { "Sales" }, admin.GetUserMemberGroups("bob", false).Select(u => u.UserName));
+                Assert.Equal(new[] { "Sales", "Staff" }, admin.GetUserMemberGroups("bob").Select(u => u.UserName));
+                Assert.True(admin.IsMemberOf("bob", "Staff"));
+                Assert.False(admin.IsMemberOf("bob", "Staff", false));
+                using (Wrapper bob = LoginAs("bob", "b1"))
+                {
+                    Assert.True(bob.IsMemberOf("Staff"));
+                    Assert.False(bob.IsMemberOf("Other"));
+                }
+            }
+        }
+
+        [Fact]
+        public void SetUserPasswordAndUnlockUser()
+        {
+            using (Wrapper admin = TestRepo.Login(m_config))
+            {
+                NewUser(admin, "carol", 1, "old");
+                admin.SetUserPassword("carol", "new");
+                Assert.Equal("carol", LoginAs("carol", "new").ActiveUserName);
+                Assert.Contains("Login failed", Assert.ThrowsAny<Exception>(() => LoginAs("carol", "old")).Message);
+
+                NewUser(admin, "dave", 1, "d1", UserInfoC.FLAG_LOGIN_BLOCKED);
+                Assert.Contains("locked", Assert.ThrowsAny<Exception>(() => LoginAs("dave", "d1")).Message);
+                admin.UnlockUser("dave");
+                Assert.False(admin.GetUserInfo("dave").IsLocked);
+                Assert.Equal("dave", LoginAs("dave", "d1").ActiveUserName);
+            }
+        }
+
+        [Fact]
+        public void UserProfileInheritsGroupOptionsAndUserOverrides()
+        {
+            using (SetupStaff(out _, out _, out _, out _))
+            {
+                IXServer server = IXServer.ForUrl(m_config.IndexServerURL);
+                server.SetProfileOption("Staff", ELOUserProfile.WORKFLOW_SERVER_URL, "http://wf/staff");
+                server.SetProfileOption("alice", ELOUserProfile.WORKFLOW_SERVER_URL, "http://wf/alice");
+                using (Wrapper bob = LoginAs("bob", "b1"))
+                    Assert.Equal("http://wf/staff", bob.GetWorkflowFormServerURL());
+                using (Wrapper alice = LoginAs("alice", "a1"))
+                    Assert.Equal("http://wf/alice", alice.GetWorkflowFormServerURL());
+            }
+        }
+
+        [Fact]
+        public void UserProfileStructuresSearchMasksAndFeedFlag()
+        {
+            using (SetupStaff(out _, out _, out _, out _))
+            {
+                IXServer server = IXServer.ForUrl(m_config.IndexServerURL);
+                server.SetProfileOption("bob", ELOUserProfile.STD_REG_NAMES, "3|Customers|Suppliers|Archive");
+                server.SetProfileOption("bob", string.Format(ELOUserProfile.STD_REG, 0), "(A1)");
+                server.SetProfileOption("bob", string.Format(ELOUserProfile.STD_REG, 2), "(C3)");
+                server.SetProfileOption("Sales", "Client.1064.2.3.Options.Suchmaske.", "7");
+                server.SetProfileOption("bob", "Client.1064.2.1.Options.Suchmaske.", "5");
+                server.SetProfileOption("bob", ELOUserProfile.FEED_SPLITTER_ARC, "0");
+                using (Wrapper bob = LoginAs("bob", "b1"))
+                {
+                    ELOUserProfile profile = bob.UserProfile;
+                    Assert.Equal(new[] { "Customers", "Archive" }, profile.GetStructures().Select(s => s.Name));
+                    Assert.Equal(new[] { 5, 7 }, profile.GetSearchMasks());
+                    Assert.False(profile.IsFeedEnabled());
+                    profile.SetFeedEnabled(true);
+                    Assert.True(profile.IsFeedEnabled());
+                    Assert.Equal(3, profile.ChangedValues.Count);
+                }
+            }
+        }
+
+        private static Keyword Kw(string text, params Keyword[] children)
+        {
+            return new Keyword { text = text, enabled = true, children = children };
+        }
+
+        private void SetupCountries()
+        {
+            Keyword root = new Keyword { id = "Countries", children = new[] { Kw("Europe", Kw("Germany"), Kw("France")), Kw("Asia", Kw("Japan")) } };
+            root.children[0].children[1].enabled = false;
+            root.children[1].add = true;
+            IXServer.ForUrl(m_config.IndexServerURL).SetKeywordList(root);
+        }
+
+        [Fact]
+        public void GetKeywordAndExportKeywordsCSV()
+        {
+            SetupCountries();
+            using (Wrapper admin = TestRepo.Login(m_config))
+            {
+                ELOKeyword countries = admin.GetKeyword("Countries");
+                Assert.Equal(new[] { "Europe", "Asia" }, countries.Children.Select(k => k.Text));
+                Assert.Equal("Countries§.AAAB", countries.Children[0].Children[1].ID);
+
+                string file = Path.GetTempFileName();
+                admin.ExportKeywordsCSV("Countries", file);
+                Assert.Equal(new[] { "ID;Level 1;Level 2", "Countries§.AA;Europe;", "Countries§.AAAA;Europe;Germany", "Countries§.AAAB;Europe;France",
+                    "Countries§.AB;Asia;", "Countries§.ABAA;Asia;Japan" }, File.ReadAllLines(file));
+                File.Delete(file);
+
+                IXServer.ForUrl(m_config.IndexServerURL).SetKeywordList(new Keyword { id = "Countries", children = new[] { Kw("Africa") } });
+                Assert.Equal("Europe", admin.GetKeyword("Countries", true).Children[0].Text);
+                Assert.Equal("Africa", admin.GetKeyword("Countries").Children[0].Text);
+                Assert.Equal("Africa", admin.GetKeywords("Countries")[0].Text);
+                Assert.Null(admin.GetKeywords("Nothing"));
+            }
+        }
+
+        [Fact]
+        public void KeywordXMLExportImportRoundTrip()
+        {
+            SetupCountries();
+            using (Wrapper admin = TestRepo.Login(m_config))
+            {
+                MemoryStream stream = new MemoryStream();
+                ELOKeywordXML.Export(stream, admin.GetKeyword("Countries").InnerKeyword);
+                Keyword read = ELOKeywordXML.Import(new MemoryStream(stream.ToArray()));
+                Assert.Equal("Countries", read.id);
+                Assert.Equal(new[] { "Europe", "Asia" }, read.children.Select(k => k.text));
+                Assert.Equal(new[] { "Germany", "France" }, read.children[0].children.Select(k => k.text));
+                Assert.Equal(new[] { true, false }, read.children[0].children.Select(k => k.enabled));
+                Assert.Equal(new[] { false, true }, read.children.Select(k => k.add));
+            }
+        }
+
+        [Fact]
+        public void GetColorListByIdAndName()
+        {
+            using (Wrapper admin = TestRepo.Login(m_config))
+            {
+                ELOColorList colors = admin.GetColorList();
+                Assert.Equal("Blue", colors.GetByID(colors.GetByName("blue").ID).Name);
+                Assert.Null(colors.GetByName("Mauve"));
+            }
+        }
+    }
+}
