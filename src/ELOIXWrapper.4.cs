@@ -50,7 +50,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
             }
 
             // find nodes to remove...
-            foreach (Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowNode wfNode in diagDst.Nodes)
+            foreach (Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowNode wfNode in diagDst.Nodes.ToArray())
             {
                 Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowNode
                     res = System.Linq.Enumerable.SingleOrDefault(diagSrc.Nodes, i => i.Id == wfNode.Id);

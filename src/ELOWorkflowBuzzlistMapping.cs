@@ -25,5 +25,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             base.Add(mapping);
             return mapping;
         }
+
+        /// <summary>The mapping with the given ID, null if there is none.</summary>
+        public new ELOWorkflowBuzzlistMapping this[int id]
+        {
+            get { return Find(m => m.ID == id); }
+        }
     }
 }

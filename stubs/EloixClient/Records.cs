@@ -625,26 +625,27 @@ namespace EloixClient.IndexServer
         public WFNode node;
         public WFNode[] succNodes;
     }
+    // Properties rather than fields: the library copies a node with ELOTools.CopyProps.
     public partial class WFNode
     {
-        public string comment;
-        public string enterDateIso;
-        public string exitDateIso;
-        public string name;
-        public string properties;
-        public string userName;
-        public string yesNoCondition;
-        public int department2;
-        public int flags;
-        public int id;
-        public int isNext;
-        public int posX;
-        public int posY;
-        public int subTemplateId;
-        public int tag;
-        public int type;
-        public int userId;
-        public WFTimeLimit[] timeLimitEscalations;
+        public string comment { get; set; }
+        public string enterDateIso { get; set; }
+        public string exitDateIso { get; set; }
+        public string name { get; set; }
+        public string properties { get; set; }
+        public string userName { get; set; }
+        public string yesNoCondition { get; set; }
+        public int department2 { get; set; }
+        public int flags { get; set; }
+        public int id { get; set; }
+        public int isNext { get; set; }
+        public int posX { get; set; }
+        public int posY { get; set; }
+        public int subTemplateId { get; set; }
+        public int tag { get; set; }
+        public int type { get; set; }
+        public int userId { get; set; }
+        public WFTimeLimit[] timeLimitEscalations { get; set; }
     }
     public partial class WFNodeAssoc
     {
