@@ -19,6 +19,13 @@ namespace EloixClient.IndexServer
         /// <summary>A stored workflow of the type by id, GUID or name; throws when there is none.</summary>
         internal WFDiagram findWorkflow(string idNameOrGuid, WFTypeZ type)
         {
+            WFDiagram d = lookupWorkflow(idNameOrGuid, type);
+            if (d == null) throw new IXException("[ELOIX:2001] Workflow not found: " + type + " '" + idNameOrGuid + "'");
+            return d;
+        }
+
+        internal WFDiagram lookupWorkflow(string idNameOrGuid, WFTypeZ type)
+        {
             WFDiagram byName = null;
             foreach (WFDiagram d in workflows.Values)
             {
@@ -26,17 +33,16 @@ namespace EloixClient.IndexServer
                 if (d.id.ToString() == idNameOrGuid || string.Equals(d.guid, idNameOrGuid, StringComparison.OrdinalIgnoreCase)) return d;
                 if (byName == null && string.Equals(d.name, idNameOrGuid, StringComparison.OrdinalIgnoreCase)) byName = d;
             }
-            if (byName == null) throw new IXException("[ELOIX:2001] Workflow not found: " + type + " '" + idNameOrGuid + "'");
             return byName;
         }
 
-        /// <summary>The id of the sord named by id or GUID; throws when there is none.</summary>
+        /// <summary>The id of the sord named by id or GUID, -1 when there is none.</summary>
         internal int sordIdOf(string objId)
         {
             foreach (Sord s in sords.Values)
                 if (s.id.ToString() == objId || string.Equals(s.guid, objId, StringComparison.OrdinalIgnoreCase))
                     return s.id;
-            throw new IXException("[ELOIX:2001] Object not found: '" + objId + "'");
+            return -1;
         }
 
         /// <summary>Takes or checks the lock of a workflow for a user as a checkout asks.</summary>
@@ -120,8 +126,8 @@ namespace EloixClient.IndexServer
             if (!string.IsNullOrEmpty(info.objId) && d.objId != sordIdOf(info.objId).ToString()) return false;
             if (!string.IsNullOrEmpty(info.templateId))
             {
-                WFDiagram template = findWorkflow(info.templateId, WFTypeC.TEMPLATE);
-                if (d.templateId != template.id) return false;
+                WFDiagram template = lookupWorkflow(info.templateId, WFTypeC.TEMPLATE);
+                if (template == null || d.templateId != template.id) return false;
             }
             if (info.activeUserIds != null && info.activeUserIds.Length > 0)
             {

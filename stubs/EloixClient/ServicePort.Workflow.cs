@@ -68,9 +68,10 @@ namespace EloixClient.IndexServer
                 server.workflows.TryGetValue(diagram.id, out stored);
                 int version;
                 version = stored != null && stored.version != null && int.TryParse(stored.version.version, out version) ? version + 1 : 1;
-                diagram.type = WFTypeC.TEMPLATE;
-                diagram.version = new WFVersion { version = version.ToString() };
-                return new int[] { store(diagram, lockZ), version };
+                WFDiagram template = IXServer.copy(diagram);
+                template.type = WFTypeC.TEMPLATE;
+                template.version = new WFVersion { version = version.ToString() };
+                return new int[] { store(template, lockZ), version };
             }
         }
 
@@ -199,7 +200,9 @@ namespace EloixClient.IndexServer
                 if (d.matrix.assocs == null) d.matrix.assocs = new WFNodeAssoc[0];
                 if (d.type == WFTypeC.ACTIVE)
                 {
-                    d.objId = server.sordIdOf(d.objId).ToString();
+                    int objId = server.sordIdOf(d.objId);
+                    if (objId < 0) throw new IXException("[ELOIX:2001] Object not found: '" + d.objId + "'");
+                    d.objId = objId.ToString();
                     IXServer.startWorkflow(d);
                 }
             }
