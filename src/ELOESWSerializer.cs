@@ -270,7 +270,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             {
                 qesw = Path.Combine(
                     Path.GetDirectoryName(docFileName),
-                    Path.GetFileNameWithoutExtension(docFileName) + m_extension
+                    (m_extension.CompareTo(EXT_JAVACLIENT) == 0 ? Path.GetFileName(docFileName) : Path.GetFileNameWithoutExtension(docFileName)) + m_extension
                 );
             }
 

@@ -10,7 +10,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
     [XmlRoot("schema"), Serializable]
     public class ELOSchemaFile
     {
-        [XmlArray("doctypes"), XmlArrayItem("doctype")]
+        [XmlArray("doctypelist"), XmlArrayItem("doctype")]
         public ELODocTypeCollection DocTypes { get; set; } = new ELODocTypeCollection();
 
         [XmlArray("basefolders"), XmlArrayItem("basefolder")]
