@@ -96,7 +96,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
             foreach (var qmask in qmaskresp.maskNames)
             {
-                bool qprocess = false;
+                // skipped when it misses one of the given filters
+                bool qprocess = (crit.Names != null && !Array.Exists(crit.Names, n => string.Equals(n, qmask.name, StringComparison.OrdinalIgnoreCase)))
+                    || (crit.IDList != null && !Array.Exists(crit.IDList, n => n == qmask.id.ToString() || string.Equals(n, qmask.guid, StringComparison.OrdinalIgnoreCase)))
+                    || (!string.IsNullOrEmpty(crit.Regex) && !System.Text.RegularExpressions.Regex.IsMatch(qmask.name ?? string.Empty, crit.Regex));
 
                 if (qprocess) continue;
 
@@ -151,7 +154,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     {
                         if (qprocess)
                         {
-                            var qfnamebase2 = qdocroots[qindex] + "\\";
+                            var qfnamebase2 = qdocroots[qindex] + Path.DirectorySeparatorChar;
 
                             switch (crit.ExportNameFormat)
                             {
@@ -322,7 +325,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         {
             var qserializer = new XmlSerializer(obj.GetType());
 
-            var qexportPath = Path.Combine(m_exportPath, exportFileName);
+            var qexportPath = Path.Combine(m_exportPath, exportFileName.Replace('\\', Path.DirectorySeparatorChar));
             EnsureInsideExportPath(qexportPath);
             var qdir = Path.GetDirectoryName(qexportPath);
 

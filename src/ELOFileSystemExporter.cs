@@ -270,7 +270,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         protected void HandleFSExport(object item, String fileName,
                                       ELOFileSystemExportOptions options, ref String ext)
         {
-            String outfile = fileName.Replace("/", "\\");
+            String outfile = fileName.Replace('/', Path.DirectorySeparatorChar);
             String tempFile = outfile + ".tmp";
 
             String fileDir = Path.GetDirectoryName(fileName);
@@ -404,7 +404,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     if (entry.FileName.Contains("/") || entry.FileName.Contains("\\"))
                     {
                         String folderPath = "¶" +
-                                             Path.GetDirectoryName(entry.FileName.Replace("/", "\\")).Replace("\\", "¶");
+                                             Path.GetDirectoryName(entry.FileName.Replace('/', Path.DirectorySeparatorChar)).Replace(Path.DirectorySeparatorChar, '¶');
                         newParentId = m_ixWrapper.CreateRepositoryPath(folderPath, folderPath.Substring(0, 1), null, null, newParentId);
                     }
 
@@ -499,6 +499,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
                 ExportInternal(rootObjId, currentFolder, options);
             }
+
+            if (options.IncludeMetadata) options.Context.ExportMetadata(options.ExportFileName);
         }
 
         /// <summary>
