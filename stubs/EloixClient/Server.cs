@@ -1,5 +1,6 @@
 // Stand-in for the index server: a plain in-memory repository, one per index-server URL.
-// A new repository holds what an empty server holds: the root folder (id 1), a default mask and
+// A new repository holds what an empty server holds: the root folder (id 1), the default mask (0), the
+// default folder mask (1, the profile's default structure mask) and
 // the administrator account, whose name and password are settings of the stand-in.
 using System;
 using System.Collections.Generic;
@@ -31,6 +32,7 @@ namespace EloixClient.IndexServer
             arcName = arcNameFromUrl(url);
             users[0] = new UserInfo { id = 0, name = AdminName, pwd = AdminPassword, type = 1, groupList = new int[0], guid = Guid.NewGuid().ToString("B").ToUpper() };
             masks[0] = new DocMask { id = 0, name = "Freie Eingabe", guid = Guid.NewGuid().ToString("B").ToUpper(), lines = new DocMaskLine[0], aspectAssocs = new Dictionary<string, AspectAssoc>() };
+            masks[1] = new DocMask { id = 1, name = "Folder", guid = Guid.NewGuid().ToString("B").ToUpper(), lines = new DocMaskLine[0], aspectAssocs = new Dictionary<string, AspectAssoc>() };
             Sord root = new Sord { id = 1, parentId = 0, name = arcName, type = 1, mask = 0, maskName = masks[0].name, guid = Guid.NewGuid().ToString("B").ToUpper(), ownerId = 0, ownerName = AdminName };
             root.IDateIso = isoNow();
             sords[1] = root;
