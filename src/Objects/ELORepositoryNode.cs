@@ -36,6 +36,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         /// call SetDirty instead, so listeners hear only about changes that callers announce
         /// themselves.
         /// </summary>
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
@@ -116,6 +117,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         /// Needed by ReadMemo, QueryMapData, WriteMapData, GetChildNodes, DownloadAsStream,
         /// SetMetaData for new keys, and WriteNode. Each of these throws when it is null.
         /// </summary>
+        [NonSerialized]
         protected IELOIXWrapper m_ixWrapper = null;
         /// <summary>
         /// Kept on the wrapper, not in the Sord. MaskID and MaskName use the Sord's fields, and
@@ -2178,7 +2180,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
                     if(o is DictionaryEntry)
                     {
                         DictionaryEntry entry = (DictionaryEntry)o;
-
+                        object value;
+                        ret = map.TryGetValue(Convert.ToString(entry.Key), out value) && Convert.ToString(value) == Convert.ToString(entry.Value);
                     }
 
                     if (ret == false)
@@ -2186,6 +2189,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
                 }
 
             }
+            else
+                ret = false;
 
             return ret;
         }
