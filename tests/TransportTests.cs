@@ -4,6 +4,10 @@ using System.Linq;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Forms;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Transport;
+using System.Text;
+using Wrapper = Belveza.Runtime.Wrappers.ELOIndexServerBS.ELOIXWrapper;
 using EloixClient.IndexServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -17,10 +21,11 @@ namespace ELOIXWrapper.Tests
         {
             using (var wrapper = TestRepo.Login())
             {
-                var first = wrapper.CreateNote("1");
+                string folder = wrapper.CreateFolder("1", "Letters", "Folder");
+                var first = wrapper.CreateNote(folder);
                 first.Text = "first";
                 wrapper.WriteNote(first);
-                var second = wrapper.CreateNote("1");
+                var second = wrapper.CreateNote(folder);
                 second.Text = "second";
                 second.Type = NoteType.Personal;
                 second.Update();
@@ -28,17 +33,12 @@ namespace ELOIXWrapper.Tests
                 first.Text = "first, changed";
                 first.Update();
                 wrapper.DeleteNote(second.ID.ToString());
-                Note[] left = wrapper.IndexServer.checkoutNotes("1", null, NoteC.mbAll, LockC.NO);
+                Note[] left = wrapper.IndexServer.checkoutNotes(folder, null, NoteC.mbAll, LockC.NO);
                 Assert.Equal(new[] { "first, changed" }, left.Select(n => n.desc));
-                Assert.Equal(1, new Objects(left[0], wrapper).ParentID);
+                Assert.Equal(wrapper.GetSordID(folder), new ELONote(left[0], wrapper).ParentID);
                 Assert.ThrowsAny<Exception>(() => wrapper.DeleteNotes(new[] { "999" }));
                 Assert.ThrowsAny<Exception>(() => wrapper.CreateNote("(no such object)"));
             }
-        }
-
-        private class Objects : Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELONote
-        {
-            public Objects(Note note, IELOIXWrapper wrapper) : base(note, wrapper) { }
         }
 
         [Fact]
@@ -46,8 +46,9 @@ namespace ELOIXWrapper.Tests
         {
             using (var wrapper = TestRepo.Login())
             {
-                int id = wrapper.CreateReminder("1", new DateTime(2030, 1, 2), "Administrator", "Administrator", "Call back");
-                var reminder = wrapper.CreateReminder("1");
+                string folder = wrapper.CreateFolder("1", "Calls", "Folder");
+                int id = wrapper.CreateReminder(folder, new DateTime(2030, 1, 2), "Administrator", "Administrator", "Call back");
+                var reminder = wrapper.CreateReminder(folder);
                 reminder.ShortName = "Check";
                 reminder.PromptDate = new DateTime(2030, 3, 4);
                 wrapper.WriteReminder(reminder);
@@ -56,8 +57,85 @@ namespace ELOIXWrapper.Tests
                 wrapper.WriteReminder(reminder);
                 Assert.Equal(written, reminder.ID);
                 Assert.Equal("Administrator", reminder.ReceiverName);
-                Assert.ThrowsAny<Exception>(() => wrapper.CreateReminder("1", DateTime.Now, "Administrator", "Nobody", "x"));
+                Assert.ThrowsAny<Exception>(() => wrapper.CreateReminder(folder, DateTime.Now, "Administrator", "Nobody", "x"));
             }
+        }
+    }
+
+    public class TransportTests : IDisposable
+    {
+        // Two repositories: the source with the mask "Contract" (NUMBER), the target empty.
+        private readonly Wrapper src = TestRepo.Login(), dst = TestRepo.Login();
+        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "transport" + Guid.NewGuid().ToString("N"));
+
+        public TransportTests()
+        {
+            Directory.CreateDirectory(m_dir);
+            var mask = new ELODocMask { Name = "Contract" };
+            mask.Lines.AddLine("NUMBER", "Number");
+            src.WriteMask(mask);
+        }
+
+        public void Dispose()
+        {
+            src.Dispose();
+            dst.Dispose();
+            Directory.Delete(m_dir, true);
+        }
+
+        private string File(string text)
+        {
+            string path = Path.Combine(m_dir, Guid.NewGuid().ToString("N") + ".txt");
+            System.IO.File.WriteAllText(path, text);
+            return path;
+        }
+
+        private string Document(string parent, string name, string number, params string[] versions)
+        {
+            string guid = src.StoreDocument(File(versions[0]), "", name, "memo", DateTime.Now, DateTime.Now, "Contract", new[] { "NUMBER" }, new[] { number }, parent, "");
+            foreach (string v in versions.Skip(1))
+                src.StoreDocumentVersion(guid, File(v), "");
+            return guid;
+        }
+
+        private int Versions(string guid) => dst.IndexServer.checkoutDoc(guid, "-1", EditInfoC.mbSordDoc, LockC.NO).document.docs.Length;
+
+        private static void Ok(ELOTransportObjectResult res)
+        {
+            Assert.True(res.ResultCode == TransportObjectResultCode.OK, res.ExceptionMessage);
+        }
+
+        [Fact]
+        public void TransportObjectCopiesDocumentIntoItsPathAndUpdatesItLater()
+        {
+            string sub = src.CreateFolder(src.CreateFolder("1", "Projects", "Folder"), "2024", "Folder");
+            string doc = Document(sub, "Offer", "17", "v1", "v2");
+            var ctx = new ELOTransportContext(src, dst) { AllVersions = true, TransportMasks = true, TransportArcPath = true, TransportGuids = true };
+
+            var first = src.TransportObject(doc, dst, null, false, "1", ctx);
+            Ok(first);
+            Assert.True(first.Created);
+            Assert.Equal(2, first.DocVersionsCreated);
+            Assert.Equal(doc, first.TargetObjectID);
+            var node = dst.ReadNode(doc);
+            Assert.Equal("Contract", node.MaskName);
+            Assert.Equal("17", node.Keys.GetValue("NUMBER"));
+            Assert.Equal("v2", dst.DownloadDocumentAsString(doc, Encoding.UTF8));
+            Assert.Equal("¶Projects¶2024", dst.GetArcPath(doc, "¶", false));
+            Assert.Equal(2, Versions(doc));
+
+            src.StoreDocumentVersion(doc, File("v3"), "");
+            var second = src.TransportObject(doc, dst, null, false, "1", ctx);
+            Ok(second);
+            Assert.False(second.Created);
+            Assert.Equal(1, second.DocVersionsCreated);
+            Assert.Equal("v3", dst.DownloadDocumentAsString(doc, Encoding.UTF8));
+            Assert.Equal(3, Versions(doc));
+            Assert.Equal(1, dst.ReadNode(dst.LookupRepositoryPath("¶Projects¶2024", "¶", false, null, null, null)).ChildCount);
+
+            var missing = src.TransportObject("(no such object)", dst, null, false, "1", ctx);
+            Assert.Equal(TransportObjectResultCode.Error, missing.ResultCode);
+            Assert.NotNull(missing.ExceptionMessage);
         }
     }
 

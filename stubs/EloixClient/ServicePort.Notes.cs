@@ -116,10 +116,7 @@ namespace EloixClient.IndexServer
 
         private Sord noteObject(string objId)
         {
-            Sord sord = null;
-            if (!string.IsNullOrEmpty(objId))
-                sord = int.TryParse(objId, out int id) ? (server.sords.TryGetValue(id, out Sord s) ? s : null)
-                    : server.sords.Values.FirstOrDefault(s => string.Equals(s.guid, objId, StringComparison.OrdinalIgnoreCase));
+            Sord sord = server.findSord(objId);
             if (sord == null || sord.deleted)
                 throw new IXException("[ELOIX:5022] Object not found: " + objId);
             return sord;
