@@ -139,6 +139,49 @@ namespace ELOIXWrapper.Tests
         }
     }
 
+    public class TransportWorkflowTests
+    {
+        [Fact]
+        public void TransportWorkflowCopiesTemplateSubTemplateAndUsersOnce()
+        {
+            using (var src = TestRepo.Login())
+            using (var dst = TestRepo.Login())
+            {
+                UserInfo bob = src.IndexServer.createUser("0");
+                bob.name = "bob";
+                src.IndexServer.checkinUser(bob, CheckinUsersC.NEW_USER, LockC.NO);
+                int sub = Template(src, "Archive", new WFNode { id = 0, name = "Archive", type = 1, userId = 0, userName = "Administrator" });
+                int main = Template(src, "Review",
+                    new WFNode { id = 0, name = "", type = 1, userId = 0, userName = "Administrator" },
+                    new WFNode { id = 1, name = "Check", type = 2, userId = bob.id, userName = "bob" },
+                    new WFNode { id = 2, name = "Sub", type = 9, userId = -1, subTemplateId = sub });
+
+                int[] first = src.TransportWorkflow(main.ToString(), dst);
+                WFDiagram copy = dst.IndexServer.checkoutWorkflowTemplate(first[0].ToString(), null, WFDiagramC.mbAll, LockC.NO);
+                Assert.Equal("Review", copy.name);
+                Assert.Equal("Review", copy.nodes[0].name);
+                Assert.Equal(src.IndexServer.checkoutWorkflowTemplate(main.ToString(), null, WFDiagramC.mbAll, LockC.NO).guid, copy.guid);
+                int dstBob = dst.LookupUserName("bob");
+                Assert.True(dstBob > 0);
+                Assert.Equal(dstBob, copy.nodes[1].userId);
+                Assert.Equal(dstBob, copy.aclItems.Single().id);
+                Assert.Equal("Archive", dst.IndexServer.checkoutWorkflowTemplate(copy.nodes[2].subTemplateId.ToString(), null, WFDiagramC.mbAll, LockC.NO).name);
+
+                int[] again = src.TransportWorkflow(main.ToString(), dst);
+                Assert.Equal(first[0], again[0]);
+                Assert.Equal(2, dst.IndexServer.checkoutUsers(null, CheckoutUsersC.ALL_USERS_RAW, LockC.NO).Length);
+            }
+        }
+
+        private static int Template(Wrapper w, string name, params WFNode[] nodes)
+        {
+            WFDiagram t = w.IndexServer.createWorkFlow(name, WFTypeC.TEMPLATE);
+            t.nodes = nodes;
+            t.aclItems = nodes.Where(n => n.userId > 0).Select(n => new AclItem { id = n.userId, name = n.userName, type = 0, access = 1 }).ToArray();
+            return w.IndexServer.checkinWorkflowTemplate(t, WFDiagramC.mbAll, LockC.NO)[0];
+        }
+    }
+
     public class FormTests
     {
         internal const string Html =
