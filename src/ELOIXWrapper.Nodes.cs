@@ -35,7 +35,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             return ReadNode(objectId, ReadNodeFlags.None);
         }
 
-        /// <summary>Reads a node; with ReadNodeFlags.Lock it is locked for the active user, with Localized it carries its captions.</summary>
+        /// <summary>
+        /// Reads a node; with ReadNodeFlags.Lock it is locked for the active user, with DocVersions it carries
+        /// all versions of its document, with Localized its captions.
+        /// </summary>
         public ELORepositoryNode ReadNode(string objectId, ReadNodeFlags flags)
         {
             if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::ReadNode({0}, {1}) entering", objectId, flags);
@@ -43,14 +46,27 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             try
             {
                 Sord sord;
+                DocVersion[] versions = null;
+                LockZ lockZ = (flags & ReadNodeFlags.Lock) != 0 ? LockC.YES : LockC.NO;
                 lock (IndexServer)
                 {
-                    sord = m_eloix.checkoutSord(objectId, SordC.mbAll, (flags & ReadNodeFlags.Lock) != 0 ? LockC.YES : LockC.NO);
+                    if ((flags & ReadNodeFlags.DocVersions) != 0)
+                    {
+                        EditInfo ei = m_eloix.checkoutDoc(objectId, "-1", EditInfoC.mbSordDoc, lockZ);
+                        sord = ei.sord;
+                        versions = ei.document != null ? ei.document.docs : null;
+                    }
+                    else
+                        sord = m_eloix.checkoutSord(objectId, SordC.mbAll, lockZ);
                 }
                 if ((flags & ReadNodeFlags.Localized) != 0)
                     repNode = new ELORepositoryNodeLocalized(sord, SordC.mbAll, this);
                 else
                     repNode = new ELORepositoryNode(sord, SordC.mbAll, this);
+                if (versions != null)
+                {
+                    foreach (DocVersion version in versions) repNode.DocVersions.Add(new ELODocVersion(version));
+                }
                 repNode.IXWrapper = this;
                 repNode.ReadNodeFlags = flags;
                 repNode.SetClean();

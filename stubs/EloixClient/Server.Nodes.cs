@@ -142,11 +142,11 @@ namespace EloixClient.IndexServer
             return masks.Values.OrderBy(m => m.id).Select(m => new MaskName { id = m.id, name = m.name, guid = m.guid, folderMask = true, documentMask = true, searchMask = true }).ToArray();
         }
 
-        /// <summary>A new, unsaved sord below a parent with the mask's lines as empty index fields.</summary>
+        /// <summary>A new, unsaved sord below a parent with the mask's lines as empty index fields; an unknown mask is the default mask.</summary>
         internal Sord newSord(int userId, string parentId, string maskId)
         {
             Sord parent = getSord(parentId);
-            DocMask mask = getMask(maskId);
+            DocMask mask = findMask(maskId) ?? masks[0];
             return new Sord
             {
                 id = -1, parentId = parent.id, guid = newGuid(), name = "", desc = "", type = 1,

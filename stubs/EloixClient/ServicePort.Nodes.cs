@@ -90,7 +90,8 @@ namespace EloixClient.IndexServer
                     if (next.deleted && !stored.deleted) next.delDateIso = IXServer.isoNow();
                     stored = next;
                 }
-                DocMask mask = server.getMask(stored.mask.ToString());
+                DocMask mask = server.findMask(stored.mask.ToString()) ?? server.masks[0];
+                stored.mask = mask.id;
                 stored.maskName = mask.name;
                 stored.objKeys = IXServer.alignKeys(mask, stored.objKeys);
                 stored.TStamp = IXServer.isoNow();
