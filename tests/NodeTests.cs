@@ -70,7 +70,12 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(folder.ID, read.ParentID);
                 Assert.Equal("12.50", read.Keys.GetValue("AMOUNT"));
                 Assert.Equal(new[] { "AMOUNT", "DATE", "INVNO" }, read.Keys.Cast<ELOObjectKey>().Select(k => k.Name));
-                Assert.Equal(1, wrapper.ReadNode(folderGuid).ChildCount);
+                ELORepositoryNode doc = wrapper.CreateDocument(folderGuid);
+                doc.ShortName = "Scan";
+                wrapper.WriteNode(doc);
+                Assert.True(wrapper.ReadNode(doc.GUID).IsDocument);
+                Assert.Equal("Scan", wrapper.ReadNode(doc.GUID).ShortName);
+                Assert.Equal(2, wrapper.ReadNode(folderGuid).ChildCount);
                 Assert.Equal("¶Finance¶2024¶Invoices¶Invoice 4711", wrapper.GetArcPath(node.GUID, "¶", true));
                 Assert.Equal("Invoice 4711", wrapper.GetShortDescription(node.GUID, false, false));
                 wrapper.SetSordType(node.GUID, SordC.LBT_DOCUMENT);
@@ -138,21 +143,43 @@ namespace ELOIXWrapper.Tests
         }
 
         [Fact]
-        public void LockAndUnlockOwnLock()
+        public void LocksRefuseOtherUsers()
         {
-            using (var wrapper = login())
+            using (var wrapper = login(out ELOIXConfig config))
             {
+                UserInfo user = wrapper.IndexServer.createUser(null);
+                user.name = "bob";
+                user.type = 1;
+                user.pwd = "pw";
+                wrapper.IndexServer.checkinUser(user, CheckinUsersC.NEW_USER, LockC.NO);
+                ELOIXConfig bobConfig = TestRepo.NewConfig();
+                bobConfig.IndexServerURL = config.IndexServerURL;
+                bobConfig.UserName = "bob";
+                bobConfig.Password = "pw";
+
                 string folder = wrapper.CreateFolder("1", "Locked", "Freie Eingabe");
                 wrapper.LockSord(folder);
                 ELORepositoryNode node = wrapper.ReadNode(folder);
                 Assert.True(node.IsLocked);
                 Assert.Equal(wrapper.ActiveUserId, node.LockID);
-                wrapper.UnlockSord(folder);
-                Assert.False(wrapper.ReadNode(folder).IsLocked);
-                wrapper.ReadNode(folder, ReadNodeFlags.Lock);
-                Assert.Equal("Administrator", wrapper.ReadNode(folder).LockName);
-                wrapper.WriteNode(wrapper.ReadNode(folder));
-                Assert.False(wrapper.ReadNode(folder).IsLocked);
+                using (var bob = TestRepo.Login(bobConfig))
+                {
+                    Assert.ThrowsAny<Exception>(() => bob.LockSord(folder));
+                    Assert.Contains("Administrator", Assert.ThrowsAny<Exception>(() => bob.UnlockSord(folder)).Message);
+                    bob.SetShortDescription(folder, "Bob's");
+                    Assert.ThrowsAny<Exception>(() => bob.WriteNode(bob.ReadNode(folder)));
+                    Assert.Equal("Locked", wrapper.ReadNode(folder).ShortName);
+
+                    wrapper.UnlockSord(folder);
+                    Assert.False(wrapper.ReadNode(folder).IsLocked);
+                    bob.ReadNode(folder, ReadNodeFlags.Lock);
+                    Assert.Equal("bob", wrapper.ReadNode(folder).LockName);
+                    wrapper.UnlockSord(folder, true);
+                    bob.LockSord(folder);
+                    bob.SetShortDescription(folder, "Bob's");
+                    Assert.Equal("Bob's", wrapper.ReadNode(folder).ShortName);
+                    Assert.False(wrapper.ReadNode(folder).IsLocked);
+                }
             }
         }
 
