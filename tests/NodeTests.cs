@@ -242,6 +242,11 @@ namespace ELOIXWrapper.Tests
             using (var wrapper = login(out ELOIXConfig config))
             {
                 ELOPackage package = new ELOPackage { Namespace = "shop", Guid = "(P1)" };
+                package.InnerPackage.levels = new List<PackageLevelData> { new PackageLevelData { level = 2, name = "Base", guid = "(L2)" } };
+                Assert.Equal("(L2)", package.GetLevelId("2"));
+                Assert.Equal("(L2)", package.GetLevelId("Base"));
+                Assert.True(package.HasLevelId("(l2)") && !package.HasLevelId("(L3)"));
+                Assert.ThrowsAny<Exception>(() => package.GetLevelId("3"));
                 ELOAspect order = package.NewAspect("orders");
                 order.NewLine("item");
                 order.NewLine("qty", AspectLineType.Integer);
