@@ -16,11 +16,10 @@ namespace ELOIXWrapper.Tests
 {
     public class NodeTests
     {
-        /// <summary>A fresh repository whose new folders take the default mask, with a mask "Invoice" (AMOUNT number, DATE, INVNO).</summary>
+        /// <summary>A fresh repository with a mask "Invoice" (AMOUNT number, DATE, INVNO).</summary>
         static Wrapper login(out ELOIXConfig config)
         {
             config = TestRepo.NewConfig();
-            config.StructureMaskID = "0";
             Wrapper wrapper = TestRepo.Login(config);
             ELODocMask mask = new ELODocMask { Name = "Invoice" };
             mask.Lines.AddLine("AMOUNT", "Amount", LineType.Number_F2);
