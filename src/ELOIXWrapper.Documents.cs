@@ -256,17 +256,6 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             return document;
         }
 
-        /// <summary>Fills the node's DocVersions with all versions of its document, newest first (ReadNodeFlags.DocVersions).</summary>
-        private void readDocVersions(ELORepositoryNode node)
-        {
-            EditInfo editInfo;
-            lock (IndexServer)
-            {
-                editInfo = m_eloix.checkoutDoc(node.GUID, "-1", EditInfoC.mbSordDoc, LockC.NO);
-            }
-            node.DocVersions.AddRange(editInfo.document.docs.Select(v => new ELODocVersion(v)));
-        }
-
         private DocVersion currentVersion(string objectId)
         {
             EditInfo editInfo;
