@@ -682,12 +682,21 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         /// <summary>
         /// Field search (KeyName, KeyValue)
         /// </summary>
+        [JsonIgnore]
         public NameValueCollection KeyCriteria
         {
             get
             {
                 return m_keyCriteria;
             }
+        }
+
+        // KeyCriteria in JSON: key name to value.
+        [JsonProperty("KeyCriteria", ObjectCreationHandling = ObjectCreationHandling.Replace)]
+        private Dictionary<string, string> KeyCriteriaJson
+        {
+            get { return m_keyCriteria.AllKeys.ToDictionary(k => k, k => m_keyCriteria[k]); }
+            set { foreach (var kv in value) m_keyCriteria[kv.Key] = kv.Value; }
         }
 
         /// <summary>

@@ -31,7 +31,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DocumentHelpers
                 }
                 nPosition = nPosition + result.sords.Length;
 
+                if (!result.moreResults) break;
+                result = ixWrapper.IndexServer.findNextSords(result.searchId, nPosition, 200, SordC.mbLean);
             }
+            ixWrapper.IndexServer.findClose(result.searchId);
         }
     }
 }

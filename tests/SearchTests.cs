@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.DocumentHelpers;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using EloixClient.IndexServer;
+using Xunit;
+using Wrapper = Belveza.Runtime.Wrappers.ELOIndexServerBS.ELOIXWrapper;
+
+namespace ELOIXWrapper.Tests
+{
+    public class SearchTests
+    {
+        static Wrapper login(ELOIXConfig config = null)
+        {
+            config = config ?? TestRepo.NewConfig();
+            config.StructureMaskID = "0";
+            return TestRepo.Login(config);
+        }
+
+        /// <summary>Stores a node below a parent: a folder (type 1) or a document (type 254).</summary>
+        static ELORepositoryNode store(Wrapper w, string parent, string name, int type = 254, string key = null, string value = null)
+        {
+            ELORepositoryNode node = w.CreateNode(parent);
+            node.ShortName = name;
+            node.Type = type;
+            if (key != null) node.Keys.SetValue(key, value);
+            w.WriteNode(node);
+            return node;
+        }
+
+        static List<string> names(ELORepositoryNodeCollection nodes)
+        {
+            return nodes.Select(n => n.ShortName).ToList();
+        }
+
+        [Fact]
+        public void FindOptionsFromFileFindPagesSortedThenClose()
+        {
+            using (var w = login())
+            {
+                string folder = w.CreateFolder("1", "Invoices", "Freie Eingabe");
+                foreach (string name in new[] { "Invoice B", "Invoice D", "Offer", "Invoice A", "Invoice F", "Invoice E", "Invoice C" })
+                    store(w, folder, name, 254, "STATE", name == "Invoice F" ? "closed" : "open");
+                store(w, folder, "Invoice folder", 1);
+                store(w, "1", "Invoice X");
+
+                ELOFindOptions options = ELOFindOptions.New().Basic("Invoice");
+                options.ParentID = folder;
+                options.IncludeDocuments = true;
+                options.IncludeFolders = false;
+                options.SortOrder = SortOrder.AlphabeticInverse;
+                options.FindStep = 2;
+                options.SetKeyCriteria("STATE", "open");
+                string file = Path.GetTempFileName();
+                options.Save(file);
+                ELOFindOptions loaded = ELOFindOptions.FromFile(file);
+                File.Delete(file);
+
+                var found = new List<string>();
+                ELOFindResult result = w.FindFirstSords(loaded);
+                Assert.Equal(2, ((string[])result).Length);
+                while (true)
+                {
+                    found.AddRange(names(result.Nodes));
+                    if (!result.MoreResults) break;
+                    Assert.Same(result, w.FindNextSords(result, found.Count, loaded.FindStep));
+                }
+                Assert.Equal(new[] { "Invoice E", "Invoice D", "Invoice C", "Invoice B", "Invoice A" }, found);
+
+                result.Dispose();
+                Assert.ThrowsAny<Exception>(() => w.FindNextSords(result, 0, 2));
+            }
+        }
+
+        [Fact]
+        public void IndexCriteriaFilterByKeysMasksDatesOwnerAndSearchMode()
+        {
+            using (var w = login())
+            {
+                var contractMask = new ELODocMask { Name = "Contract" };
+                w.WriteMask(contractMask);
+                string folder = w.CreateFolder("1", "Contracts", "Freie Eingabe");
+                ELORepositoryNode c1 = w.CreateNode(folder, false, "Contract");
+                c1.ShortName = "Contract 1";
+                c1.Type = 254;
+                c1.Keys.SetValue("PARTNER", "Miller Ltd");
+                c1.InsertDate = new DateTime(2020, 5, 1);
+                w.WriteNode(c1);
+                ELORepositoryNode c2 = store(w, folder, "Contract 2", 254, "PARTNER", "Smith");
+                store(w, folder, "Miller folder", 1, "PARTNER", "Miller Inc");
+
+                Func<ELOFindOptions, List<string>> find = o =>
+                {
+                    o.ParentID = folder;
+                    o.SortOrder = SortOrder.Alphabetic;
+                    using (ELOFindResult r = w.FindFirstSords(o)) return names(r.Nodes);
+                };
+                var byKey = ELOFindOptions.New();
+                byKey.SetKeyCriteria("partner", "MILLER*");
+                Assert.Equal(new[] { "Contract 1", "Miller folder" }, find(byKey));
+                byKey.IncludeFolders = true;
+                byKey.IncludeDocuments = false;
+                Assert.Equal(new[] { "Miller folder" }, find(byKey));
+                Assert.Equal(new[] { "Contract 1" }, find(ELOFindOptions.New().Mask("Contract")));
+                Assert.Equal(new[] { "Contract 2", "Miller folder" }, find(ELOFindOptions.New().Masks(new[] { "0" })));
+                Assert.Equal(new[] { "Contract 1" }, find(ELOFindOptions.New().InsertDate(null, new DateTime(2020, 5, 1))));
+                Assert.Equal(new[] { "Contract 2", "Miller folder" }, find(ELOFindOptions.New().InsertDate(new DateTime(2020, 5, 2))));
+                Assert.Equal(3, find(new ELOFindOptions { OwnerID = "Administrator" }).Count);
+                Assert.Empty(find(new ELOFindOptions { OwnerID = "Nobody" }));
+
+                var either = ELOFindOptions.New().Basic("Contract 2");
+                either.SetKeyCriteria("PARTNER", new[] { "Miller Ltd", "Miller Inc" });
+                Assert.Empty(find(either));
+                either.SearchMode = SearchMode.Or;
+                Assert.Equal(new[] { "Contract 1", "Contract 2", "Miller folder" }, find(either));
+
+                Assert.Equal(new[] { c2.ID.ToString() }, (string[])w.FindIdsByIndex(new[] { "PARTNER" }, new[] { "Smi*" }, "0"));
+                Assert.ThrowsAny<Exception>(() => find(ELOFindOptions.New().Mask("No such mask")));
+            }
+        }
+
+        [Fact]
+        public void ContainsDocumentPlainAndRecursiveAndTestObjectID()
+        {
+            using (var w = login())
+            {
+                string top = w.CreateFolder("1", "Top", "Freie Eingabe");
+                string sub = w.CreateFolder(top, "Sub", "Freie Eingabe");
+                string empty = w.CreateFolder(top, "Empty", "Freie Eingabe");
+                ELORepositoryNode doc = store(w, sub, "Letter");
+
+                Assert.False(w.ContainsDocument(top));
+                Assert.True(w.ContainsDocument(top, true));
+                Assert.True(w.ContainsDocument(sub));
+                Assert.False(w.ContainsDocument(empty, true));
+                Assert.True(w.TestObjectID(doc.GUID));
+                Assert.False(w.TestObjectID("999999"));
+            }
+        }
+
+        [Fact]
+        public void ChildNodesAndChildListsOfAFolder()
+        {
+            using (var w = login())
+            {
+                string folder = w.CreateFolder("1", "Files", "Freie Eingabe");
+                for (int i = 1; i <= 5; i++) store(w, folder, "Doc " + i);
+                store(w, folder, "de", 1);
+                store(w, folder, "en", 1);
+                string inner = w.CreateFolder(folder, "Inner", "Freie Eingabe");
+                store(w, inner, "Deep doc");
+
+                ELORepositoryNode node = w.ReadNode(folder);
+                Assert.Equal(new[] { "Doc 1", "Doc 2", "Doc 3" }, names(node.GetChildNodes(3)));
+                ELORepositoryNodeCollection children = node.GetChildNodes();
+                Assert.Equal(new[] { "Doc 1", "Doc 2", "Doc 3", "Doc 4", "Doc 5", "de", "en", "Inner" }, names(children));
+                Assert.Equal(node.GUID, children.ParentID);
+
+                Assert.Equal(new[] { "de", "en", "Inner" }, names(w.CollectChildList(folder, "", false, true)));
+                Assert.Equal(new[] { "Doc 3" }, names(w.CollectChildList(folder, "3", true, false)));
+                Assert.Equal(8, w.CollectFolderSords(folder, 3).Count);
+            }
+        }
+
+        [Fact]
+        public void AspectSearchFiltersByValuesOperatorsAndParent()
+        {
+            var config = TestRepo.NewConfig();
+            using (var w = login(config))
+            {
+                int aspectId = IXServer.ForUrl(config.IndexServerURL).DefineAspect(new Aspect
+                {
+                    name = "CONTRACT",
+                    lines = new Dictionary<string, AspectLine>
+                    {
+                        { "AMOUNT", new AspectLine { key = "AMOUNT", type = 3113 } },
+                        { "PARTNER", new AspectLine { key = "PARTNER", type = 3000 } },
+                    }
+                });
+                var mask = new ELODocMask { Name = "Contract" };
+                mask.InnerMask.aspectAssocs["CONTRACT"] = new AspectAssoc { aspectId = aspectId, name = "CONTRACT" };
+                w.WriteMask(mask);
+                string a = w.CreateFolder("1", "A", "Freie Eingabe");
+                string b = w.CreateFolder("1", "B", "Freie Eingabe");
+                foreach (var (parent, name, amount, partner) in new[] { (a, "Small", 50, "Miller"), (a, "Large", 500, "Smith"), (b, "Other", 900, "Miller") })
+                {
+                    ELORepositoryNode node = w.CreateNode(parent, false, "Contract");
+                    node.ShortName = name;
+                    node.SetMetaData("CONTRACT.AMOUNT", amount);
+                    node.SetMetaData("CONTRACT.PARTNER", partner);
+                    w.WriteNode(node);
+                }
+
+                Func<ELOSordAspectSearch, string[]> find = s => s.Find().Select(n => n.ShortName).OrderBy(n => n).ToArray();
+                var search = new ELOSordAspectSearch(w, "Contract");
+                search.AddFilter("CONTRACT.AMOUNT", "100", "gt");
+                Assert.Equal(new[] { "Large", "Other" }, find(search));
+                search.ParentId = a;
+                Assert.Equal(new[] { "Large" }, find(search));
+
+                search = new ELOSordAspectSearch(w, "Contract", true);
+                search.AddFilter("CONTRACT.PARTNER", "mill*", "like");
+                search.AddFilter("CONTRACT.AMOUNT", 900, "le");
+                Assert.Equal(new[] { "Other", "Small" }, find(search));
+                search.AddFilter("CONTRACT.AMOUNT", 50, "eq");
+                Assert.Equal(new[] { "Small" }, find(search));
+            }
+        }
+
+        [Fact]
+        public void ISearchQueriesAndSearchTermsFindByFieldsAndText()
+        {
+            using (var w = login())
+            {
+                var mask = new ELODocMask { Name = "Invoice" };
+                w.WriteMask(mask);
+                string folder = w.CreateFolder("1", "Mail", "Freie Eingabe");
+                ELORepositoryNode inv = w.CreateNode(folder, false, "Invoice");
+                inv.ShortName = "Invoice 42";
+                inv.Memo = "paid by transfer";
+                inv.Keys.SetValue("NUMBER", "42");
+                w.WriteNode(inv);
+                store(w, folder, "Note 42", 254, "NUMBER", "43");
+
+                var terms = new ELOSearchTerms { Mask = "Invoice" };
+                terms.MetaData["NUMBER"] = "42";
+                Assert.Equal("(*) ((mask:Invoice) (tLINE.NUMBER:42))", terms.GetSearchQuery());
+                var info = new FindInfo { findByFulltext = new FindByFulltext { term = terms.GetSearchQuery() } };
+                FindResult res = w.IndexServer.findFirstSords(info, 10, SordC.mbLean);
+                Assert.Equal(new[] { "Invoice 42" }, res.sords.Select(s => s.name));
+                w.IndexServer.findClose(res.searchId);
+
+                var options = new ELOFindOptions { SearchMode = SearchMode.ISearch, SearchTerm = "transfer" };
+                using (ELOFindResult r = w.FindFirstSords(options)) Assert.Equal(new[] { "Invoice 42" }, names(r.Nodes));
+                options.SearchTerm = "*42";
+                options.ESearchIn = ESearchSearchIn.Fulltext | ESearchSearchIn.Index;
+                options.ESearchFilters[SearchFilterType.IndexField] = "NUMBER|4*";
+                using (ELOFindResult r = w.FindFirstSords(options)) Assert.Equal(2, r.Nodes.Count);
+                options.ESearchFilters[SearchFilterType.Mask] = mask.Number.ToString();
+                using (ELOFindResult r = w.FindFirstSords(options)) Assert.Equal(new[] { "Invoice 42" }, names(r.Nodes));
+                res = w.IndexServer.findFirstSords(options.GetFindInfo(), 10, SordC.mbLean);
+                Assert.Equal(new[] { "Invoice 42" }, res.sords.Select(s => s.name));
+                options.ESearchFilters[SearchFilterType.IndexField] = "NUMBER|43";
+                res = w.IndexServer.findFirstSords(options.GetFindInfo(), 10, SordC.mbLean);
+                Assert.Empty(res.sords);
+            }
+        }
+
+        [Fact]
+        public void RepairExtensionsHelperPagesToTheEnd()
+        {
+            using (var w = login())
+            {
+                string folder = w.CreateFolder("1", "Many", "Freie Eingabe");
+                string sub = w.CreateFolder(folder, "Sub", "Freie Eingabe");
+                for (int i = 0; i < 205; i++) store(w, i % 2 == 0 ? folder : sub, "Doc " + i);
+                Assert.True(Task.Run(() => new RepairExtensionsHelper(w, folder, ".pdf")).Wait(30000));
+            }
+        }
+
+        [Fact]
+        public void DocumentHelpersKnowPdfAndMsgFiles()
+        {
+            string pdf = Path.GetTempFileName(), msg = Path.GetTempFileName(), txt = Path.GetTempFileName();
+            File.WriteAllText(pdf, "%PDF-1.7 ...");
+            File.WriteAllBytes(msg, new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1 });
+            File.WriteAllText(txt, "plain text");
+            Assert.True(DocumentHelpers.IsPDFFile(pdf));
+            Assert.False(DocumentHelpers.IsPDFFile(msg));
+            Assert.True(DocumentHelpers.IsMSGFile(msg));
+            Assert.False(DocumentHelpers.IsMSGFile(txt));
+            foreach (string f in new[] { pdf, msg, txt }) File.Delete(f);
+        }
+    }
+}
