@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
@@ -83,6 +84,43 @@ namespace ELOIXWrapper.Tests
                     Assert.True(bob.IsMemberOf("Staff"));
                     Assert.False(bob.IsMemberOf("Other"));
                 }
+            }
+        }
+
+        [Fact]
+        public void HasAccessFromAclOfUserAndGroups()
+        {
+            m_config.StructureMaskID = "0";
+            using (Wrapper admin = SetupStaff(out int staff, out int sales, out int alice, out _))
+            {
+                string folder = admin.CreateFolder("1", "HR", "Freie Eingabe");
+                ELORepositoryNode node = admin.ReadNode(folder, ReadNodeFlags.ACLItems);
+                node.ACLItems.Add(new AclItem { id = alice, name = "alice", type = 1, access = 1 });
+                node.ACLItems.Add(new AclItem { id = staff, name = "Staff", type = 0, access = 2 | 16 });
+                node.ACLItems.Add(new AclItem { id = sales, name = "Sales", type = 0, access = 4 | 8 });
+                node.SetAclItems();
+                admin.WriteNode(node);
+
+                ELOAccessResult a = admin.HasAccess(admin.GetUserInfo("alice"), folder);
+                Assert.Equal(new[] { true, true, true, false, false }, new[] { a.ReadAccess, a.WriteAccess, a.ListAccess, a.DeleteAccess, a.EditDocAccess });
+                ELOAccessResult[] results = admin.HasAccess(new[] { admin.GetUserInfo("bob"), admin.GetUserInfo("Administrator") }, folder);
+                Assert.Equal("bob", results[0].User.UserName);
+                Assert.Equal(new[] { false, false, false, true, true }, new[] { results[0].ReadAccess, results[0].WriteAccess, results[0].ListAccess, results[0].DeleteAccess, results[0].EditDocAccess });
+                Assert.False(results[1].ReadAccess || results[1].WriteAccess || results[1].ListAccess || results[1].DeleteAccess || results[1].EditDocAccess);
+            }
+        }
+
+        [Fact]
+        public void GetKeywordingFormNamesGivesNamesWithIds()
+        {
+            using (Wrapper admin = TestRepo.Login(m_config))
+            {
+                admin.WriteMask(new ELODocMask { Name = "Invoice" });
+                Hashtable forms = admin.GetKeywordingFormNames();
+                Assert.Equal(2, forms.Count);
+                Assert.Equal(0, forms["Freie Eingabe"]);
+                Assert.Equal(admin.LookupMaskName("Invoice"), forms["invoice"]);
+                Assert.Empty(admin.GetKeywordingFormNames(false, false, false));
             }
         }
 
