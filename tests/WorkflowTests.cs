@@ -24,7 +24,7 @@ namespace ELOIXWrapper.Tests
 
         public WorkflowTests()
         {
-            folder = w.CreateFolder("1", "Invoices", null);
+            folder = w.CreateFolder("1", "Invoices", "Freie Eingabe");
             bob = User("bob");
             Template("Invoice", new[] { Node(0, "Start", 1), Node(1, "Check", 2), Node(2, "Approve", 2), Node(3, "End", 6) }, 0, 1, 1, 2, 2, 3);
         }
@@ -75,16 +75,19 @@ namespace ELOIXWrapper.Tests
             Template("Compiled", new[]
             {
                 Node(0, "Start", 1),
-                Node(1, "Check", 2, "User:=[CLERK]\r\nDescription:=Concat('Check invoice ', [INVNO])"),
+                Node(1, "Check", 2, "User:=[CLERK]\r\nDescription:=Concat('Check invoice ', [INVNO])\r\nACLItem:=[CLERK]|RW\r\n" +
+                    "SWLMappingName1:=Regions\r\nSWLMappingAlias1:=REG\r\nSWLMappingMatch1:=[COUNTRY]\r\nSWLMappingIgnoreCase1:=1"),
                 Node(2, "Big?", 4, "YesNoCondition:=[AMOUNT] > 100"),
                 Node(3, "Nobody", 2, "User:='-'"),
-                Node(4, "Include", 2, "IncludeWorkflow:='Sub'"),
+                Node(4, "Include", 2, "IncludeWorkflow:='Sub'\nDescription:=Concat({REG.LEVEL0}, '/', {REG.LEVEL1})"),
                 Node(5, "End", 6),
             }, 0, 1, 1, 2, 2, 3, 3, 4, 4, 5);
             var dic = new ExpressionDictionary();
             dic.Add("[CLERK]", "bob");
             dic.Add("[INVNO]", "4711");
             dic.Add("[AMOUNT]", "250");
+            dic.Add("[COUNTRY]", "germany");
+            IXServer.ForUrl(w.Config.IndexServerURL).SetKeywordList(new Keyword { id = "Regions", children = new[] { new Keyword { text = "Asia" }, new Keyword { text = "Europe", children = new[] { new Keyword { text = "Germany" } } } } });
 
             int flow = w.CompileWorkflow(folder, "Compiled", "Inv 4711", dic);
 
@@ -93,6 +96,8 @@ namespace ELOIXWrapper.Tests
             Assert.Equal(bob, check.UserId);
             Assert.Equal("Check invoice 4711", check.InnerNode.comment);
             Assert.Equal("True", d.Nodes.Single(n => n.Name == "Big?").YesNoCondition);
+            Assert.Equal("Europe/Germany", d.Nodes.Single(n => n.Name == "Include").InnerNode.comment);
+            Assert.Equal(new object[] { "bob", 3 }, new object[] { d.InnerDiagram.aclItems[0].name, d.InnerDiagram.aclItems[0].access });
             Assert.DoesNotContain("Nobody", Names(d));
             Assert.Contains("Archive", Names(d));
             Assert.Equal("Compiled", d.TemplateName);
