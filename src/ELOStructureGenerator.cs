@@ -132,6 +132,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                         string[] vparts = value.Split(new string[] { elementDelimiter }, StringSplitOptions.None);
                         string acl = null;
                         AclItem[] aclItems = null;
+                        ELOStructureElementCollection resColl = parentResElementColl;
                         for (int x = 0; x < vparts.Length; x++)
                         {
                             string value_part = vparts[x];
@@ -300,8 +301,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                             element.Value = sord.name;
                             element.ObjectId = sord.guid;
 
-                            parentResElementColl.Add(element);
-                            parentResElementColl = element.Children;
+                            resColl.Add(element);
+                            resColl = element.Children;
 
                             string elementColorName = string.Empty;
                             
@@ -354,6 +355,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                 if(sord.kind != specifiedColorId)
                                 {
                                     sord.kind = specifiedColorId;
+                                    isChanged = true;
                                     dic["{ParentFolder.Kind}"] = sord.kind;
                                     dic["{ParentFolder.ColorId}"] = sord.kind;
 
@@ -412,7 +414,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                     {
                                         bool isUser = false;
                                         bool isUserOrGroup = string.Compare(item.ItemType, "user", true) == 0 || string.Compare(item.ItemType, "group", true) == 0;
-                                        isUser = isUserOrGroup;
+                                        isUser = string.Compare(item.ItemType, "user", true) == 0;
                                         if (isUserOrGroup)
                                         {
                                             if (log.IsInfoEnabled) log.Info("Creating user/group " + userOrGroup);
@@ -484,7 +486,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                 isChanged = ctx.NeedsCheckin;
                             }
 
-                            if (isChanged)
+                            if (isChanged && !m_simulate)
                             {
                                 nextBaseObjectID = srv.checkinSord(sord, writeSordZ, LockC.NO).ToString();
                             }

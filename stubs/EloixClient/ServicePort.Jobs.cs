@@ -18,8 +18,8 @@ namespace EloixClient.IndexServer
             Task job;
             lock (server.sync)
             {
-                Sord target = jobSord(co.newParentId.ToString());
-                List<Sord> starts = navInfo.startIDs.Select(jobSord).ToList();
+                Sord target = server.getSord(co.newParentId.ToString());
+                List<Sord> starts = navInfo.startIDs.Select(server.getSord).ToList();
                 job = Task.Run(() =>
                 {
                     lock (server.sync)
@@ -56,20 +56,12 @@ namespace EloixClient.IndexServer
             }
         }
 
-        private Sord jobSord(string objId)
-        {
-            Sord s = server.sords.Values.FirstOrDefault(x => !x.deleted && (x.id.ToString() == objId || x.guid == objId));
-            if (s == null)
-                throw new IXException("[ELOIX:5023] Object not found: " + objId);
-            return s;
-        }
-
         private void copyTree(Sord source, Sord parent, string name, bool keepPermissions)
         {
             List<Sord> children = server.sords.Values.Where(x => x.parentId == source.id && !x.deleted).ToList();
             Sord c = IXServer.copy(source);
             c.id = server.nextId++;
-            c.guid = Guid.NewGuid().ToString("B").ToUpper();
+            c.guid = IXServer.newGuid();
             c.parentId = parent.id;
             c.name = name ?? source.name;
             c.IDateIso = IXServer.isoNow();
@@ -81,6 +73,8 @@ namespace EloixClient.IndexServer
                 c.aclItems = IXServer.copy(parent.aclItems);
             }
             server.sords[c.id] = c;
+            if (server.docVersions.TryGetValue(source.id, out List<DocVersion> docs)) server.docVersions[c.id] = IXServer.copy(docs);
+            if (server.attVersions.TryGetValue(source.id, out List<DocVersion> atts)) server.attVersions[c.id] = IXServer.copy(atts);
             foreach (Sord child in children)
                 copyTree(child, c, null, keepPermissions);
         }
@@ -94,7 +88,7 @@ namespace EloixClient.IndexServer
             string postingGuid = (string)meta["mapKeys"]?["RECRUITING_POSTING_GUID"];
             Sord posting;
             lock (server.sync)
-                posting = jobSord(postingGuid);
+                posting = server.getSord(postingGuid);
             Sord sord = createSord(posting.id.ToString(), "Recruiting Candidate", EditInfoC.mbSord).sord;
             objKeys.TryGetValue("RECRUITING_CANDIDATE_LASTNAME", out string last);
             objKeys.TryGetValue("RECRUITING_CANDIDATE_FIRSTNAME", out string first);
