@@ -104,7 +104,7 @@ namespace EloixClient.IndexServer
     }
     public partial class DocMask
     {
-        public Dictionary<string, AspectAssoc> aspectAssocs;
+        [System.Xml.Serialization.XmlIgnore] public Dictionary<string, AspectAssoc> aspectAssocs;
         public int id;
         public DocMaskLine[] lines;
         public string name;
@@ -446,7 +446,7 @@ namespace EloixClient.IndexServer
         public string ownerName;
         public string spaceGuid;
         public AclItem[] aclItems;
-        public IDictionary<string, IList<IDictionary<string, IndexValue>>> aspects;
+        [System.Xml.Serialization.XmlIgnore] public IDictionary<string, IList<IDictionary<string, IndexValue>>> aspects;
         public int att;
         public int childCount;
         public int doc;
@@ -579,46 +579,47 @@ namespace EloixClient.IndexServer
         public int delegateNodeMoveY;
         public int nodeId;
     }
+    // Properties rather than fields: the library writes a workflow export from its properties.
     public partial class WFDiagram
     {
-        public string TStampSync;
-        public int access;
-        public string activeAcl;
-        public AclItem[] activeAclItems;
-        public int callNodeId;
-        public bool deleted;
-        public int parentFlowId;
-        public string processOnServerId;
-        public string tStamp;
-        public WFTypeZ type;
-        public WFTimeLimit[] timeLimitEscalations;
-        public WFVersion version;
-        public string acl;
-        public string completionDateIso;
-        public string guid;
-        public string lockName;
-        public string name;
-        public string nameTranslationKey;
-        public string objId;
-        public string ownerName;
-        public string startDateIso;
-        public string templateName;
-        public string timeLimitIso;
-        public string timeLimitUserName;
-        public AclItem[] aclItems;
-        public int flags;
-        public int id;
-        public int lockId;
-        public int objType;
-        public int ownerId;
-        public int prio;
-        public int templateId;
-        public int timeLimit;
-        public int timeLimitUserId;
-        public bool hidden;
-        public bool overTimeLimit;
-        public WFNodeMatrix matrix;
-        public WFNode[] nodes;
+        public string TStampSync { get; set; }
+        public int access { get; set; }
+        public string activeAcl { get; set; }
+        public AclItem[] activeAclItems { get; set; }
+        public int callNodeId { get; set; }
+        public bool deleted { get; set; }
+        public int parentFlowId { get; set; }
+        public string processOnServerId { get; set; }
+        public string tStamp { get; set; }
+        public WFTypeZ type { get; set; }
+        public WFTimeLimit[] timeLimitEscalations { get; set; }
+        public WFVersion version { get; set; }
+        public string acl { get; set; }
+        public string completionDateIso { get; set; }
+        public string guid { get; set; }
+        public string lockName { get; set; }
+        public string name { get; set; }
+        public string nameTranslationKey { get; set; }
+        public string objId { get; set; }
+        public string ownerName { get; set; }
+        public string startDateIso { get; set; }
+        public string templateName { get; set; }
+        public string timeLimitIso { get; set; }
+        public string timeLimitUserName { get; set; }
+        public AclItem[] aclItems { get; set; }
+        public int flags { get; set; }
+        public int id { get; set; }
+        public int lockId { get; set; }
+        public int objType { get; set; }
+        public int ownerId { get; set; }
+        public int prio { get; set; }
+        public int templateId { get; set; }
+        public int timeLimit { get; set; }
+        public int timeLimitUserId { get; set; }
+        public bool hidden { get; set; }
+        public bool overTimeLimit { get; set; }
+        public WFNodeMatrix matrix { get; set; }
+        public WFNode[] nodes { get; set; }
     }
     public partial class WFEditNode
     {
@@ -649,10 +650,10 @@ namespace EloixClient.IndexServer
     }
     public partial class WFNodeAssoc
     {
-        public bool done;
-        public int nodeFrom;
-        public int nodeTo;
-        public int type;
+        public bool done { get; set; }
+        public int nodeFrom { get; set; }
+        public int nodeTo { get; set; }
+        public int type { get; set; }
     }
     public partial class WFNodeMatrix
     {
