@@ -256,17 +256,26 @@ namespace ELOIXWrapper.Tests
         }
 
         [Fact]
-        public void ExpressionParserCountsWorkflowsOfAnObject()
+        public void ExpressionParserCountsWorkflowsAndFindsObjects()
         {
             w.StartWorkflow(folder, "Invoice", "Inv 1");
             w.StartWorkflow(folder, "Invoice", "Inv 2");
+            ELORepositoryNode doc = w.CreateNode(folder);
+            doc.ShortName = "Invoice 4711";
+            doc.Keys.SetValue("INVNO", "4711");
+            w.WriteNode(doc);
             ExpressionParser ep = w.GetExpressionParser();
             var dic = new ExpressionDictionary();
             dic.Add("[OBJ]", folder);
+            dic.Add("[INVNO]", "4711");
+            dic.Add("[MASK]", doc.MaskID.ToString());
 
             Assert.Equal(2, ep.Eval("COUNTWORKFLOWS([OBJ], 'Invoice')", dic));
             Assert.Equal(0, ep.Eval("CountWorkflows('1')", dic));
             Assert.Equal("2 open", ep.Eval("Concat(CountWorkflows([OBJ]), ' open')", dic));
+            Assert.Equal(doc.ID.ToString(), ep.Eval("FindFirst('INVNO', [INVNO], [MASK])", dic));
+            Assert.Equal(new[] { doc.ID.ToString() }, ep.Eval("FINDBYINDEX(Array('INVNO'), Array('47*'), [MASK])", dic));
+            Assert.Equal("", ep.Eval("FindFirst('INVNO', '4712', [MASK])", dic));
             Assert.Throws<InvalidOperationException>(() => ((ELOIXExpressionParser)ep).DoTestCases());
         }
     }
