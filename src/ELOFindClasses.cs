@@ -695,8 +695,15 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         [JsonProperty("KeyCriteria", ObjectCreationHandling = ObjectCreationHandling.Replace)]
         private Dictionary<string, string> KeyCriteriaJson
         {
-            get { return m_keyCriteria.AllKeys.ToDictionary(k => k, k => m_keyCriteria[k]); }
-            set { foreach (var kv in value) m_keyCriteria[kv.Key] = kv.Value; }
+            get
+            {
+                return m_keyCriteria.AllKeys.ToDictionary(k => k, k => m_keyCriteria[k]);
+            }
+            set
+            {
+                foreach (var kv in value)
+                    m_keyCriteria[kv.Key] = kv.Value;
+            }
         }
 
         /// <summary>
