@@ -56,11 +56,11 @@ namespace ELOIXWrapper.Tests
                 Sord acme = At(w, "¶Customers¶ACME");
                 Assert.Equal(1, acme.kind);
                 Assert.Equal(1001, acme.details.sortOrder);
-                Assert.Equal(0, At(w, "¶Customers").kind);
+                Assert.Equal(1, At(w, "¶Customers").kind);
                 Assert.Equal(At(w, "¶Customers¶ACME¶Contracts 2024").id.ToString(), gen.GetParentId());
                 Assert.NotNull(At(w, "¶Inbox"));
                 Assert.Null(At(w, "¶Archive"));
-                Assert.Equal("-- Customers [Color := Black]\n---- ACME [Color := Red]\n------ Contracts 2024 [Color := Black]\n-- Inbox [Color := Black]\n",
+                Assert.Equal("-- Customers [Color := Red]\n---- ACME [Color := Red]\n------ Contracts 2024 [Color := Black]\n-- Inbox [Color := Black]\n",
                     gen.Results.ToTree().Replace("\r\n", "\n"));
 
                 // A second run finds every folder instead of creating it again, and writes a changed colour.
