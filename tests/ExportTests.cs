@@ -1,15 +1,43 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.Serialization;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.DataSetExt;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using EloixClient.IndexServer;
 using Ionic.Zip;
 using Xunit;
+using Wrapper = Belveza.Runtime.Wrappers.ELOIndexServerBS.ELOIXWrapper;
 
 namespace ELOIXWrapper.Tests
 {
     public class ExportTests
     {
+        /// <summary>A fresh repository with the mask "Invoice" (INVNO, AMOUNT).</summary>
+        static Wrapper Login()
+        {
+            return Login(out var config);
+        }
+
+        static Wrapper Login(out Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration.ELOIXConfig config)
+        {
+            config = TestRepo.NewConfig();
+            config.StructureMaskID = "0";
+            var w = TestRepo.Login(config);
+            var mask = new ELODocMask { Name = "Invoice" };
+            mask.Lines.AddLine("INVNO", "Number");
+            mask.Lines.AddLine("AMOUNT", "Amount");
+            w.WriteMask(mask);
+            return w;
+        }
+
         static string NewDir()
         {
             var dir = Path.Combine(Path.GetTempPath(), "exp" + Guid.NewGuid().ToString("N").Substring(0, 8));
@@ -19,7 +47,307 @@ namespace ELOIXWrapper.Tests
 
         static string[] Names(string dir)
         {
-            return Directory.GetFiles(dir, "*", SearchOption.AllDirectories).Select(f => f.Substring(dir.Length + 1).Replace('\\', '/')).OrderBy(n => n).ToArray();
+            return Directory.GetFiles(dir, "*", SearchOption.AllDirectories).Select(f => f.Substring(dir.Length + 1).Replace('\\', '/')).OrderBy(n => n, StringComparer.Ordinal).ToArray();
+        }
+
+        static string Store(Wrapper w, string parent, string name, string text, string invNo = "")
+        {
+            var file = Path.Combine(NewDir(), name + ".txt");
+            File.WriteAllText(file, text);
+            return w.StoreDocument(file, "", name, "", DateTime.Now, DateTime.Now, "Invoice", new[] { "INVNO" }, new[] { invNo }, parent, "");
+        }
+
+        static string Content(Wrapper w, string parent, string path)
+        {
+            var sord = w.IndexServer.checkoutSord("ARCPATH[" + parent + "]:" + path, SordC.mbAll, LockC.NO);
+            var ms = new MemoryStream();
+            string ext = null;
+            w.DownloadDocument(sord.guid, ms, ref ext);
+            return Encoding.UTF8.GetString(ms.ToArray());
+        }
+
+        static int NewUser(Wrapper w, string name)
+        {
+            var user = w.IndexServer.createUser("0");
+            user.name = name;
+            return w.IndexServer.checkinUser(user, CheckinUsersC.NEW_USER, LockC.NO);
+        }
+
+        /// <summary>A template Start -> Check (user) -> End.</summary>
+        static int Template(Wrapper w, string name, int userId)
+        {
+            var t = w.IndexServer.createWorkFlow(name, WFTypeC.TEMPLATE);
+            t.nodes = new[] { new WFNode { id = 0, name = "Start", type = 1, userId = -1 }, new WFNode { id = 1, name = "Check", type = 2, userId = userId }, new WFNode { id = 2, name = "End", type = 6 } };
+            t.matrix.assocs = new[] { new WFNodeAssoc { nodeFrom = 0, nodeTo = 1 }, new WFNodeAssoc { nodeFrom = 1, nodeTo = 2 } };
+            return w.IndexServer.checkinWorkflowTemplate(t, WFDiagramC.mbAll, LockC.NO)[0];
+        }
+
+        static T Read<T>(string file)
+        {
+            using (var s = File.OpenRead(file)) return (T)new XmlSerializer(typeof(T)).Deserialize(s);
+        }
+
+        [Fact]
+        public void ExporterWritesMasksUsersAndWorkflowsWithTheirObjects()
+        {
+            using (var w = Login())
+            {
+                NewUser(w, "bob");
+                string doc = Store(w, w.CreateFolder("1", "Invoices", "Invoice"), "Invoice 1", "alpha");
+                Template(w, "Approval", 0);
+                int flow = w.StartWorkflow(doc, "Approval", "Approve 1");
+                var exporter = new ELOExporter(w) { ExportPath = NewDir() };
+
+                exporter.ExportMasks();
+                exporter.ExportUsers(new ELOExportFilterCriteria());
+                exporter.ExportWorkflows(new ELOWorkflowExportFilterCriteria { ExportNameFormat = ExportNameFormat.Id, ExportAssociatedObjects = true });
+
+                var sord = w.IndexServer.checkoutDoc(doc, null, EditInfoC.mbSordDoc, LockC.NO);
+                var masks = w.IndexServer.checkoutSord("1", EditInfoC.mbSord, LockC.NO).maskNames;
+                int version = sord.document.docs[0].id;
+                var expected = masks.Select(m => "DocMasks/" + m.guid + ".xml")
+                    .Concat(new[] { "Common/Users.xml", "Documents/" + version, "Documents/" + version + "_document.txt", "Objects/" + sord.sord.id, "Workflows/" + flow + ".xml" });
+                Assert.Equal(expected.OrderBy(n => n, StringComparer.Ordinal), Names(exporter.ExportPath));
+
+                var invoice = Read<DocMask>(Path.Combine(exporter.ExportPath, "DocMasks", masks.Single(m => m.name == "Invoice").guid + ".xml"));
+                Assert.Equal(new[] { "INVNO", "AMOUNT" }, invoice.lines.Select(l => l.key));
+                Assert.Equal(new[] { "Administrator", "bob" }, Read<ELOUserInfoHolder>(Path.Combine(exporter.ExportPath, "Common", "Users.xml")).UserInfos.Select(u => u.name));
+                Assert.Equal("Approve 1", Read<WFDiagram>(Path.Combine(exporter.ExportPath, "Workflows", flow + ".xml")).name);
+                Assert.Equal("Invoice 1", Read<Sord>(Path.Combine(exporter.ExportPath, "Objects", sord.sord.id.ToString())).name);
+                Assert.Equal("alpha", File.ReadAllText(Path.Combine(exporter.ExportPath, "Documents", version + "_document.txt")));
+            }
+        }
+
+        [Fact]
+        public void ExportMasksKeepsOnlyMasksMatchingNamesIdsAndPattern()
+        {
+            using (var w = Login())
+            {
+                w.WriteMask(new ELODocMask { Name = "Contract" });
+                w.WriteMask(new ELODocMask { Name = "Contact" });
+                int invoice = w.LookupMaskName("Invoice"), contract = w.LookupMaskName("Contract"), contact = w.LookupMaskName("Contact");
+                Func<ELOExportFilterCriteria, string[]> run = crit =>
+                {
+                    var exporter = new ELOExporter(w) { ExportPath = NewDir() };
+                    crit.ExportNameFormat = ExportNameFormat.Id;
+                    exporter.ExportMasks(crit);
+                    return Names(exporter.ExportPath).Select(n => n.Substring(9, n.Length - 13)).ToArray();
+                };
+
+                Assert.Equal(new[] { invoice + "" }, run(new ELOExportFilterCriteria { Names = new[] { "invoice", "Other" } }));
+                string contactGuid = w.IndexServer.checkoutDocMask("Contact", DocMaskC.mbAll, LockC.NO).guid;
+                Assert.Equal(new[] { contract + "", contact + "" }, run(new ELOExportFilterCriteria { IDList = new[] { contract.ToString(), contactGuid } }));
+                Assert.Equal(new[] { contract + "", contact + "" }, run(new ELOExportFilterCriteria { Regex = "^Con" }));
+                Assert.Equal(new[] { contract + "" }, run(new ELOExportFilterCriteria { Regex = "^Con", Names = new[] { "Invoice", "Contract" } }));
+            }
+        }
+
+        [Fact]
+        public void ExportWorkflowWritesTemplateNodesWithUserNamesAndAssocs()
+        {
+            using (var w = Login())
+            {
+                int id = Template(w, "Approval", NewUser(w, "bob"));
+                var export = new ELOExportImport(w);
+                var file = Path.Combine(NewDir(), "wf.xml");
+
+                export.ExportWorkflow("Approval", file);
+
+                var wf = XDocument.Load(file).Root.Element("workflows").Element("workflow");
+                Assert.Equal("Approval", wf.Element("name").Value);
+                Assert.Equal(id.ToString(), wf.Element("id").Value);
+                Assert.Null(wf.Element("objid"));
+                Assert.Equal(new[] { "-1", "bob", "Administrator" }, wf.Element("wfnodes").Elements("wfnode").Select(n => n.Element("username").Value));
+                Assert.Null(wf.Element("wfnodes").Element("wfnode").Element("userid"));
+                Assert.Equal(new[] { "0>1", "1>2" }, wf.Element("matrix").Element("assocs").Elements("assoc").Select(a => a.Element("nodefrom").Value + ">" + a.Element("nodeto").Value));
+
+                var xml = new XmlDocument();
+                var parent = xml.AppendChild(xml.CreateElement("list"));
+                export.ExportWorkflow(id.ToString(), parent);
+                export.ExportWorkflow("Unknown", parent);
+                Assert.Equal("Approval", parent.SelectSingleNode("workflow/name").InnerText);
+                Assert.Equal(1, parent.ChildNodes.Count);
+            }
+        }
+
+        [Fact]
+        public void SchemaImportCreatesMasksAndAddsOnlyMissingFields()
+        {
+            using (var w = Login())
+            {
+                var xml = "<schema><doctypelist>"
+                    + "<doctype><name>Invoice</name><keys><key groupname='invno' caption='No.'/><key groupname='VENDOR' caption='Vendor'/></keys></doctype>"
+                    + "<doctype><name>Contract</name><keys><key groupname='PARTNER'><captions><caption><Language>en</Language><Value>Partner</Value></caption></captions></key></keys></doctype>"
+                    + "</doctypelist></schema>";
+                var schema = (ELOSchemaFile)new XmlSerializer(typeof(ELOSchemaFile)).Deserialize(new StringReader(xml));
+
+                new ELOExportImport(w).SynchronizeSchema(schema);
+
+                var invoice = w.IndexServer.checkoutDocMask("Invoice", DocMaskC.mbAll, LockC.NO);
+                Assert.Equal(new[] { "INVNO:Number", "AMOUNT:Amount", "VENDOR:Vendor" }, invoice.lines.Select(l => l.key + ":" + l.name));
+                Assert.Equal(2, invoice.lines[2].id);
+                var contract = w.IndexServer.checkoutDocMask("Contract", DocMaskC.mbAll, LockC.NO);
+                Assert.Equal("PARTNER:Partner", contract.lines.Single().key + ":" + contract.lines.Single().name);
+            }
+        }
+
+        [Fact]
+        public void FolderTreeExportsToDirectoryAndZipWithMetadataAndImportsBack()
+        {
+            using (var w = Login())
+            {
+                string finance = w.CreateFolder("1", "Finance", "Invoice");
+                Store(w, finance, "a", "alpha", "1");
+                Store(w, finance, "b", "beta", "2");
+                Store(w, w.CreateFolder(finance, "2024", "Invoice"), "c", "gamma", "3");
+                var fs = new ELOFileSystemExporter(w);
+                var dir = NewDir();
+
+                var options = fs.PrepareExportToFileSystem(finance, dir);
+                options.IncludeMetadata = true;
+                Assert.False(fs.Export(options).IsError);
+                Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Metadata_Invoice.csv" }, Names(dir));
+                Assert.Equal("beta", File.ReadAllText(Path.Combine(dir, "Finance", "b.txt")));
+                Assert.Equal(new[] { "\"Number\";\"Amount\"", "\"1\";\"\"", "\"2\";\"\"", "\"3\";\"\"" }, File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv")));
+
+                string zip = Path.Combine(NewDir(), "finance.zip");
+                options = fs.PrepareExportToZip(finance, zip);
+                options.IncludeMetadata = true;
+                Assert.False(fs.Export(options).IsError);
+                using (var z = ZipFile.Read(zip))
+                {
+                    Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Invoice.csv" }, z.Entries.Select(e => e.FileName).OrderBy(n => n, StringComparer.Ordinal));
+                    var csv = new MemoryStream();
+                    z["Invoice.csv"].Extract(csv);
+                    Assert.Contains("\"3\";\"\"", Encoding.UTF8.GetString(csv.ToArray()));
+                }
+
+                string fromDir = w.CreateFolder("1", "FromDir", "Invoice"), fromZip = w.CreateFolder("1", "FromZip", "Invoice");
+                fs.Import(new ELOFileSystemImportOptions { ImportPath = Path.Combine(dir, "Finance"), ParentID = fromDir, ImportFunction = fs.ImportFromFileSystem });
+                fs.Import(new ELOFileSystemImportOptions { ImportPath = zip, ParentID = fromZip, ImportFunction = fs.ImportFromZip });
+                Assert.Equal("alpha", Content(w, fromDir, "¶a"));
+                Assert.Equal("gamma", Content(w, fromDir, "¶2024¶c"));
+                Assert.Equal("beta", Content(w, fromZip, "¶Finance¶b"));
+                Assert.Equal("gamma", Content(w, fromZip, "¶Finance¶2024¶c"));
+                Assert.Equal("c.txt", w.ReadNode(w.IndexServer.checkoutSord("ARCPATH[" + fromZip + "]:¶Finance¶2024¶c", SordC.mbAll, LockC.NO).guid).Keys.GetValue("ELO_FNAME"));
+            }
+        }
+
+        [Fact]
+        public void ExportFiltersByNameAndFunctionAndCountsFailedObjects()
+        {
+            using (var w = Login())
+            {
+                string finance = w.CreateFolder("1", "Finance", "Invoice"), sub = w.CreateFolder(finance, "2024", "Invoice");
+                Store(w, finance, "a", "alpha");
+                string b = Store(w, finance, "b", "beta");
+                Store(w, sub, "c", "gamma");
+                Store(w, sub, "d", "delta");
+                var fs = new ELOFileSystemExporter(w);
+                var dir = NewDir();
+                var options = fs.PrepareExportToFileSystem(finance, dir);
+                options.NameFilter = new Regex("^a");
+                options.ExcludeFilter = true;
+                options.FilterFunction = node =>
+                {
+                    if (node.ShortName == "b") throw new InvalidOperationException("no b");
+                    return node.ShortName == "d" ? FilterMode.Exclude : FilterMode.Include;
+                };
+
+                var result = fs.Export(options);
+
+                Assert.Equal(new[] { "Finance/2024/c.txt" }, Names(dir));
+                Assert.True(result.IsError);
+                Assert.Equal(new[] { w.ReadNode(b).GUID }, result.ErrorObjects.Keys);
+                Assert.Equal("no b", result.ErrorObjects.Values.Single().Message);
+            }
+        }
+
+        [Fact]
+        public void EswAndEs8SidecarsGiveBackShortNameMaskAndIndexValues()
+        {
+            using (var w = Login())
+            {
+                var dir = NewDir();
+                var doc = Path.Combine(dir, "invoice.pdf");
+                foreach (var ext in new[] { ELOESWSerializer.EXT_WINCLIENT, ELOESWSerializer.EXT_JAVACLIENT })
+                {
+                    var node = new ELORepositoryNode { ShortName = "Invoice 4711", MaskID = w.LookupMaskName("Invoice"), ExternalDate = new DateTime(2024, 3, 1, 10, 20, 30) };
+                    node.Keys.SetValue(0, "INVNO", "4711");
+                    node.Keys.SetValue(1, "AMOUNT", "12.50");
+                    var serializer = new ELOESWSerializer(w, ext);
+
+                    serializer.Save(doc, node);
+
+                    var sidecar = Path.Combine(dir, ext == ".esw" ? "invoice.esw" : "invoice.pdf.es8");
+                    foreach (var back in new[] { serializer.Load(doc), serializer.LoadDirect(sidecar) })
+                    {
+                        Assert.Equal("Invoice 4711", back.ShortName);
+                        Assert.Equal(node.MaskID, back.MaskID);
+                        Assert.Equal(node.ExternalDate, back.ExternalDate);
+                        Assert.Equal("INVNO", back.Keys.GetByIndex(0).Name);
+                        Assert.Equal("4711", back.Keys.GetByIndex(0).Value);
+                        Assert.Equal("12.50", back.Keys.GetValue("AMOUNT"));
+                        Assert.Equal(sidecar, back.ESWFileName);
+                    }
+                }
+                Assert.Null(new ELOESWSerializer(w).Load(Path.Combine(dir, "other.pdf")));
+            }
+        }
+
+        [Fact]
+        public void NodeConvertsToDataSetsAndWritesXmlWithSchema()
+        {
+            using (var w = Login(out var config))
+            {
+                var order = new ELOPackage { Namespace = "shop", Guid = "(P1)" }.NewAspect("orders");
+                order.NewLine("item");
+                order.NewLine("qty", AspectLineType.Integer);
+                var aspect = (Aspect)order;
+                foreach (var line in order.Lines) aspect.lines[line.Key] = (AspectLine)line.Value;
+                order.Id = IXServer.ForUrl(config.IndexServerURL).DefineAspect(aspect);
+                var mask = w.ReadMask("Invoice");
+                mask.InnerMask.aspectAssocs["ORDERS"] = new AspectAssoc { aspectId = order.Id, name = "ORDERS", cardinality = Cardinality.CARDINALITY_ONE_TO_MANY };
+                w.WriteMask(mask);
+                var node = w.CreateNode("1", false, "Invoice");
+                node.ShortName = "Invoice 4711";
+                node.Keys.SetValue("INVNO", "4711");
+                node.SetMetaData("ORDERS.ITEM", "Pen");
+                node.SetMetaData("qty", 3, "orders", 0);
+                node.SetMetaData("item", "Ink", "orders", 1);
+                w.WriteNode(node);
+                var map = w.GetMapData(node.GUID);
+                map.KeyValues = new[] { Kv("POS_NAME1", "Pen"), Kv("POS_QTY1", "3"), Kv("POS_NAME2", "Ink"), Kv("POS_QTY2", "5") };
+                w.WriteMap(map);
+                node = w.ReadNode(node.GUID);
+
+                var ds = node.ConvertToDataSet(new Dictionary<string, string> { { "POS_", "Positions" } });
+                Assert.Equal("4711", ds.Tables["Invoice"].Rows[0]["Invno"]);
+                var positions = ds.Tables["Positions"];
+                Assert.Equal(new[] { "Pen:3", "Ink:5" }, positions.Rows.Cast<DataRow>().Select(r => r["Name"] + ":" + r["Qty"]));
+                Assert.Equal(typeof(decimal), positions.Columns["Qty"].DataType);
+
+                var gen2 = node.ConvertToDataSetGen2();
+                var orders = gen2.Tables["Orders"];
+                Assert.Equal(typeof(int), orders.Columns["Orders.Qty"].DataType);
+                Assert.Equal(new[] { "Pen:3", "Ink:" }, orders.Rows.Cast<DataRow>().Select(r => r["Orders.Item"] + ":" + r["Orders.Qty"]));
+
+                var flat = node.ConvertToFlatDataSet("inv").Tables[0].Rows[0];
+                Assert.Equal("4711", flat["inv.objKeys.INVNO"]);
+                Assert.Equal("Ink", flat["inv.mapKeys.POS_NAME2"]);
+
+                var file = Path.Combine(NewDir(), "invoice.xml");
+                ds.WriteToFile(file);
+                var back = new DataSet();
+                back.ReadXmlSchema(Path.Combine(Path.GetDirectoryName(file), "invoice.Schema.xml"));
+                back.ReadXml(file);
+                Assert.Equal(5m, back.Tables["Positions"].Rows[1]["Qty"]);
+            }
+        }
+
+        static ELOKeyValue Kv(string key, string value)
+        {
+            return new ELOKeyValue(new KeyValue { key = key, value = value });
         }
 
         [Fact]
