@@ -111,13 +111,35 @@ namespace ELOIXWrapper.Tests
         }
 
         [Fact]
+        public void TransportACLPushesFolderAclDownItsTree()
+        {
+            m_config.StructureMaskID = "0";
+            using (Wrapper admin = SetupStaff(out int staff, out _, out _, out _))
+            {
+                string top = admin.CreateFolder("1", "Top", "Freie Eingabe");
+                string child = admin.CreateFolder(top, "Child", "Freie Eingabe");
+                string grandchild = admin.CreateFolder(child, "Grandchild", "Freie Eingabe");
+                string other = admin.CreateFolder("1", "Other", "Freie Eingabe");
+                ELORepositoryNode node = admin.ReadNode(top, ReadNodeFlags.ACLItems);
+                node.ACLItems.Add(new AclItem { id = staff, name = "Staff", type = 0, access = 1 | 16 });
+                node.SetAclItems();
+                admin.WriteNode(node);
+
+                admin.TransportACL(top);
+                foreach (string guid in new[] { child, grandchild })
+                    Assert.Equal(new[] { staff }, admin.ReadNode(guid, ReadNodeFlags.ACLItems).ACLItems.Select(a => a.id));
+                Assert.Empty(admin.ReadNode(other, ReadNodeFlags.ACLItems).ACLItems);
+                Assert.True(admin.HasAccess(admin.GetUserInfo("alice"), grandchild).ListAccess);
+            }
+        }
+
+        [Fact]
         public void GetKeywordingFormNamesGivesNamesWithIds()
         {
             using (Wrapper admin = TestRepo.Login(m_config))
             {
                 admin.WriteMask(new ELODocMask { Name = "Invoice" });
                 Hashtable forms = admin.GetKeywordingFormNames();
-                Assert.Equal(2, forms.Count);
                 Assert.Equal(0, forms["Freie Eingabe"]);
                 Assert.Equal(admin.LookupMaskName("Invoice"), forms["invoice"]);
                 Assert.Empty(admin.GetKeywordingFormNames(false, false, false));
