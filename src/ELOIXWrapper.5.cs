@@ -308,6 +308,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 					if (!ctx.TransportHandler.HandleItem(tgtNode)) {
 						if (log.IsInfoEnabled)
 							log.InfoFormat("Excluding item {0} / {1} due to handler function ...", tgtNode.ShortName, tgtNode.GUID);
+						continue;
 					}
 				}
 				// try match

@@ -62,13 +62,13 @@ namespace ELOIXWrapper.Tests
         }
     }
 
-    public class TransportTests : IDisposable
+    public abstract class TransportBase : IDisposable
     {
         // Two repositories: the source with the mask "Contract" (NUMBER), the target empty.
-        private readonly Wrapper src = TestRepo.Login(), dst = TestRepo.Login();
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "transport" + Guid.NewGuid().ToString("N"));
+        protected readonly Wrapper src = TestRepo.Login(), dst = TestRepo.Login();
+        protected readonly string m_dir = Path.Combine(Path.GetTempPath(), "transport" + Guid.NewGuid().ToString("N"));
 
-        public TransportTests()
+        protected TransportBase()
         {
             Directory.CreateDirectory(m_dir);
             var mask = new ELODocMask { Name = "Contract" };
@@ -83,14 +83,14 @@ namespace ELOIXWrapper.Tests
             Directory.Delete(m_dir, true);
         }
 
-        private string File(string text)
+        protected string File(string text)
         {
             string path = Path.Combine(m_dir, Guid.NewGuid().ToString("N") + ".txt");
             System.IO.File.WriteAllText(path, text);
             return path;
         }
 
-        private string Document(string parent, string name, string number, params string[] versions)
+        protected string Document(string parent, string name, string number, params string[] versions)
         {
             string guid = src.StoreDocument(File(versions[0]), "", name, "memo", DateTime.Now, DateTime.Now, "Contract", new[] { "NUMBER" }, new[] { number }, parent, "");
             foreach (string v in versions.Skip(1))
@@ -98,13 +98,17 @@ namespace ELOIXWrapper.Tests
             return guid;
         }
 
-        private int Versions(string guid) => dst.IndexServer.checkoutDoc(guid, "-1", EditInfoC.mbSordDoc, LockC.NO).document.docs.Length;
+        protected int Versions(string guid) => dst.IndexServer.checkoutDoc(guid, "-1", EditInfoC.mbSordDoc, LockC.NO).document.docs.Length;
 
-        private static void Ok(ELOTransportObjectResult res)
+        protected static void Ok(ELOTransportObjectResult res)
         {
             Assert.True(res.ResultCode == TransportObjectResultCode.OK, res.ExceptionMessage);
         }
 
+    }
+
+    public class TransportTests : TransportBase
+    {
         [Fact]
         public void TransportObjectCopiesDocumentIntoItsPathAndUpdatesItLater()
         {
@@ -136,6 +140,54 @@ namespace ELOIXWrapper.Tests
             var missing = src.TransportObject("(no such object)", dst, null, false, "1", ctx);
             Assert.Equal(TransportObjectResultCode.Error, missing.ResultCode);
             Assert.NotNull(missing.ExceptionMessage);
+        }
+    }
+
+    public class TransportFolderTests : TransportBase
+    {
+        private class Skip : IELOTransportHandler
+        {
+            public bool HandleItem(object item) => ((ELORepositoryNode)item).ShortName != "Draft";
+        }
+
+        [Fact]
+        public void TransportFolderCopiesTreeReportsEachObjectAndMapsUsers()
+        {
+            UserInfo carol = src.IndexServer.createUser("0");
+            carol.name = "carol";
+            src.IndexServer.checkinUser(carol, CheckinUsersC.NEW_USER, LockC.NO);
+            string projects = src.CreateFolder("1", "Projects", "Folder");
+            Sord folder = src.IndexServer.checkoutSord(projects, SordC.mbAll, LockC.YES);
+            folder.ownerId = carol.id;
+            folder.ownerName = "carol";
+            src.IndexServer.checkinSord(folder, SordC.mbAll, LockC.NO);
+            Document(projects, "Offer", "17", "offer");
+            Document(projects, "Draft", "0", "draft");
+            string year = src.CreateFolder(projects, "2024", "Folder");
+            string plan = Document(year, "Plan", "18", "plan 1", "plan 2");
+            string target = dst.CreateFolder("1", "Import", "Folder");
+            var ctx = new ELOTransportContext(src, dst) { TransportMasks = true, TranslateUsers = true, TransportUsers = true, TransportHandler = new Skip() };
+
+            var res = src.TransportFolder(projects, target, dst, null, ctx);
+            Assert.Equal(3, res.OkCount);
+            Assert.Equal(0, res.ErrorCount);
+            Assert.All(res.ObjectResults, r => Assert.True(r.Created));
+            Assert.Equal("plan 2", dst.DownloadDocumentAsString(plan, Encoding.UTF8));
+            Assert.Equal("18", dst.ReadNode(plan).Keys.GetValue("NUMBER"));
+            Assert.Equal("¶Projects¶2024", dst.GetArcPath(plan, "¶", false));
+            Assert.Equal(dst.LookupUserName("carol"), dst.ReadNode(target).OwnerId);
+            Assert.Equal(2, dst.ReadNode(target).ChildCount);
+
+            string file = Path.Combine(m_dir, "result.xml");
+            res.Save(file);
+            var back = ELOTransportFolderResult.FromDirectory(m_dir).Single();
+            Assert.Equal(res.ObjectResults.Select(r => r.SourceObjectID + r.TargetObjectID + r.ResultCode), back.ObjectResults.Select(r => r.SourceObjectID + r.TargetObjectID + r.ResultCode));
+            Assert.Equal("result", ELOTransportFolderResult.FromFile(file).ToString());
+
+            var again = src.TransportFolder(projects, target, dst, null, ctx);
+            Assert.Equal(3, again.OkCount);
+            Assert.All(again.ObjectResults, r => Assert.False(r.IsChanged));
+            Assert.Equal(2, dst.ReadNode(target).ChildCount);
         }
     }
 

@@ -2,6 +2,7 @@
 // A new repository holds what an empty server holds: the root folder (id 1), the default mask (0), the
 // default folder mask (1, the profile's default structure mask) and
 // the administrator account, whose name and password are settings of the stand-in.
+// The built-in masks have the same GUID on every server, as transports between servers find masks by GUID.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -31,8 +32,8 @@ namespace EloixClient.IndexServer
             this.url = url;
             arcName = arcNameFromUrl(url);
             users[0] = new UserInfo { id = 0, name = AdminName, pwd = AdminPassword, type = 1, groupList = new int[0], guid = Guid.NewGuid().ToString("B").ToUpper() };
-            masks[0] = new DocMask { id = 0, name = "Freie Eingabe", guid = Guid.NewGuid().ToString("B").ToUpper(), lines = new DocMaskLine[0], aspectAssocs = new Dictionary<string, AspectAssoc>() };
-            masks[1] = new DocMask { id = 1, name = "Folder", guid = Guid.NewGuid().ToString("B").ToUpper(), lines = new DocMaskLine[0], aspectAssocs = new Dictionary<string, AspectAssoc>() };
+            masks[0] = new DocMask { id = 0, name = "Freie Eingabe", guid = "{5E8D0000-0000-4000-8000-000000000000}", lines = new DocMaskLine[0], aspectAssocs = new Dictionary<string, AspectAssoc>() };
+            masks[1] = new DocMask { id = 1, name = "Folder", guid = "{5E8D0000-0000-4000-8000-000000000001}", lines = new DocMaskLine[0], aspectAssocs = new Dictionary<string, AspectAssoc>() };
             Sord root = new Sord { id = 1, parentId = 0, name = arcName, type = 1, mask = 0, maskName = masks[0].name, guid = Guid.NewGuid().ToString("B").ToUpper(), ownerId = 0, ownerName = AdminName };
             root.IDateIso = isoNow();
             sords[1] = root;
