@@ -57,7 +57,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                             var ext = node.GetExtension();
                             if (string.Equals(ext, ".properties", StringComparison.OrdinalIgnoreCase))
                             {
-                                var lang = FormPropertiesFile.DetectLanguage(node.FileName ?? node.ShortName);
+                                var lang = FormPropertiesFile.DetectLanguage(string.IsNullOrEmpty(node.FileName) ? node.ShortName : node.FileName);
                                 var map = FormPropertiesFile.Parse(content);
                                 form.ApplyFieldLanguageCaptions(lang, map);
                                 continue;
@@ -88,7 +88,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                 var ext2 = txtNode.GetExtension();
                                 if (!string.Equals(ext2, ".properties", StringComparison.OrdinalIgnoreCase))
                                     continue;
-                                var lang = FormPropertiesFile.DetectLanguage(txtNode.FileName ?? txtShort);
+                                var lang = FormPropertiesFile.DetectLanguage(string.IsNullOrEmpty(txtNode.FileName) ? txtShort : txtNode.FileName);
                                 var content = DownloadDocumentAsString(txtNode.GUID, Encoding.UTF8);
                                 var map = FormPropertiesFile.Parse(content);
                                 form.ApplyFieldLanguageCaptions(lang, map);

@@ -244,6 +244,46 @@ namespace ELOIXWrapper.Tests
 
         internal const string Properties = "# captions\nform.title=Bestellung\nfield.name = Name\\: voll\nfield.amount:Betrag\n";
 
+        private static void Store(Wrapper w, string parent, string name, string ext, string text)
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
+            System.IO.File.WriteAllText(file, text);
+            w.StoreDocument(file, "", name, "", DateTime.Now, DateTime.Now, "", new string[0], new string[0], parent, "");
+            System.IO.File.Delete(file);
+        }
+
+        [Fact]
+        public void WebFormIsReadFromTheFormsFolderWithItsCaptions()
+        {
+            using (var w = TestRepo.Login())
+            {
+                EditInfo admin = w.IndexServer.createSord("1", "Folder", EditInfoC.mbSord);
+                admin.sord.name = "Administration";
+                admin.sord.guid = "(E10E1000-E100-E100-E100-E10E10E10E00)";
+                string forms = w.LookupRepositoryPath("¶ELOwf Base¶Forms", "¶", true, null, null, w.IndexServer.checkinSord(admin.sord, SordC.mbAll, LockC.NO).ToString());
+                string order = w.CreateFolder(forms, "Order", "Folder");
+                w.CreateFolder(forms, "Leave", "Folder");
+                Store(w, order, "Main", ".html", Html);
+                Store(w, order, "Order_de", ".properties", Properties);
+                Store(w, order, "Order", ".properties", "form.title=Order\nfield.name=Full name");
+
+                FormDefinition form = w.GetWebForm("Order");
+                Assert.Equal("Order", form.Name);
+                Assert.Equal(order, form.GUID);
+                var main = form.Templates.Single();
+                Assert.Equal("Main", main.Name);
+                Assert.Equal("Bestellung", main.LanguageCaptions["de"]);
+                Assert.Equal("Order", main.LanguageCaptions["en"]);
+                var name = form.GetFormField("IX_GRP_NAME");
+                Assert.Equal("Name: voll", name.LanguageCaptions["de"]);
+                Assert.Equal("Full name", name.LanguageCaptions["en"]);
+                Assert.Equal(4, form.GetFormFields().Count);
+                Assert.Equal(new[] { "Leave", "Order" }, w.GetWebFormNames());
+                Assert.Null(w.GetWebForm("Missing"));
+                Assert.Throws<ArgumentException>(() => w.GetWebForm("Missing", true));
+            }
+        }
+
         [Fact]
         public void TemplateFieldsGetCaptionsAndSortByName()
         {
