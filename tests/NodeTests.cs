@@ -283,6 +283,31 @@ namespace ELOIXWrapper.Tests
         }
 
         [Fact]
+        public void LocalizedNodeTakesCaptionsFromLanguageFolders()
+        {
+            using (var wrapper = login())
+            {
+                string products = wrapper.CreateFolder("1", "Products", "Freie Eingabe");
+                newNode(wrapper, products, "Price list");
+                foreach (string[] caption in new[] { new[] { "de", "Produkte" }, new[] { "en-US", "Products (US)" } })
+                {
+                    ELORepositoryNode language = wrapper.CreateNode(products);
+                    language.ShortName = caption[0];
+                    language.Keys.SetValue("CAPTION", caption[1]);
+                    wrapper.WriteNode(language);
+                }
+                var node = (ELORepositoryNodeLocalized)wrapper.ReadNode(products, ReadNodeFlags.Localized);
+                Assert.Equal("Produkte", node.GetCaption("DE"));
+                Assert.Equal("Products (US)", node.GetCaption("en-US"));
+                Assert.Equal("Products", node.GetCaption("fr"));
+                Assert.Equal(1, node.ChildCount);
+                node.SetCaption("fr", "Produits");
+                node.SetCaption("de", "Waren");
+                Assert.Equal(new[] { "Waren", "Products (US)", "Produits" }, node.Captions.Select(c => c.Value));
+            }
+        }
+
+        [Fact]
         public void NodeMapDataExpressionsJsonAndClone()
         {
             using (var wrapper = login())
