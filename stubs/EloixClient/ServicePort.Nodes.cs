@@ -72,8 +72,6 @@ namespace EloixClient.IndexServer
                     stored.id = server.nextId++;
                     if (string.IsNullOrEmpty(stored.guid)) stored.guid = IXServer.newGuid();
                     if (string.IsNullOrEmpty(stored.IDateIso)) stored.IDateIso = IXServer.isoNow();
-                    stored.ownerId = userId;
-                    stored.ownerName = server.users[userId].name;
                 }
                 else
                 {
@@ -90,6 +88,8 @@ namespace EloixClient.IndexServer
                     if (next.deleted && !stored.deleted) next.delDateIso = IXServer.isoNow();
                     stored = next;
                 }
+                if (!server.users.ContainsKey(stored.ownerId)) stored.ownerId = userId;
+                stored.ownerName = server.users[stored.ownerId].name;
                 DocMask mask = server.findMask(stored.mask.ToString()) ?? server.masks[0];
                 stored.mask = mask.id;
                 stored.maskName = mask.name;
