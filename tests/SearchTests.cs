@@ -252,6 +252,29 @@ namespace ELOIXWrapper.Tests
         }
 
         [Fact]
+        public void NotesSearchFindsByNoteTextAndType()
+        {
+            using (var w = login())
+            {
+                ELORepositoryNode a = store(w, "1", "A"), b = store(w, "1", "B");
+                foreach (var (node, text, type) in new[] { (a, "call the customer", NoteType.Normal), (b, "call back", NoteType.Personal), (b, "customer complaint", NoteType.Normal) })
+                {
+                    ELONote note = w.CreateNote(node.GUID);
+                    note.Text = text;
+                    note.Type = type;
+                    w.WriteNote(note);
+                    if (text == "customer complaint") w.DeleteNote(note.ID.ToString());
+                }
+                var options = new ELOFindOptions { SearchMode = SearchMode.Notes, SearchTerm = "customer", SortOrder = SortOrder.Alphabetic };
+                using (ELOFindResult r = w.FindFirstSords(options)) Assert.Equal(new[] { "A" }, names(r.Nodes));
+                options.SearchTerm = "call";
+                using (ELOFindResult r = w.FindFirstSords(options)) Assert.Equal(new[] { "A", "B" }, names(r.Nodes));
+                options.NoteType = NoteType.Personal;
+                using (ELOFindResult r = w.FindFirstSords(options)) Assert.Equal(new[] { "B" }, names(r.Nodes));
+            }
+        }
+
+        [Fact]
         public void RepairExtensionsHelperPagesToTheEnd()
         {
             using (var w = login())

@@ -1,5 +1,5 @@
 // Stand-in for the index server: searches. The open searches (sord and workflow searches share them
-// and findClose), the notes that searches by notes read, and the filters of a sord search: by index
+// and findClose) and the filters of a sord search: by index
 // (name, memo, index values, aspect values, masks, dates, owner), type, children, full text, notes and
 // the e-search query with its filters, sorted and cut as the find options say.
 using System;
@@ -13,12 +13,6 @@ using EloixClient.IndexServer.esearch.query.data;
 
 namespace EloixClient.IndexServer
 {
-    public partial class Note
-    {
-        public string desc;
-        public int type;
-    }
-
     public partial class IXServer
     {
         /// <summary>An open search: its hits in order (sord searches keep object ids).</summary>
@@ -29,9 +23,6 @@ namespace EloixClient.IndexServer
 
         /// <summary>Open searches by search id, until findClose.</summary>
         internal readonly Dictionary<string, OpenSearch> searches = new Dictionary<string, OpenSearch>();
-
-        /// <summary>Notes of the sords: object id to its notes.</summary>
-        internal readonly Dictionary<int, List<Note>> sordNotes = new Dictionary<int, List<Note>>();
 
         /// <summary>Opens a search over its hits; returns the search id.</summary>
         internal string openSearch(object[] hits)
@@ -86,8 +77,8 @@ namespace EloixClient.IndexServer
             }
             FindByNotes fbn = info.findByNotes;
             if (fbn != null)
-                hits = hits.Where(s => sordNotes.TryGetValue(s.id, out List<Note> list)
-                    && list.Any(n => (fbn.type == 0 || n.type == fbn.type) && like(n.desc, "*" + fbn.term + "*")));
+                hits = hits.Where(s => notes.Values.Any(n => n.objId == s.id.ToString() && !n.deleted
+                    && (fbn.type == 0 || n.type == fbn.type) && like(n.desc, "*" + fbn.term + "*")));
             if (info.findByFulltextCtrl != null)
                 hits = hits.Where(s => inRange(s.TStamp, info.findByFulltextCtrl.startTStamp + "..." + info.findByFulltextCtrl.endTStamp));
             if (!string.IsNullOrEmpty(options.TStamp))
