@@ -1,5 +1,5 @@
 // Stand-in for the index server: searches. The open searches (sord and workflow searches share them
-// and findClose), and the filters of a sord search: by index
+// and findClose) and the filters of a sord search: by index
 // (name, memo, index values, aspect values, masks, dates, owner), type, children, full text, notes and
 // the e-search query with its filters, sorted and cut as the find options say.
 using System;
