@@ -365,7 +365,9 @@ namespace ELOIXWrapper.Tests
             }
             using (var wrapper = TestRepo.Login())
             {
-                Assert.Equal(3, new ELOPostboxSyncer(wrapper.Connection, dir).ConvertFilesToWinClient());
+                var syncer = new ELOPostboxSyncer(wrapper.Connection, dir);
+                Assert.Equal(3, syncer.ConvertFilesToWinClient());
+                syncer.DownloadFiles();
             }
 
             Assert.Equal(new[] { "memo.esw", "report.txt", "report_2.esw", "report_2.pdf" }, Names(dir));
