@@ -230,6 +230,9 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal("beta", Content(w, fromZip, "¶Finance¶b"));
                 Assert.Equal("gamma", Content(w, fromZip, "¶Finance¶2024¶c"));
                 Assert.Equal("c.txt", w.ReadNode(w.IndexServer.checkoutSord("ARCPATH[" + fromZip + "]:¶Finance¶2024¶c", SordC.mbAll, LockC.NO).guid).Keys.GetValue("ELO_FNAME"));
+                int children = w.CollectChildList(fromDir, "", true, true).Count;
+                fs.Import(new ELOFileSystemImportOptions { ImportPath = Path.Combine(dir, "Finance"), ParentID = fromDir, ImportFunction = fs.ImportFromFileSystem });
+                Assert.Equal(children, w.CollectChildList(fromDir, "", true, true).Count);
             }
         }
 

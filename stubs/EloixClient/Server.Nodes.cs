@@ -53,7 +53,7 @@ namespace EloixClient.IndexServer
         /// <summary>Map data: "domain/id" to the object's key/value pairs.</summary>
         internal readonly Dictionary<string, Dictionary<string, string>> mapData = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
 
-        private static readonly Regex s_arcPath = new Regex(@"^ARCPATH(\[(?<start>[^\]]+)\])?:(?<path>.*)$", RegexOptions.IgnoreCase);
+        private static readonly Regex s_arcPath = new Regex(@"^(?<kind>ARCPATH|FSPATH)(\[(?<start>[^\]]+)\])?:(?<path>.*)$", RegexOptions.IgnoreCase);
 
         internal static string newGuid()
         {
@@ -71,7 +71,7 @@ namespace EloixClient.IndexServer
         {
             if (string.IsNullOrEmpty(objId)) return null;
             Match m = s_arcPath.Match(objId);
-            if (m.Success) return findPath(m.Groups["start"].Success ? m.Groups["start"].Value : "1", m.Groups["path"].Value);
+            if (m.Success) return findPath(m.Groups["start"].Success ? m.Groups["start"].Value : "1", m.Groups["path"].Value, m.Groups["kind"].Value.ToUpper() == "FSPATH");
             if (int.TryParse(objId, out int id)) return sords.TryGetValue(id, out Sord s) ? s : null;
             return sords.Values.FirstOrDefault(s => sameGuid(s.guid, objId));
         }
@@ -84,14 +84,16 @@ namespace EloixClient.IndexServer
             return sord;
         }
 
-        /// <summary>Walks a path whose first character is its delimiter, by child names (folders first), from a start folder.</summary>
-        private Sord findPath(string startId, string path)
+        /// <summary>Walks a path whose first character is its delimiter, by child names (folders first), from a start folder;
+        /// a file-system path also matches a document by its name with the extension of its version.</summary>
+        private Sord findPath(string startId, string path, bool fileNames)
         {
             Sord current = findSord(startId);
             if (current == null || path.Length == 0) return current;
             foreach (string name in path.Substring(1).Split(new string[] { path.Substring(0, 1) }, StringSplitOptions.RemoveEmptyEntries))
             {
-                current = childrenOf(current.id, false).Where(c => string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase))
+                current = childrenOf(current.id, false).Where(c => string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase)
+                    || (fileNames && c.docVersion != null && string.Equals(c.name + "." + c.docVersion.ext, name, StringComparison.OrdinalIgnoreCase)))
                     .OrderBy(c => c.type >= SordC.LBT_DOCUMENT ? 1 : 0).FirstOrDefault();
                 if (current == null) return null;
             }

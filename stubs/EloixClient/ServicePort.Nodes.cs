@@ -85,6 +85,10 @@ namespace EloixClient.IndexServer
                     next.id = stored.id;
                     next.guid = stored.guid;
                     next.parentId = stored.parentId;
+                    next.docVersion = stored.docVersion;
+                    next.doc = stored.doc;
+                    next.attVersion = stored.attVersion;
+                    next.att = stored.att;
                     if (next.deleted && !stored.deleted) next.delDateIso = IXServer.isoNow();
                     stored = next;
                 }
