@@ -230,6 +230,9 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal("beta", Content(w, fromZip, "¶Finance¶b"));
                 Assert.Equal("gamma", Content(w, fromZip, "¶Finance¶2024¶c"));
                 Assert.Equal("c.txt", w.ReadNode(w.IndexServer.checkoutSord("ARCPATH[" + fromZip + "]:¶Finance¶2024¶c", SordC.mbAll, LockC.NO).guid).Keys.GetValue("ELO_FNAME"));
+                int children = w.CollectChildList(fromDir, "", true, true).Count;
+                fs.Import(new ELOFileSystemImportOptions { ImportPath = Path.Combine(dir, "Finance"), ParentID = fromDir, ImportFunction = fs.ImportFromFileSystem });
+                Assert.Equal(children, w.CollectChildList(fromDir, "", true, true).Count);
             }
         }
 
@@ -365,7 +368,9 @@ namespace ELOIXWrapper.Tests
             }
             using (var wrapper = TestRepo.Login())
             {
-                Assert.Equal(3, new ELOPostboxSyncer(wrapper.Connection, dir).ConvertFilesToWinClient());
+                var syncer = new ELOPostboxSyncer(wrapper.Connection, dir);
+                Assert.Equal(3, syncer.ConvertFilesToWinClient());
+                syncer.DownloadFiles();
             }
 
             Assert.Equal(new[] { "memo.esw", "report.txt", "report_2.esw", "report_2.pdf" }, Names(dir));
