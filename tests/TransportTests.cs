@@ -157,11 +157,13 @@ namespace ELOIXWrapper.Tests
             carol.name = "carol";
             src.IndexServer.checkinUser(carol, CheckinUsersC.NEW_USER, LockC.NO);
             string projects = src.CreateFolder("1", "Projects", "Folder");
-            Sord folder = src.IndexServer.checkoutSord(projects, SordC.mbAll, LockC.YES);
-            folder.ownerId = carol.id;
-            folder.ownerName = "carol";
-            src.IndexServer.checkinSord(folder, SordC.mbAll, LockC.NO);
-            Document(projects, "Offer", "17", "offer");
+            string offer = Document(projects, "Offer", "17", "offer");
+            foreach (string owned in new[] { projects, offer })
+            {
+                Sord sord = src.IndexServer.checkoutSord(owned, SordC.mbAll, LockC.YES);
+                sord.ownerId = carol.id;
+                src.IndexServer.checkinSord(sord, SordC.mbAll, LockC.NO);
+            }
             Document(projects, "Draft", "0", "draft");
             string year = src.CreateFolder(projects, "2024", "Folder");
             string plan = Document(year, "Plan", "18", "plan 1", "plan 2");
@@ -175,7 +177,10 @@ namespace ELOIXWrapper.Tests
             Assert.Equal("plan 2", dst.DownloadDocumentAsString(plan, Encoding.UTF8));
             Assert.Equal("18", dst.ReadNode(plan).Keys.GetValue("NUMBER"));
             Assert.Equal("¶Projects¶2024", dst.GetArcPath(plan, "¶", false));
-            Assert.Equal(dst.LookupUserName("carol"), dst.ReadNode(target).OwnerId);
+            int dstCarol = dst.LookupUserName("carol");
+            Assert.Equal(dstCarol, dst.ReadNode(target).OwnerId);
+            Assert.Equal(dstCarol, dst.ReadNode(offer).OwnerId);
+            Assert.Equal(0, dst.ReadNode(plan).OwnerId);
             Assert.Equal(2, dst.ReadNode(target).ChildCount);
 
             string file = Path.Combine(m_dir, "result.xml");
