@@ -15,9 +15,7 @@ namespace ELOIXWrapper.Tests
     {
         static Wrapper login()
         {
-            var config = TestRepo.NewConfig();
-            config.StructureMaskID = "0";
-            return TestRepo.Login(config);
+            return TestRepo.Login();
         }
 
         static string tempFile(string ext, string text)

@@ -29,7 +29,6 @@ namespace ELOIXWrapper.Tests
         static Wrapper Login(out Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration.ELOIXConfig config)
         {
             config = TestRepo.NewConfig();
-            config.StructureMaskID = "0";
             var w = TestRepo.Login(config);
             var mask = new ELODocMask { Name = "Invoice" };
             mask.Lines.AddLine("INVNO", "Number");

@@ -15,9 +15,7 @@ namespace ELOIXWrapper.Tests
     {
         static Wrapper Login()
         {
-            var config = TestRepo.NewConfig();
-            config.StructureMaskID = "0";
-            return TestRepo.Login(config);
+            return TestRepo.Login();
         }
 
         /// <summary>The sord at an archive path below the root ("¶a¶b"); null if there is none.</summary>

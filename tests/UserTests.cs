@@ -90,7 +90,6 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void HasAccessFromAclOfUserAndGroups()
         {
-            m_config.StructureMaskID = "0";
             using (Wrapper admin = SetupStaff(out int staff, out int sales, out int alice, out _))
             {
                 string folder = admin.CreateFolder("1", "HR", "Freie Eingabe");
@@ -113,7 +112,6 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void TransportACLPushesFolderAclDownItsTree()
         {
-            m_config.StructureMaskID = "0";
             using (Wrapper admin = SetupStaff(out int staff, out _, out _, out _))
             {
                 string top = admin.CreateFolder("1", "Top", "Freie Eingabe");
