@@ -13,11 +13,6 @@ namespace ELOIXWrapper.Tests
 {
     public class DocumentTests
     {
-        static Wrapper login()
-        {
-            return TestRepo.Login();
-        }
-
         static string tempFile(string ext, string text)
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
@@ -38,7 +33,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void StoreDocumentKeepsNameMaskValuesAndBytes()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 var mask = new ELODocMask { Name = "Invoice" };
                 mask.Lines.Add(new ELODocMaskLine("Amount", "AMOUNT"));
@@ -72,7 +67,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void TransferStatusCountsBytesAndCancelStopsTheStore()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 string file = tempFile(".bin", new string('x', 100000));
                 var status = new ELOTransferStatus();
@@ -91,7 +86,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void StoreParametersFromStreamAndUploadGiveTheMD5()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 byte[] data = Encoding.UTF8.GetBytes("streamed content");
                 var p = ELOStoreDocumentParameters.NewFileUpload("notes.txt", "1");
@@ -115,7 +110,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void StoreDocumentVersionAddsCurrentVersion()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 string guid = store(w, "1", tempFile(".txt", "first"), "Letter");
                 string versionId = w.StoreDocumentVersion(guid, tempFile(".txt", "second"), "");
@@ -131,7 +126,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void AddAttachmentStoresItsBytes()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 string guid = store(w, "1", tempFile(".pdf", "doc"), "Contract");
                 Assert.False(w.ReadNode(guid).HasAttachment);
@@ -149,7 +144,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void FulltextIsTheTextOfTextContentOnly()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 string text = store(w, "1", tempFile(".txt", "the quick brown fox"), "Text");
                 string binPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
@@ -166,7 +161,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void DownloadsByNodeStringAndFile()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 string guid = store(w, "1", tempFile(".txt", "Grüße"), "Greeting");
                 ELORepositoryNode node = w.ReadNode(guid);
@@ -189,7 +184,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void ConfigFilesRoundTripWithFilter()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 string js = tempFile(".js", "alert(1);");
                 w.UploadConfigFile(ConfigFileType.Script, "start.js", js);

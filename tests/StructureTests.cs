@@ -13,11 +13,6 @@ namespace ELOIXWrapper.Tests
 {
     public class StructureTests
     {
-        static Wrapper Login()
-        {
-            return TestRepo.Login();
-        }
-
         /// <summary>The sord at an archive path below the root ("¶a¶b"); null if there is none.</summary>
         static Sord At(Wrapper w, string path)
         {
@@ -35,7 +30,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void GenerateBuildsFoldersFromExpressionsAndFindsThemAgain()
         {
-            using (var w = Login())
+            using (var w = TestRepo.Login())
             {
                 var dic = new ExpressionDictionary();
                 dic["[CUSTOMER]"] = "ACME";
@@ -74,7 +69,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void EmptyPartsAndMissingFoldersFollowTheElementRules()
         {
-            using (var w = Login())
+            using (var w = TestRepo.Login())
             {
                 var els = new ELOStructureElementCollection();
                 var ignore = els.Add("Array('I1', null)");
@@ -105,7 +100,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void AclItemsGiveRightsAndCreateMissingUsersAndGroups()
         {
-            using (var w = Login())
+            using (var w = TestRepo.Login())
             {
                 var dic = new ExpressionDictionary();
                 dic["[TEAM]"] = "Sales";
@@ -133,7 +128,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void TemplateElementCopiesTheTemplateTreeAndMaskElementsUseTheirMask()
         {
-            using (var w = Login())
+            using (var w = TestRepo.Login())
             {
                 var mask = new ELODocMask { Name = "Project" };
                 mask.Lines.AddLine("PRJNO", "Number");
@@ -160,7 +155,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void SimulateBuildsNothingAndHandlersSeeEveryElement()
         {
-            using (var w = Login())
+            using (var w = TestRepo.Login())
             {
                 var els = new ELOStructureElementCollection();
                 els.Add("'Reports'").Add("'2024'");
@@ -186,7 +181,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void RecruitingCandidateIsFiledBelowPostingAndFoundByEmail()
         {
-            using (var w = Login())
+            using (var w = TestRepo.Login())
             {
                 var mask = new ELODocMask { Name = "Recruiting Candidate" };
                 foreach (string key in new[] { "FIRSTNAME", "LASTNAME", "PRIVATEEMAIL", "CITY" })

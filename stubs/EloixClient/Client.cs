@@ -92,8 +92,6 @@ namespace EloixClient.IndexServer
 
     public class FindTasksInfo { }
 
-    public class SessionOptions { }
-
     public enum SordTypeEnum { Folder, Document }
 
 }

@@ -500,14 +500,6 @@ namespace EloixClient.IndexServer
         public int id;
         public SordTypeEnum type;
     }
-    public partial class SubsInfo
-    {
-        public bool active;
-        public int subsId;
-        public string subsName;
-        public int userId;
-        public string userName;
-    }
     public partial class Document
     {
         public DocVersion[] docs;

@@ -103,8 +103,6 @@ namespace EloixClient.IndexServer
     public class NoteZ { }
     public static class NoteC { public static readonly NoteZ mbAll = new NoteZ(); }
 
-    public class SordTypeZ { }
-
     public class KeywordZ { }
     public static class KeywordC { public static readonly KeywordZ mbView = new KeywordZ(); }
 
