@@ -1149,7 +1149,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     parameters.Add(string.Format("({0})", string.Join(" OR ", kvp.Value.ToArray())));
                 }
 
-                fbf.term = "((" + fbf.term + ") " + string.Join(" (", parameters.ToArray()) + ")";
+                fbf.term = "((" + fbf.term + ") " + string.Join(" ", parameters.ToArray()) + ")";
             }
 
             return info;

@@ -407,10 +407,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                         findChildren.endLevel = 200;
                         FindByType findByType = new FindByType();
                         findByType.typeDocuments = true;
-                        findByType.typeStructures = true;
                         findInfo.findByType = findByType;
                         pageSize = 1;
                         res = m_eloix.findFirstSords(findInfo, pageSize, flags);
+                        docFound = res.sords != null && res.sords.Length > 0;
                     }
                     else
                     {

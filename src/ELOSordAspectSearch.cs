@@ -167,7 +167,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         public ELORepositoryNode[] Find(int maxFind = 20)
         {
             FindInfo info = new FindInfo();
-            if(includeMaskFilter) fbi.maskId = docMask.name;
+            if(includeMaskFilter) (fbi = fbi ?? new FindByIndex()).maskId = docMask.name;
             info.findByIndex = fbi;
             if (fc != null) info.findChildren = fc;
             SordZ sordTemplate = new SordZ(SordC.mbLean.bset | 9007199254740992L);
@@ -180,6 +180,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     nodes.Add(new ELORepositoryNode(sord, sordTemplate, ixWrapper));
                 }
             }
+            ixWrapper.IndexServer.findClose(result.searchId);
             return nodes.ToArray();
         }
     }

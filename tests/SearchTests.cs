@@ -132,12 +132,15 @@ namespace ELOIXWrapper.Tests
                 string top = w.CreateFolder("1", "Top", "Freie Eingabe");
                 string sub = w.CreateFolder(top, "Sub", "Freie Eingabe");
                 string empty = w.CreateFolder(top, "Empty", "Freie Eingabe");
+                w.CreateFolder(empty, "Inner", "Freie Eingabe");
                 ELORepositoryNode doc = store(w, sub, "Letter");
 
                 Assert.False(w.ContainsDocument(top));
                 Assert.True(w.ContainsDocument(top, true));
                 Assert.True(w.ContainsDocument(sub));
                 Assert.False(w.ContainsDocument(empty, true));
+                Assert.True(w.ContainsDocument(top, true, true));
+                Assert.False(w.ContainsDocument(empty, true, true));
                 Assert.True(w.TestObjectID(doc.GUID));
                 Assert.False(w.TestObjectID("999999"));
             }
@@ -196,6 +199,8 @@ namespace ELOIXWrapper.Tests
                     w.WriteNode(node);
                 }
 
+                var open = (System.Collections.IDictionary)typeof(IXServer).GetField("searches", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(IXServer.ForUrl(config.IndexServerURL));
+                int before = open.Count;
                 Func<ELOSordAspectSearch, string[]> find = s => s.Find().Select(n => n.ShortName).OrderBy(n => n).ToArray();
                 var search = new ELOSordAspectSearch(w, "Contract");
                 search.AddFilter("CONTRACT.AMOUNT", "100", "gt");
@@ -209,6 +214,8 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(new[] { "Other", "Small" }, find(search));
                 search.AddFilter("CONTRACT.AMOUNT", 50, "eq");
                 Assert.Equal(new[] { "Small" }, find(search));
+                Assert.Equal(new[] { "Large", "Other", "Small" }, find(new ELOSordAspectSearch(w, "Contract", true)));
+                Assert.Equal(before, open.Count);
             }
         }
 
@@ -243,6 +250,7 @@ namespace ELOIXWrapper.Tests
                 using (ELOFindResult r = w.FindFirstSords(options)) Assert.Equal(2, r.Nodes.Count);
                 options.ESearchFilters[SearchFilterType.Mask] = mask.Number.ToString();
                 using (ELOFindResult r = w.FindFirstSords(options)) Assert.Equal(new[] { "Invoice 42" }, names(r.Nodes));
+                Assert.Equal("((*42) (tLINE.NUMBER:4*) (sord.mask:" + mask.Number + "))", options.GetFindInfo().findByFulltext.term);
                 res = w.IndexServer.findFirstSords(options.GetFindInfo(), 10, SordC.mbLean);
                 Assert.Equal(new[] { "Invoice 42" }, res.sords.Select(s => s.name));
                 options.ESearchFilters[SearchFilterType.IndexField] = "NUMBER|43";
