@@ -454,7 +454,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     retVal = new ELOUserInfo[groups.Length];
                     for (int i = 0; i < retVal.Length; i++) retVal[i] = castToUserInfo(groups[i]);
                 }
-                else throw new Exception(string.Format("User '{0}' not found", userNameGroupId));
+                else retVal = new ELOUserInfo[0];
             }
             return retVal;
         }

@@ -62,6 +62,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                             break;
                         }
                 } while (limitCounter != 0);
+                if (limitCounter == 0) break;
             }
             return (WFNode[])tnodes.ToArray(typeof(WFNode));
         }
@@ -273,7 +274,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                 for (int lvl = 0; lvl < mapping.Levels.Length; lvl++)
                                 {
                                     string sm = string.Format("{{{0}.LEVEL{1}}}", mapping.Alias, lvl);
-                                    dic.Add(sm, mapping.Levels[lvl]);
+                                    dic[sm] = mapping.Levels[lvl];
                                 }
 
                                 mapping.IsInitialized = true;

@@ -79,6 +79,7 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(new[] { "Sales", "Staff" }, admin.GetUserMemberGroups("bob").Select(u => u.UserName));
                 Assert.True(admin.IsMemberOf("bob", "Staff"));
                 Assert.False(admin.IsMemberOf("bob", "Staff", false));
+                Assert.False(admin.IsMemberOf("Administrator", "Staff"));
                 using (Wrapper bob = LoginAs("bob", "b1"))
                 {
                     Assert.True(bob.IsMemberOf("Staff"));

@@ -111,6 +111,7 @@ namespace ELOIXWrapper.Tests
             w.ConfirmWorkflowNode(flow, w.GetWorkflowNode(flow, -1).Id);
             Assert.Equal(WorkflowType.Finished, w.GetWorkflowDiagram(flow.ToString(), WorkflowType.Finished).Type);
 
+            Assert.NotEqual(flow, w.CompileWorkflow(folder, "Compiled", "Inv 4712", dic));
             dic["[CLERK]"] = "nobody";
             Exception ex = Assert.ThrowsAny<Exception>(() => w.CompileWorkflow(folder, "Compiled", "Inv 4712", dic));
             Assert.Contains("Unknown user 'nobody'", ex.Message);
@@ -161,6 +162,7 @@ namespace ELOIXWrapper.Tests
 
             Assert.Equal(new[] { "Check", "Approve", "End" }, w.collectNextNodes(d, d.nodes[0], -1, 1).Select(n => n.name));
             Assert.Equal(new[] { "Check", "Start" }, w.collectNextNodes(d, d.nodes[2], -1, -1).Select(n => n.name));
+            Assert.Equal(new[] { "Check" }, w.collectNextNodes(d, d.nodes[0], 1, 1).Select(n => n.name));
             w.CommitWorkflowNode(flow, WorkflowConditionBehaviour.UseFromWorkflow);
             Assert.Equal("Check", Current(flow));
             Assert.Equal(-1, w.GetWorkflowDiagram(flow.ToString()).LockUserId);
