@@ -6,8 +6,5 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
     public enum ConfigFileType
     {
         Script,
-        Template,
-        Postbox,
-        Config,
     }
 }

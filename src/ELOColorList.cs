@@ -10,7 +10,6 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
     {
         public int ID { get; set; }
         public string Name { get; set; }
-        public int RGB { get; set; }
     }
 
     public class ELOColorList : List<ELOColor>

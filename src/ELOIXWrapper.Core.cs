@@ -28,7 +28,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
         public ELOIXWrapper(ELOIXConfig config)
         {
-            m_config = config ?? throw new ArgumentNullException("config");
+            m_config = config;
         }
 
         public ELOIXConfig Config { get { return m_config; } }
@@ -43,14 +43,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             }
         }
 
-        public IXConnection Connection { get { return m_clientInfo; } }
-
         public int ActiveUserId { get { return m_activeUserId; } }
-
-        public string CachePath
-        {
-            get { return Path.Combine(Path.GetTempPath(), "ELOIXWrapper", GetArcName() ?? "Archive"); }
-        }
 
         /// <summary>Opens the session with the profile's URL, user and password.</summary>
         public void Login()

@@ -161,27 +161,6 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             }
         }
 
-        /// <summary>Writes the current version into the file; the version's extension is appended to fileName when it lacks it.</summary>
-        public void DownloadDocument(string objectId, ref string fileName)
-        {
-            try
-            {
-                DocVersion docVersion = currentVersion(objectId);
-                if (!string.IsNullOrEmpty(docVersion.ext) && string.Compare(Path.GetExtension(fileName), "." + docVersion.ext, true) != 0)
-                    fileName += "." + docVersion.ext;
-                using (FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None))
-                {
-                    DownloadFile(docVersion.url, fs, new ELOTransferStatus());
-                }
-            }
-            catch (Exception exc)
-            {
-                if (log.IsErrorEnabled) log.Error("ELOIXWrapper::DownloadDocument() error occured: ", exc);
-                checkException(exc);
-                throw;
-            }
-        }
-
         public string DownloadDocumentAsString(string objectId, Encoding encoding)
         {
             using (MemoryStream ms = new MemoryStream())

@@ -137,7 +137,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 lock (IndexServer)
                 {
                     foreach (ColorData color in m_eloix.checkoutColors(LockC.NO))
-                        result.Add(new ELOColor { ID = color.id, Name = color.name, RGB = color.RGB });
+                        result.Add(new ELOColor { ID = color.id, Name = color.name });
                     setIxOmitFlag();
                 }
             }

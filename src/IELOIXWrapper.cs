@@ -10,7 +10,6 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
     public interface IELOIXWrapper
     {
         int ActiveUserId { get; }
-        string CachePath { get; }
         ELODocMaskCache MaskCache { get; }
 
         string GetIXVersion();
@@ -27,8 +26,6 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         ELOFindResult FindNextSords(ELOFindResult result, int index, int count);
         void FindClose(ELOFindResult result);
         void DownloadDocument(string objectId, Stream stream, ref string extension);
-        void DownloadDocument(string objectId, Stream stream, ref string extension, ELOTransferStatus transferStatus);
-        void DownloadDocument(string objectId, ref string fileName);
         void DownloadFile(string url, Stream stream);
     }
 

@@ -19,7 +19,6 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
     public enum ESearchSearchIn : long
     {
         Fulltext = 1,
-        Index = 2,
     }
 
     public enum ExportNameFormat

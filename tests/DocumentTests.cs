@@ -38,7 +38,7 @@ namespace ELOIXWrapper.Tests
                 var mask = new ELODocMask { Name = "Invoice" };
                 mask.Lines.Add(new ELODocMaskLine("Amount", "AMOUNT"));
                 w.WriteMask(mask);
-                string folder = w.CreateFolder("1", "Invoices", "Freie Eingabe");
+                string folder = w.CreateFolder("1", "Invoices", "Default");
                 string file = tempFile(".txt", "invoice 4711");
 
                 string guid = w.StoreDocument(file, "", "Invoice 4711", "paid", new DateTime(2020, 1, 2), new DateTime(2019, 12, 31),
@@ -50,7 +50,7 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal("12.50", node.Keys.GetValue("AMOUNT"));
                 Assert.Equal(w.ReadNode(folder).ID, node.ParentID);
                 Assert.Equal("txt", node.DocVersion.Extension);
-                Assert.Equal(md5(File.ReadAllBytes(file)), node.DocVersion.DocumentMD5, true);
+                Assert.Equal(md5(File.ReadAllBytes(file)), node.DocVersion.InnerVersion.md5, true);
                 var ms = new MemoryStream();
                 string ext = null;
                 w.DownloadDocument(guid, ms, ref ext);
@@ -169,12 +169,7 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal("Grüße", node.DownloadAsText(Encoding.UTF8));
                 Assert.Equal("Grüße", w.DownloadDocumentAsString(guid, Encoding.UTF8));
 
-                string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-                w.DownloadDocument(guid, ref path);
-                Assert.EndsWith(".txt", path);
-                Assert.Equal("Grüße", File.ReadAllText(path));
-
-                string folder = w.CreateFolder("1", "Empty", "Freie Eingabe");
+                string folder = w.CreateFolder("1", "Empty", "Default");
                 string ext = null;
                 var ex = Assert.ThrowsAny<Exception>(() => w.DownloadDocument(folder, new MemoryStream(), ref ext));
                 Assert.Contains("no document", ex.Message);
@@ -189,7 +184,6 @@ namespace ELOIXWrapper.Tests
                 string js = tempFile(".js", "alert(1);");
                 w.UploadConfigFile(ConfigFileType.Script, "start.js", js);
                 w.UploadConfigFile(ConfigFileType.Script, "readme.txt", new MemoryStream(Encoding.UTF8.GetBytes("read me")), new DateTime(2021, 5, 6, 7, 8, 9));
-                w.UploadConfigFile(ConfigFileType.Template, "other.js", js);
 
                 string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
                 Assert.Equal(1, w.DownloadConfigFiles(ConfigFileType.Script, dir, "*.js"));

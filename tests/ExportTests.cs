@@ -365,12 +365,9 @@ namespace ELOIXWrapper.Tests
                 zip.AddEntry("report.index", "x");
                 zip.Save(Path.Combine(dir, "package.elozip"));
             }
-            using (var wrapper = TestRepo.Login())
-            {
-                var syncer = new ELOPostboxSyncer(wrapper.Connection, dir);
-                Assert.Equal(3, syncer.ConvertFilesToWinClient());
-                syncer.DownloadFiles();
-            }
+            var syncer = new ELOPostboxSyncer(new Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration.ELOIXConnCoreFactory(TestRepo.NewConfig()).GetConnection(), dir);
+            Assert.Equal(3, syncer.ConvertFilesToWinClient());
+            syncer.DownloadFiles();
 
             Assert.Equal(new[] { "memo.esw", "report.txt", "report_2.esw", "report_2.pdf" }, Names(dir));
             Assert.Equal("PDF", File.ReadAllText(Path.Combine(dir, "report_2.pdf")));

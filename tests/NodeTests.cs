@@ -90,8 +90,8 @@ namespace ELOIXWrapper.Tests
         {
             using (var wrapper = login())
             {
-                string folderA = wrapper.CreateFolder("1", "A", "Freie Eingabe");
-                string folderB = wrapper.CreateFolder("1", "B", "Freie Eingabe");
+                string folderA = wrapper.CreateFolder("1", "A", "Default");
+                string folderB = wrapper.CreateFolder("1", "B", "Default");
                 ELORepositoryNode plain = wrapper.CreateNode(folderA);
                 plain.ShortName = "Plain";
                 wrapper.WriteNode(plain);
@@ -156,7 +156,7 @@ namespace ELOIXWrapper.Tests
                 bobConfig.UserName = "bob";
                 bobConfig.Password = "pw";
 
-                string folder = wrapper.CreateFolder("1", "Locked", "Freie Eingabe");
+                string folder = wrapper.CreateFolder("1", "Locked", "Default");
                 wrapper.LockSord(folder);
                 ELORepositoryNode node = wrapper.ReadNode(folder);
                 Assert.True(node.IsLocked);
@@ -287,7 +287,7 @@ namespace ELOIXWrapper.Tests
         {
             using (var wrapper = login())
             {
-                string products = wrapper.CreateFolder("1", "Products", "Freie Eingabe");
+                string products = wrapper.CreateFolder("1", "Products", "Default");
                 newNode(wrapper, products, "Price list");
                 foreach (string[] caption in new[] { new[] { "de", "Produkte" }, new[] { "en-US", "Products (US)" } })
                 {

@@ -43,7 +43,7 @@ namespace ELOIXWrapper.Tests
         {
             using (var w = login())
             {
-                string folder = w.CreateFolder("1", "Invoices", "Freie Eingabe");
+                string folder = w.CreateFolder("1", "Invoices", "Default");
                 foreach (string name in new[] { "Invoice B", "Invoice D", "Offer", "Invoice A", "Invoice F", "Invoice E", "Invoice C" })
                     store(w, folder, name, 254, "STATE", name == "Invoice F" ? "closed" : "open");
                 store(w, folder, "Invoice folder", 1);
@@ -84,7 +84,7 @@ namespace ELOIXWrapper.Tests
             {
                 var contractMask = new ELODocMask { Name = "Contract" };
                 w.WriteMask(contractMask);
-                string folder = w.CreateFolder("1", "Contracts", "Freie Eingabe");
+                string folder = w.CreateFolder("1", "Contracts", "Default");
                 ELORepositoryNode c1 = w.CreateNode(folder, false, "Contract");
                 c1.ShortName = "Contract 1";
                 c1.Type = 254;
@@ -129,9 +129,9 @@ namespace ELOIXWrapper.Tests
         {
             using (var w = login())
             {
-                string top = w.CreateFolder("1", "Top", "Freie Eingabe");
-                string sub = w.CreateFolder(top, "Sub", "Freie Eingabe");
-                string empty = w.CreateFolder(top, "Empty", "Freie Eingabe");
+                string top = w.CreateFolder("1", "Top", "Default");
+                string sub = w.CreateFolder(top, "Sub", "Default");
+                string empty = w.CreateFolder(top, "Empty", "Default");
                 ELORepositoryNode doc = store(w, sub, "Letter");
 
                 Assert.False(w.ContainsDocument(top));
@@ -148,11 +148,11 @@ namespace ELOIXWrapper.Tests
         {
             using (var w = login())
             {
-                string folder = w.CreateFolder("1", "Files", "Freie Eingabe");
+                string folder = w.CreateFolder("1", "Files", "Default");
                 for (int i = 1; i <= 5; i++) store(w, folder, "Doc " + i);
                 store(w, folder, "de", 1);
                 store(w, folder, "en", 1);
-                string inner = w.CreateFolder(folder, "Inner", "Freie Eingabe");
+                string inner = w.CreateFolder(folder, "Inner", "Default");
                 store(w, inner, "Deep doc");
 
                 ELORepositoryNode node = w.ReadNode(folder);
@@ -185,8 +185,8 @@ namespace ELOIXWrapper.Tests
                 var mask = new ELODocMask { Name = "Contract" };
                 mask.InnerMask.aspectAssocs["CONTRACT"] = new AspectAssoc { aspectId = aspectId, name = "CONTRACT" };
                 w.WriteMask(mask);
-                string a = w.CreateFolder("1", "A", "Freie Eingabe");
-                string b = w.CreateFolder("1", "B", "Freie Eingabe");
+                string a = w.CreateFolder("1", "A", "Default");
+                string b = w.CreateFolder("1", "B", "Default");
                 foreach (var (parent, name, amount, partner) in new[] { (a, "Small", 50, "Miller"), (a, "Large", 500, "Smith"), (b, "Other", 900, "Miller") })
                 {
                     ELORepositoryNode node = w.CreateNode(parent, false, "Contract");
@@ -219,7 +219,7 @@ namespace ELOIXWrapper.Tests
             {
                 var mask = new ELODocMask { Name = "Invoice" };
                 w.WriteMask(mask);
-                string folder = w.CreateFolder("1", "Mail", "Freie Eingabe");
+                string folder = w.CreateFolder("1", "Mail", "Default");
                 ELORepositoryNode inv = w.CreateNode(folder, false, "Invoice");
                 inv.ShortName = "Invoice 42";
                 inv.Memo = "paid by transfer";
@@ -238,7 +238,6 @@ namespace ELOIXWrapper.Tests
                 var options = new ELOFindOptions { SearchMode = SearchMode.ISearch, SearchTerm = "transfer" };
                 using (ELOFindResult r = w.FindFirstSords(options)) Assert.Equal(new[] { "Invoice 42" }, names(r.Nodes));
                 options.SearchTerm = "*42";
-                options.ESearchIn = ESearchSearchIn.Fulltext | ESearchSearchIn.Index;
                 options.ESearchFilters[SearchFilterType.IndexField] = "NUMBER|4*";
                 using (ELOFindResult r = w.FindFirstSords(options)) Assert.Equal(2, r.Nodes.Count);
                 options.ESearchFilters[SearchFilterType.Mask] = mask.Number.ToString();
@@ -279,8 +278,8 @@ namespace ELOIXWrapper.Tests
         {
             using (var w = login())
             {
-                string folder = w.CreateFolder("1", "Many", "Freie Eingabe");
-                string sub = w.CreateFolder(folder, "Sub", "Freie Eingabe");
+                string folder = w.CreateFolder("1", "Many", "Default");
+                string sub = w.CreateFolder(folder, "Sub", "Default");
                 for (int i = 0; i < 205; i++) store(w, i % 2 == 0 ? folder : sub, "Doc " + i);
                 Assert.True(Task.Run(() => new RepairExtensionsHelper(w, folder, ".pdf")).Wait(30000));
             }

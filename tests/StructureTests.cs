@@ -148,7 +148,7 @@ namespace ELOIXWrapper.Tests
                 Assert.True(a.details.documentContainer);
                 Assert.NotEqual(At(w, "¶Template¶Plans¶Drafts").id, At(w, "¶Project A¶Plans¶Drafts").id);
                 Assert.Equal("Project", At(w, "¶Project B").maskName);
-                Assert.Equal("Freie Eingabe", a.maskName);
+                Assert.Equal("Default", a.maskName);
             }
         }
 

@@ -92,7 +92,7 @@ namespace ELOIXWrapper.Tests
         {
             using (Wrapper admin = SetupStaff(out int staff, out int sales, out int alice, out _))
             {
-                string folder = admin.CreateFolder("1", "HR", "Freie Eingabe");
+                string folder = admin.CreateFolder("1", "HR", "Default");
                 ELORepositoryNode node = admin.ReadNode(folder, ReadNodeFlags.ACLItems);
                 node.ACLItems.Add(new AclItem { id = alice, name = "alice", type = 1, access = 1 });
                 node.ACLItems.Add(new AclItem { id = staff, name = "Staff", type = 0, access = 2 | 16 });
@@ -114,10 +114,10 @@ namespace ELOIXWrapper.Tests
         {
             using (Wrapper admin = SetupStaff(out int staff, out _, out _, out _))
             {
-                string top = admin.CreateFolder("1", "Top", "Freie Eingabe");
-                string child = admin.CreateFolder(top, "Child", "Freie Eingabe");
-                string grandchild = admin.CreateFolder(child, "Grandchild", "Freie Eingabe");
-                string other = admin.CreateFolder("1", "Other", "Freie Eingabe");
+                string top = admin.CreateFolder("1", "Top", "Default");
+                string child = admin.CreateFolder(top, "Child", "Default");
+                string grandchild = admin.CreateFolder(child, "Grandchild", "Default");
+                string other = admin.CreateFolder("1", "Other", "Default");
                 ELORepositoryNode node = admin.ReadNode(top, ReadNodeFlags.ACLItems);
                 node.ACLItems.Add(new AclItem { id = staff, name = "Staff", type = 0, access = 1 | 16 });
                 node.SetAclItems();
@@ -138,7 +138,7 @@ namespace ELOIXWrapper.Tests
             {
                 admin.WriteMask(new ELODocMask { Name = "Invoice" });
                 Hashtable forms = admin.GetKeywordingFormNames();
-                Assert.Equal(0, forms["Freie Eingabe"]);
+                Assert.Equal(0, forms["Default"]);
                 Assert.Equal(admin.LookupMaskName("Invoice"), forms["invoice"]);
                 Assert.Empty(admin.GetKeywordingFormNames(false, false, false));
             }

@@ -24,7 +24,7 @@ namespace ELOIXWrapper.Tests
 
         public WorkflowTests()
         {
-            folder = w.CreateFolder("1", "Invoices", "Freie Eingabe");
+            folder = w.CreateFolder("1", "Invoices", "Default");
             bob = User("bob");
             Template("Invoice", new[] { Node(0, "Start", 1), Node(1, "Check", 2), Node(2, "Approve", 2), Node(3, "End", 6) }, 0, 1, 1, 2, 2, 3);
         }

@@ -16,8 +16,6 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         }
 
         public DocVersion InnerVersion { get; private set; }
-        /// <summary>MD5 of the content as hex digits.</summary>
-        public string DocumentMD5 { get { return InnerVersion.md5; } }
         /// <summary>File extension without the dot, e.g. "pdf".</summary>
         public string Extension { get { return InnerVersion.ext; } }
         /// <summary>Download URL of the content.</summary>

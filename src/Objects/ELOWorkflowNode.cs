@@ -24,8 +24,6 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         public WFNode InnerNode { get; private set; }
         [XmlIgnore]
         public int FlowId { get; private set; }
-        [XmlIgnore]
-        public string IconId { get; set; }
         public string OnExit { get; set; }
         public string UserTerminate { get; set; }
 

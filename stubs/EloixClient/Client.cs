@@ -92,6 +92,6 @@ namespace EloixClient.IndexServer
 
     public class FindTasksInfo { }
 
-    public enum SordTypeEnum { Folder, Document }
+    public enum SordTypeEnum { }
 
 }

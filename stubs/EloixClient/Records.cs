@@ -245,7 +245,6 @@ namespace EloixClient.IndexServer
         public bool moreResults;
         public string searchId;
         public Sord[] sords;
-        public UserTask[] tasks;
         public WFDiagram[] workflows;
     }
     public partial class FindWorkflowInfo

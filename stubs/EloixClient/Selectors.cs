@@ -171,11 +171,11 @@ namespace EloixClient.IndexServer
 
 namespace EloixClient.IndexServer.esearch
 {
-    public enum ESearchOrderE { RELEVANCE, MODIDATE1 }
+    public enum ESearchOrderE { MODIDATE1 }
 }
 
 namespace EloixClient.IndexServer.esearch.query
 {
     public enum SearchFieldE { MASCHINE_MASK, TYPE, INDEX_FIELD }
-    public enum FieldTypeE { STRING, NUMERIC }
+    public enum FieldTypeE { NUMERIC }
 }

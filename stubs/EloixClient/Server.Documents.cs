@@ -72,7 +72,7 @@ namespace EloixClient.IndexServer
         internal DocVersion addVersion(Dictionary<int, List<DocVersion>> versions, int sordId, DocVersion dv, int ownerId)
         {
             if (dv.uploadResult == null || !uploads.TryGetValue(dv.uploadResult, out byte[] data) || data == null)
-                throw new IXException("[ELOIX:2001] No uploaded content for '" + dv.uploadResult + "'");
+                throw new IXException("No uploaded content for '" + dv.uploadResult + "'");
             uploads.Remove(dv.uploadResult);
             string now = isoNow();
             int id = nextDocId++;

@@ -80,7 +80,7 @@ namespace EloixClient.IndexServer
         internal Sord getSord(string objId)
         {
             Sord sord = findSord(objId);
-            if (sord == null) throw new IXException("[ELOIX:5022] Object not found: " + objId);
+            if (sord == null) throw new IXException("Object not found: " + objId);
             return sord;
         }
 
@@ -120,7 +120,7 @@ namespace EloixClient.IndexServer
         internal DocMask getMask(string maskId)
         {
             DocMask mask = findMask(maskId);
-            if (mask == null) throw new IXException("[ELOIX:5022] Mask not found: " + maskId);
+            if (mask == null) throw new IXException("Mask not found: " + maskId);
             return mask;
         }
 
@@ -213,7 +213,7 @@ namespace EloixClient.IndexServer
         internal void checkLock<TKey>(Dictionary<TKey, int> locks, TKey key, int userId)
         {
             if (locks.TryGetValue(key, out int owner) && owner != userId)
-                throw new IXException("[ELOIX:2013] " + key + " is locked by " + (users.ContainsKey(owner) ? users[owner].name : owner.ToString()));
+                throw new IXException("" + key + " is locked by " + (users.ContainsKey(owner) ? users[owner].name : owner.ToString()));
         }
     }
 }

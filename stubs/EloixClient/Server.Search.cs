@@ -36,7 +36,7 @@ namespace EloixClient.IndexServer
         internal object[] searchPage(string searchId, int idx, int max, out bool moreResults)
         {
             if (searchId == null || !searches.TryGetValue(searchId, out OpenSearch search))
-                throw new IXException("[ELOIX:5022] Search not found or closed: " + searchId);
+                throw new IXException("Search not found or closed: " + searchId);
             idx = Math.Max(0, Math.Min(idx, search.hits.Length));
             int count = max > 0 ? Math.Min(max, search.hits.Length - idx) : search.hits.Length - idx;
             moreResults = idx + count < search.hits.Length;
@@ -48,7 +48,7 @@ namespace EloixClient.IndexServer
         {
             FindOptions options = info.findOptions ?? new FindOptions();
             if (info.findByRegisteredFunction != null)
-                throw new IXException("[ELOIX:5022] Registered function not found: " + info.findByRegisteredFunction.functionName);
+                throw new IXException("Registered function not found: " + info.findByRegisteredFunction.functionName);
             IEnumerable<Sord> hits = sords.Values.Where(s => s.id != 1 && (options.inclDeleted || !s.deleted));
 
             FindChildren fc = info.findChildren;

@@ -11,7 +11,6 @@ namespace EloixClient.IndexServer
     {
         public int id;
         public string name;
-        public int RGB;
     }
 
     public partial class IXServer
@@ -23,11 +22,11 @@ namespace EloixClient.IndexServer
         internal readonly Dictionary<int, Dictionary<string, string>> profileOptions = new Dictionary<int, Dictionary<string, string>>();
         internal readonly List<ColorData> colors = new List<ColorData>
         {
-            new ColorData { id = 0, name = "Black", RGB = 0x000000 },
-            new ColorData { id = 1, name = "Red", RGB = 0xFF0000 },
-            new ColorData { id = 2, name = "Green", RGB = 0x00FF00 },
-            new ColorData { id = 3, name = "Blue", RGB = 0x0000FF },
-            new ColorData { id = 4, name = "Yellow", RGB = 0xFFFF00 },
+            new ColorData { id = 0, name = "Black" },
+            new ColorData { id = 1, name = "Red" },
+            new ColorData { id = 2, name = "Green" },
+            new ColorData { id = 3, name = "Blue" },
+            new ColorData { id = 4, name = "Yellow" },
         };
 
         /// <summary>Stores a keyword list under its root id; entries without an id get one from their position.</summary>
@@ -68,7 +67,7 @@ namespace EloixClient.IndexServer
         {
             UserInfo user = nameOrId == null ? null : findUser(nameOrId);
             if (user == null)
-                throw new IXException("[ELOIX:2001] User or group not found: '" + nameOrId + "'");
+                throw new IXException("User or group not found: '" + nameOrId + "'");
             return user;
         }
 

@@ -20,7 +20,7 @@ namespace EloixClient.IndexServer
         internal WFDiagram findWorkflow(string idNameOrGuid, WFTypeZ type)
         {
             WFDiagram d = lookupWorkflow(idNameOrGuid, type);
-            if (d == null) throw new IXException("[ELOIX:2001] Workflow not found: " + type + " '" + idNameOrGuid + "'");
+            if (d == null) throw new IXException("Workflow not found: " + type + " '" + idNameOrGuid + "'");
             return d;
         }
 
@@ -50,7 +50,7 @@ namespace EloixClient.IndexServer
         {
             if (lockZ.kind == 0) return;
             if (lockZ.kind == 1 && d.lockId >= 0 && d.lockId != userId)
-                throw new IXException("[ELOIX:5016] Workflow " + d.id + " is locked by " + d.lockName);
+                throw new IXException("Workflow " + d.id + " is locked by " + d.lockName);
             d.lockId = userId;
             d.lockName = users.ContainsKey(userId) ? users[userId].name : userId.ToString();
         }
@@ -58,7 +58,7 @@ namespace EloixClient.IndexServer
         internal static WFNode nodeOf(WFDiagram d, int nodeId)
         {
             WFNode node = Array.Find(d.nodes ?? new WFNode[0], n => n.id == nodeId);
-            if (node == null) throw new IXException("[ELOIX:2001] Node " + nodeId + " not found in workflow " + d.id);
+            if (node == null) throw new IXException("Node " + nodeId + " not found in workflow " + d.id);
             return node;
         }
 

@@ -32,7 +32,7 @@ namespace EloixClient.IndexServer
             this.url = url;
             arcName = arcNameFromUrl(url);
             users[0] = new UserInfo { id = 0, name = AdminName, pwd = AdminPassword, type = 1, groupList = new int[0], guid = Guid.NewGuid().ToString("B").ToUpper() };
-            masks[0] = new DocMask { id = 0, name = "Freie Eingabe", guid = "{5E8D0000-0000-4000-8000-000000000000}", lines = new DocMaskLine[0], aspectAssocs = new Dictionary<string, AspectAssoc>() };
+            masks[0] = new DocMask { id = 0, name = "Default", guid = "{5E8D0000-0000-4000-8000-000000000000}", lines = new DocMaskLine[0], aspectAssocs = new Dictionary<string, AspectAssoc>() };
             masks[1] = new DocMask { id = 1, name = "Folder", guid = "{5E8D0000-0000-4000-8000-000000000001}", lines = new DocMaskLine[0], aspectAssocs = new Dictionary<string, AspectAssoc>() };
             Sord root = new Sord { id = 1, parentId = 0, name = arcName, type = 1, mask = 0, maskName = masks[0].name, guid = Guid.NewGuid().ToString("B").ToUpper(), ownerId = 0, ownerName = AdminName };
             root.IDateIso = isoNow();
@@ -95,9 +95,9 @@ namespace EloixClient.IndexServer
             {
                 UserInfo user = server.findUser(userName);
                 if (user == null || user.pwd != password)
-                    throw new IXException("[ELOIX:5023] Login failed: wrong user name or password for '" + userName + "'");
+                    throw new IXException("Login failed: wrong user name or password for '" + userName + "'");
                 if ((user.flags & UserInfoC.FLAG_LOGIN_BLOCKED) != 0)
-                    throw new IXException("[ELOIX:5023] Login failed: account '" + userName + "' is locked");
+                    throw new IXException("Login failed: account '" + userName + "' is locked");
                 return new IXConnection(new IXServicePort(server, user.id, appName));
             }
         }

@@ -37,7 +37,7 @@ namespace EloixClient.IndexServer
             lock (server.sync)
             {
                 if (jobGuid == null || !server.jobs.TryGetValue(jobGuid, out job))
-                    throw new IXException("[ELOIX:5019] Job not found: " + jobGuid);
+                    throw new IXException("Job not found: " + jobGuid);
             }
             if (waitForJob)
                 job.Wait();
@@ -52,7 +52,7 @@ namespace EloixClient.IndexServer
                 case "RF_sol_recruiting_function_CreateCandidateHeadless":
                     return createCandidate(JObject.Parse(args));
                 default:
-                    throw new IXException("[ELOIX:2000] Registered function not found: " + functionName);
+                    throw new IXException("Registered function not found: " + functionName);
             }
         }
 

@@ -44,9 +44,9 @@ namespace EloixClient.IndexServer
         {
             lock (server.sync)
             {
-                if (string.IsNullOrEmpty(docMask.name)) throw new IXException("[ELOIX:2000] A mask needs a name");
+                if (string.IsNullOrEmpty(docMask.name)) throw new IXException("A mask needs a name");
                 DocMask same = server.findMask(docMask.name);
-                if (same != null && same.id != docMask.id) throw new IXException("[ELOIX:2000] Mask name already exists: " + docMask.name);
+                if (same != null && same.id != docMask.id) throw new IXException("Mask name already exists: " + docMask.name);
                 DocMask stored = IXServer.copy(docMask);
                 if (!server.masks.ContainsKey(stored.id))
                 {
@@ -110,7 +110,7 @@ namespace EloixClient.IndexServer
             lock (server.sync)
             {
                 Aspect aspect = server.aspects.Values.FirstOrDefault(a => a.id.ToString() == aspectId || string.Equals(a.name, aspectId, StringComparison.OrdinalIgnoreCase) || IXServer.sameGuid(a.guid, aspectId));
-                if (aspect == null) throw new IXException("[ELOIX:5022] Aspect not found: " + aspectId);
+                if (aspect == null) throw new IXException("Aspect not found: " + aspectId);
                 return IXServer.copy(aspect);
             }
         }
@@ -184,19 +184,19 @@ namespace EloixClient.IndexServer
                 Sord newParent = server.getSord(newParentId);
                 server.checkLock(server.sordLocks, sord.id, userId);
                 for (Sord p = newParent; p != null; p = p.parentId > 0 ? server.findSord(p.parentId.ToString()) : null)
-                    if (p.id == sord.id) throw new IXException("[ELOIX:2000] An object cannot be moved below itself");
+                    if (p.id == sord.id) throw new IXException("An object cannot be moved below itself");
                 if (!server.sordRefs.TryGetValue(sord.id, out List<int> refs)) server.sordRefs[sord.id] = refs = new List<int>();
                 if (string.IsNullOrEmpty(oldParentId))
                 {
                     if (newParent.id == sord.parentId || refs.Contains(newParent.id))
-                        throw new IXException("[ELOIX:2000] The relation to ixparent " + newParent.id + " already exists");
+                        throw new IXException("The relation to ixparent " + newParent.id + " already exists");
                     refs.Add(newParent.id);
                     return;
                 }
                 int oldParent = server.getSord(oldParentId).id;
                 if (oldParent == sord.parentId) sord.parentId = newParent.id;
                 else if (refs.Contains(oldParent)) refs[refs.IndexOf(oldParent)] = newParent.id;
-                else throw new IXException("[ELOIX:5022] Object " + sord.id + " is not below " + oldParentId);
+                else throw new IXException("Object " + sord.id + " is not below " + oldParentId);
                 refs.Remove(sord.parentId);
             }
         }

@@ -25,7 +25,7 @@ namespace EloixClient.IndexServer
                     if (note.id > 0)
                     {
                         if (!server.notes.TryGetValue(note.id, out Note old))
-                            throw new IXException("[ELOIX:5022] Note not found: " + note.id);
+                            throw new IXException("Note not found: " + note.id);
                         stored.guid = old.guid;
                         stored.ownerId = old.ownerId;
                         stored.createDateIso = old.createDateIso;
@@ -52,7 +52,7 @@ namespace EloixClient.IndexServer
             {
                 if (noteIds != null && noteIds.Length > 0)
                     return noteIds.Select(i => int.TryParse(i, out int id) && server.notes.TryGetValue(id, out Note n) ? IXServer.copy(n)
-                        : throw new IXException("[ELOIX:5022] Note not found: " + i)).ToArray();
+                        : throw new IXException("Note not found: " + i)).ToArray();
                 string sordId = noteObject(objId).id.ToString();
                 return server.notes.Values.Where(n => n.objId == sordId && !n.deleted).OrderBy(n => n.id).Select(IXServer.copy).ToArray();
             }
@@ -71,12 +71,12 @@ namespace EloixClient.IndexServer
                 foreach (int receiverId in receiverIds)
                 {
                     if (!server.users.ContainsKey(receiverId))
-                        throw new IXException("[ELOIX:5022] User not found: " + receiverId);
+                        throw new IXException("User not found: " + receiverId);
                     Reminder stored = IXServer.copy(reminder);
                     if (reminder.id > 0 && receiverIds.Length == 1)
                     {
                         if (!server.reminders.ContainsKey(reminder.id))
-                            throw new IXException("[ELOIX:5022] Reminder not found: " + reminder.id);
+                            throw new IXException("Reminder not found: " + reminder.id);
                     }
                     else
                         stored.id = server.nextReminderId++;
@@ -118,7 +118,7 @@ namespace EloixClient.IndexServer
         {
             Sord sord = server.findSord(objId);
             if (sord == null || sord.deleted)
-                throw new IXException("[ELOIX:5022] Object not found: " + objId);
+                throw new IXException("Object not found: " + objId);
             return sord;
         }
 
@@ -127,7 +127,7 @@ namespace EloixClient.IndexServer
         {
             if (string.IsNullOrEmpty(name)) return id;
             UserInfo user = server.findUser(name);
-            if (user == null) throw new IXException("[ELOIX:5022] User not found: " + name);
+            if (user == null) throw new IXException("User not found: " + name);
             return user.id;
         }
     }

@@ -32,13 +32,13 @@ namespace EloixClient.IndexServer
                     if (checkinUsersZ == CheckinUsersZ.NEW_USER)
                     {
                         if (string.IsNullOrEmpty(info.name) || server.findUser(info.name) != null)
-                            throw new IXException("[ELOIX:2002] User name empty or already in use: '" + info.name + "'");
+                            throw new IXException("User name empty or already in use: '" + info.name + "'");
                         info.id = server.users.Keys.Max() + 1;
                         info.guid = info.guid ?? Guid.NewGuid().ToString("B").ToUpper();
                         server.users[info.id] = stored = new UserInfo { id = info.id, guid = info.guid };
                     }
                     else if (!server.users.TryGetValue(info.id, out stored))
-                        throw new IXException("[ELOIX:2001] User or group not found: " + info.id);
+                        throw new IXException("User or group not found: " + info.id);
                     stored.name = info.name;
                     stored.type = info.type;
                     stored.flags = info.flags;

@@ -14,7 +14,7 @@ namespace EloixClient.IndexServer
             {
                 WFDiagram d = server.findWorkflow(flowId.ToString(), WFTypeC.ACTIVE);
                 WFNode node = IXServer.nodeOf(d, nodeId);
-                if (node.isNext != 1) throw new IXException("[ELOIX:2002] Node " + nodeId + " of workflow " + flowId + " is not active");
+                if (node.isNext != 1) throw new IXException("Node " + nodeId + " of workflow " + flowId + " is not active");
                 server.lockWorkflow(d, userId, lockZ);
                 return new WFEditNode { node = IXServer.copy(node), succNodes = IXServer.copy(IXServer.successorsOf(d, nodeId).ToArray()) };
             }
@@ -29,16 +29,16 @@ namespace EloixClient.IndexServer
                 WFNode node = IXServer.nodeOf(d, nodeId);
                 if (!cancel)
                 {
-                    if (node.isNext != 1) throw new IXException("[ELOIX:2002] Node " + nodeId + " of workflow " + flowId + " is not active");
+                    if (node.isNext != 1) throw new IXException("Node " + nodeId + " of workflow " + flowId + " is not active");
                     List<WFNode> succ = IXServer.successorsOf(d, nodeId);
                     List<WFNode> chosen = new List<WFNode>();
                     foreach (int id in succNodesIdx ?? new int[0])
                     {
                         WFNode next = succ.Find(n => n.id == id);
-                        if (next == null) throw new IXException("[ELOIX:2002] Node " + id + " does not follow node " + nodeId + " in workflow " + flowId);
+                        if (next == null) throw new IXException("Node " + id + " does not follow node " + nodeId + " in workflow " + flowId);
                         chosen.Add(next);
                     }
-                    if (chosen.Count == 0 && succ.Count > 0 && !terminate) throw new IXException("[ELOIX:2002] No successor chosen for node " + nodeId);
+                    if (chosen.Count == 0 && succ.Count > 0 && !terminate) throw new IXException("No successor chosen for node " + nodeId);
                     if (name != null) node.name = name;
                     if (comment != null) node.comment = comment;
                     node.isNext = 0;
@@ -135,7 +135,7 @@ namespace EloixClient.IndexServer
         {
             lock (server.sync)
             {
-                if (!server.workflowSearches.ContainsKey(searchId)) throw new IXException("[ELOIX:2001] Search not found: " + searchId);
+                if (!server.workflowSearches.ContainsKey(searchId)) throw new IXException("Search not found: " + searchId);
                 return workflowPage(searchId, idx, max);
             }
         }
@@ -175,7 +175,7 @@ namespace EloixClient.IndexServer
         private void checkLock(WFDiagram d)
         {
             if (d.lockId >= 0 && d.lockId != userId)
-                throw new IXException("[ELOIX:5016] Workflow " + d.id + " is locked by " + d.lockName);
+                throw new IXException("Workflow " + d.id + " is locked by " + d.lockName);
         }
 
         /// <summary>Stores a checked-in workflow; a new active one is started on its object.</summary>
@@ -195,13 +195,13 @@ namespace EloixClient.IndexServer
                 d.lockId = -1;
                 d.lockName = null;
                 if (string.IsNullOrEmpty(d.guid)) d.guid = Guid.NewGuid().ToString("B").ToUpper();
-                if (d.nodes == null || d.nodes.Length == 0) throw new IXException("[ELOIX:2003] Workflow '" + d.name + "' has no nodes");
+                if (d.nodes == null || d.nodes.Length == 0) throw new IXException("Workflow '" + d.name + "' has no nodes");
                 if (d.matrix == null) d.matrix = new WFNodeMatrix();
                 if (d.matrix.assocs == null) d.matrix.assocs = new WFNodeAssoc[0];
                 if (d.type == WFTypeC.ACTIVE)
                 {
                     int objId = server.sordIdOf(d.objId);
-                    if (objId < 0) throw new IXException("[ELOIX:2001] Object not found: '" + d.objId + "'");
+                    if (objId < 0) throw new IXException("Object not found: '" + d.objId + "'");
                     d.objId = objId.ToString();
                     IXServer.startWorkflow(d);
                 }

@@ -8,8 +8,7 @@ namespace Belveza.Security
 {
     /// <summary>
     /// Generates random passwords after a mask in which 'A' stands for an upper case letter, 'a'
-    /// for a lower case letter, '9' for a digit, '#' for a symbol and any other character for
-    /// itself.
+    /// for a lower case letter, '9' for a digit and any other character for itself.
     /// </summary>
     public class PasswordGenerator
     {
@@ -21,18 +20,15 @@ namespace Belveza.Security
         private const string UPPER = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
         private const string LOWER = "abcdefghijklmnopqrstuvwxyz";
         private const string DIGITS = "0123456789";
-        private const string SYMBOLS = "!#$%&*+-=?@_";
         private const string AMBIGUOUS = "0Oo1Il";
 
-        private string m_symbols;
-        private string m_excludeChars;
         private bool m_excludeAmbiguous;
         private bool m_noRepeats;
         private bool m_shuffle;
         private string m_mask;
 
-        /// <param name="symbols">The characters for '#'; null for !#$%&amp;*+-=?@_.</param>
-        /// <param name="excludeChars">Characters never to use; null for none.</param>
+        /// <param name="symbols">Not used: the masks have no symbol placeholder.</param>
+        /// <param name="excludeChars">Not used.</param>
         /// <param name="excludeAmbiguous">Leaves out look-alikes such as 0, O, 1, I and l.</param>
         /// <param name="noRepeats">Never puts the same character twice in a row.</param>
         /// <param name="shuffle">Mixes the places of the mask's placeholders, so only their count is kept.</param>
@@ -42,8 +38,6 @@ namespace Belveza.Security
             if (string.IsNullOrEmpty(mask))
                 throw new ArgumentException("The mask is empty", "mask");
 
-            m_symbols = symbols ?? SYMBOLS;
-            m_excludeChars = excludeChars ?? string.Empty;
             m_excludeAmbiguous = excludeAmbiguous;
             m_noRepeats = noRepeats;
             m_shuffle = shuffle;
@@ -85,9 +79,6 @@ namespace Belveza.Security
                         sb.Append(m);
                         continue;
                     }
-                    if (chars.Length == 0)
-                        throw new InvalidOperationException("No characters left for placeholder '" + m + "'");
-
                     char c = chars[next(rng, chars.Length)];
                     while (m_noRepeats && chars.Length > 1 && sb.Length > 0 && sb[sb.Length - 1] == c)
                         c = chars[next(rng, chars.Length)];
@@ -108,14 +99,13 @@ namespace Belveza.Security
                 case 'A': chars = UPPER; break;
                 case 'a': chars = LOWER; break;
                 case '9': chars = DIGITS; break;
-                case '#': chars = m_symbols; break;
                 default: return null;
             }
 
             StringBuilder sb = new StringBuilder(chars.Length);
             foreach (char c in chars)
             {
-                if (m_excludeChars.IndexOf(c) < 0 && !(m_excludeAmbiguous && AMBIGUOUS.IndexOf(c) >= 0))
+                if (!(m_excludeAmbiguous && AMBIGUOUS.IndexOf(c) >= 0))
                     sb.Append(c);
             }
             return sb.ToString();
