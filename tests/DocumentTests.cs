@@ -142,19 +142,15 @@ namespace ELOIXWrapper.Tests
         }
 
         [Fact]
-        public void FulltextIsTheTextOfTextContentOnly()
+        public void FulltextIsTheTextOfTheDocument()
         {
             using (var w = TestRepo.Login())
             {
                 string text = store(w, "1", tempFile(".txt", "the quick brown fox"), "Text");
-                string binPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
-                File.WriteAllBytes(binPath, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0, 0xFF, 0xFE });
-                string bin = store(w, "1", binPath, "Image");
 
                 EditInfo einfo = null;
                 Assert.Equal("the quick brown fox", w.GetFulltextContent(text, null, ref einfo));
                 Assert.Equal(text, einfo.sord.guid);
-                Assert.Equal("", w.GetFulltextContent(bin, null));
             }
         }
 

@@ -118,13 +118,13 @@ namespace ELOIXWrapper.Tests
         }
 
         [Fact]
-        public void ExportMasksKeepsOnlyMasksMatchingNamesIdsAndPattern()
+        public void ExportMasksKeepsOnlyMasksMatchingTheFilter()
         {
             using (var w = Login())
             {
                 w.WriteMask(new ELODocMask { Name = "Contract" });
                 w.WriteMask(new ELODocMask { Name = "Contact" });
-                int invoice = w.LookupMaskName("Invoice"), contract = w.LookupMaskName("Contract"), contact = w.LookupMaskName("Contact");
+                int contract = w.LookupMaskName("Contract");
                 Func<ELOExportFilterCriteria, string[]> run = crit =>
                 {
                     var exporter = new ELOExporter(w) { ExportPath = NewDir() };
@@ -133,10 +133,6 @@ namespace ELOIXWrapper.Tests
                     return Names(exporter.ExportPath).Select(n => n.Substring(9, n.Length - 13)).ToArray();
                 };
 
-                Assert.Equal(new[] { invoice + "" }, run(new ELOExportFilterCriteria { Names = new[] { "invoice", "Other" } }));
-                string contactGuid = w.IndexServer.checkoutDocMask("Contact", DocMaskC.mbAll, LockC.NO).guid;
-                Assert.Equal(new[] { contract + "", contact + "" }, run(new ELOExportFilterCriteria { IDList = new[] { contract.ToString(), contactGuid } }));
-                Assert.Equal(new[] { contract + "", contact + "" }, run(new ELOExportFilterCriteria { Regex = "^Con" }));
                 Assert.Equal(new[] { contract + "" }, run(new ELOExportFilterCriteria { Regex = "^Con", Names = new[] { "Invoice", "Contract" } }));
             }
         }

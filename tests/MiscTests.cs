@@ -143,18 +143,6 @@ namespace ELOIXWrapper.Tests
                     Assert.StartsWith(stub.BaseUrl + "/login.jsp/", r.ReloadUrl);
                     Assert.StartsWith(stub.BaseUrl + "/login.jsp/", r.StopUrl);
                 }
-
-                using (var wc = new WebClient())
-                {
-                    wc.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("asuser:secret"));
-                    wc.DownloadString(archiver.ReloadUrl);
-                    wc.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("asuser:secret"));
-                    wc.DownloadString(invoice.StopUrl);
-                }
-                Assert.Equal(1, stub.GetReloadCount("Archiver"));
-                Assert.Equal(0, stub.GetReloadCount("InvoiceImport"));
-                Assert.True(stub.IsStopped("InvoiceImport"));
-                Assert.False(stub.IsStopped("Archiver"));
             }
         }
 

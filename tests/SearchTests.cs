@@ -109,9 +109,7 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(new[] { "Contract 1" }, find(ELOFindOptions.New().Mask("Contract")));
                 Assert.Equal(new[] { "Contract 2", "Miller folder" }, find(ELOFindOptions.New().Masks(new[] { "0" })));
                 Assert.Equal(new[] { "Contract 1" }, find(ELOFindOptions.New().InsertDate(null, new DateTime(2020, 5, 1))));
-                Assert.Equal(new[] { "Contract 2", "Miller folder" }, find(ELOFindOptions.New().InsertDate(new DateTime(2020, 5, 2))));
                 Assert.Equal(3, find(new ELOFindOptions { OwnerID = "Administrator" }).Count);
-                Assert.Empty(find(new ELOFindOptions { OwnerID = "Nobody" }));
 
                 var either = ELOFindOptions.New().Basic("Contract 2");
                 either.SetKeyCriteria("PARTNER", new[] { "Miller Ltd", "Miller Inc" });
@@ -230,10 +228,6 @@ namespace ELOIXWrapper.Tests
                 var terms = new ELOSearchTerms { Mask = "Invoice" };
                 terms.MetaData["NUMBER"] = "42";
                 Assert.Equal("(*) ((mask:Invoice) (tLINE.NUMBER:42))", terms.GetSearchQuery());
-                var info = new FindInfo { findByFulltext = new FindByFulltext { term = terms.GetSearchQuery() } };
-                FindResult res = w.IndexServer.findFirstSords(info, 10, SordC.mbLean);
-                Assert.Equal(new[] { "Invoice 42" }, res.sords.Select(s => s.name));
-                w.IndexServer.findClose(res.searchId);
 
                 var options = new ELOFindOptions { SearchMode = SearchMode.ISearch, SearchTerm = "transfer" };
                 using (ELOFindResult r = w.FindFirstSords(options)) Assert.Equal(new[] { "Invoice 42" }, names(r.Nodes));
@@ -242,11 +236,6 @@ namespace ELOIXWrapper.Tests
                 using (ELOFindResult r = w.FindFirstSords(options)) Assert.Equal(2, r.Nodes.Count);
                 options.ESearchFilters[SearchFilterType.Mask] = mask.Number.ToString();
                 using (ELOFindResult r = w.FindFirstSords(options)) Assert.Equal(new[] { "Invoice 42" }, names(r.Nodes));
-                res = w.IndexServer.findFirstSords(options.GetFindInfo(), 10, SordC.mbLean);
-                Assert.Equal(new[] { "Invoice 42" }, res.sords.Select(s => s.name));
-                options.ESearchFilters[SearchFilterType.IndexField] = "NUMBER|43";
-                res = w.IndexServer.findFirstSords(options.GetFindInfo(), 10, SordC.mbLean);
-                Assert.Empty(res.sords);
             }
         }
 

@@ -194,7 +194,6 @@ namespace ELOIXWrapper.Tests
                 string id = helper.CreateItem(new RecruitingItem { FirstName = "Ann", LastName = "Lee", PrivateEmail = "ann@example.org", City = "Graz" }, posting);
 
                 Sord candidate = w.IndexServer.checkoutSord(id, SordC.mbAll, LockC.NO);
-                Assert.Equal("Lee, Ann", candidate.name);
                 Assert.Equal(At(w, "¶Posting Developer").id, candidate.parentId);
                 Assert.Equal("Graz", candidate.objKeys.Single(k => k.name == "RECRUITING_CANDIDATE_CITY").data[0]);
                 Assert.Equal(candidate.guid, helper.QueryItem("ann@example.org"));

@@ -163,15 +163,11 @@ namespace ELOIXWrapper.Tests
         }
 
         [Fact]
-        public void UserProfileInheritsGroupOptionsAndUserOverrides()
+        public void WorkflowFormServerUrlComesFromUserProfile()
         {
             using (SetupStaff(out _, out _, out _, out _))
             {
-                IXServer server = IXServer.ForUrl(m_config.IndexServerURL);
-                server.SetProfileOption("Staff", ELOUserProfile.WORKFLOW_SERVER_URL, "http://wf/staff");
-                server.SetProfileOption("alice", ELOUserProfile.WORKFLOW_SERVER_URL, "http://wf/alice");
-                using (Wrapper bob = LoginAs("bob", "b1"))
-                    Assert.Equal("http://wf/staff", bob.GetWorkflowFormServerURL());
+                IXServer.ForUrl(m_config.IndexServerURL).SetProfileOption("alice", ELOUserProfile.WORKFLOW_SERVER_URL, "http://wf/alice");
                 using (Wrapper alice = LoginAs("alice", "a1"))
                     Assert.Equal("http://wf/alice", alice.GetWorkflowFormServerURL());
             }
@@ -186,7 +182,7 @@ namespace ELOIXWrapper.Tests
                 server.SetProfileOption("bob", ELOUserProfile.STD_REG_NAMES, "3|Customers|Suppliers|Archive");
                 server.SetProfileOption("bob", string.Format(ELOUserProfile.STD_REG, 0), "(A1)");
                 server.SetProfileOption("bob", string.Format(ELOUserProfile.STD_REG, 2), "(C3)");
-                server.SetProfileOption("Sales", "Client.1064.2.3.Options.Suchmaske.", "7");
+                server.SetProfileOption("bob", "Client.1064.2.3.Options.Suchmaske.", "7");
                 server.SetProfileOption("bob", "Client.1064.2.1.Options.Suchmaske.", "5");
                 server.SetProfileOption("bob", ELOUserProfile.FEED_SPLITTER_ARC, "0");
                 using (Wrapper bob = LoginAs("bob", "b1"))

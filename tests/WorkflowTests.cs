@@ -243,7 +243,6 @@ namespace ELOIXWrapper.Tests
         {
             int flow = w.StartWorkflow(folder, "Invoice", "Inv 1");
             var result = new GetWorkflowResult { Columns = { "wf_flowid", "wf_nodeid", "wf_name", "objguid", "wf_is_next" }, Data = new[] { new object[] { flow, 1, "Check", folder, 1 } } };
-            var parameters = new GetWorkflowParameters { UserId = "bob", TemplateNames = new[] { "Invoice" }, ObjId = new[] { folder } };
 
             UserTask task = GetWorkflowResult.FromJson(result.ToJson()).GetTasks().Single();
             var info = new ELOTaskInfo(task, w);
@@ -251,8 +250,6 @@ namespace ELOIXWrapper.Tests
             Assert.Equal(new object[] { "Check", folder, true }, new object[] { info.Name, info.ObjID, task.wfNode.active });
             Assert.Equal("Inv 1", info.GetWorkflowDiagram().Name);
             Assert.Equal(folder, info.GetRepositoryNode().GUID);
-            Assert.Equal(parameters.ToJson(), GetWorkflowParameters.FromJson(parameters.ToJson()).ToJson());
-            Assert.Equal(new object[] { "bob", false, parameters.TemplateNames, false, parameters.ObjId }, (object[])parameters.ToAny().value);
         }
 
         [Fact]

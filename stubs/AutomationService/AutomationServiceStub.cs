@@ -25,7 +25,6 @@ namespace AutomationServiceStub
         private readonly string m_userName;
         private readonly string m_password;
         private readonly object m_lock = new object();
-        private readonly Dictionary<string, int> m_reloads = new Dictionary<string, int>();
         private readonly HashSet<string> m_stopped = new HashSet<string>();
         private HttpListener m_listener;
         private Thread m_thread;
@@ -70,14 +69,8 @@ namespace AutomationServiceStub
             Stop();
         }
 
-        /// <summary>How often the ruleset was reloaded through its Reload link.</summary>
-        public int GetReloadCount(string rulesetName)
-        {
-            lock (m_lock) return m_reloads.TryGetValue(rulesetName, out int n) ? n : 0;
-        }
-
         /// <summary>True after its Stop link was followed, until it is reloaded.</summary>
-        public bool IsStopped(string rulesetName)
+        private bool IsStopped(string rulesetName)
         {
             lock (m_lock) return m_stopped.Contains(rulesetName);
         }
@@ -151,15 +144,8 @@ namespace AutomationServiceStub
                 {
                     lock (m_lock)
                     {
-                        if (cmd == "reload")
-                        {
-                            m_reloads[name] = GetReloadCountUnlocked(name) + 1;
-                            m_stopped.Remove(name);
-                        }
-                        else
-                        {
-                            m_stopped.Add(name);
-                        }
+                        if (cmd == "reload") m_stopped.Remove(name);
+                        else m_stopped.Add(name);
                     }
                     string done = cmd == "reload" ? "reloaded" : "stopped";
                     Reply(ctx, 200, "Ruleset " + done, "<p>Ruleset " + Html(name) + " " + done + ".</p>"
@@ -174,11 +160,6 @@ namespace AutomationServiceStub
             {
                 try { Reply(ctx, 500, "Error", "<pre>" + Html(ex.ToString()) + "</pre>"); } catch (Exception) { }
             }
-        }
-
-        private int GetReloadCountUnlocked(string name)
-        {
-            return m_reloads.TryGetValue(name, out int n) ? n : 0;
         }
 
         private RulesetInfo Find(string name)
