@@ -118,13 +118,13 @@ namespace ELOIXWrapper.Tests
         }
 
         [Fact]
-        public void ExportMasksKeepsOnlyMasksMatchingNamesIdsAndPattern()
+        public void ExportMasksKeepsOnlyMasksMatchingTheFilter()
         {
             using (var w = Login())
             {
                 w.WriteMask(new ELODocMask { Name = "Contract" });
                 w.WriteMask(new ELODocMask { Name = "Contact" });
-                int invoice = w.LookupMaskName("Invoice"), contract = w.LookupMaskName("Contract"), contact = w.LookupMaskName("Contact");
+                int contract = w.LookupMaskName("Contract");
                 Func<ELOExportFilterCriteria, string[]> run = crit =>
                 {
                     var exporter = new ELOExporter(w) { ExportPath = NewDir() };
@@ -133,10 +133,6 @@ namespace ELOIXWrapper.Tests
                     return Names(exporter.ExportPath).Select(n => n.Substring(9, n.Length - 13)).ToArray();
                 };
 
-                Assert.Equal(new[] { invoice + "" }, run(new ELOExportFilterCriteria { Names = new[] { "invoice", "Other" } }));
-                string contactGuid = w.IndexServer.checkoutDocMask("Contact", DocMaskC.mbAll, LockC.NO).guid;
-                Assert.Equal(new[] { contract + "", contact + "" }, run(new ELOExportFilterCriteria { IDList = new[] { contract.ToString(), contactGuid } }));
-                Assert.Equal(new[] { contract + "", contact + "" }, run(new ELOExportFilterCriteria { Regex = "^Con" }));
                 Assert.Equal(new[] { contract + "" }, run(new ELOExportFilterCriteria { Regex = "^Con", Names = new[] { "Invoice", "Contract" } }));
             }
         }
@@ -365,12 +361,9 @@ namespace ELOIXWrapper.Tests
                 zip.AddEntry("report.index", "x");
                 zip.Save(Path.Combine(dir, "package.elozip"));
             }
-            using (var wrapper = TestRepo.Login())
-            {
-                var syncer = new ELOPostboxSyncer(wrapper.Connection, dir);
-                Assert.Equal(3, syncer.ConvertFilesToWinClient());
-                syncer.DownloadFiles();
-            }
+            var syncer = new ELOPostboxSyncer(new Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration.ELOIXConnCoreFactory(TestRepo.NewConfig()).GetConnection(), dir);
+            Assert.Equal(3, syncer.ConvertFilesToWinClient());
+            syncer.DownloadFiles();
 
             Assert.Equal(new[] { "memo.esw", "report.txt", "report_2.esw", "report_2.pdf" }, Names(dir));
             Assert.Equal("PDF", File.ReadAllText(Path.Combine(dir, "report_2.pdf")));

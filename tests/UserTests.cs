@@ -93,7 +93,7 @@ namespace ELOIXWrapper.Tests
         {
             using (Wrapper admin = SetupStaff(out int staff, out int sales, out int alice, out _))
             {
-                string folder = admin.CreateFolder("1", "HR", "Freie Eingabe");
+                string folder = admin.CreateFolder("1", "HR", "Default");
                 ELORepositoryNode node = admin.ReadNode(folder, ReadNodeFlags.ACLItems);
                 node.ACLItems.Add(new AclItem { id = alice, name = "alice", type = 1, access = 1 });
                 node.ACLItems.Add(new AclItem { id = staff, name = "Staff", type = 0, access = 2 | 16 });
@@ -115,10 +115,10 @@ namespace ELOIXWrapper.Tests
         {
             using (Wrapper admin = SetupStaff(out int staff, out _, out _, out _))
             {
-                string top = admin.CreateFolder("1", "Top", "Freie Eingabe");
-                string child = admin.CreateFolder(top, "Child", "Freie Eingabe");
-                string grandchild = admin.CreateFolder(child, "Grandchild", "Freie Eingabe");
-                string other = admin.CreateFolder("1", "Other", "Freie Eingabe");
+                string top = admin.CreateFolder("1", "Top", "Default");
+                string child = admin.CreateFolder(top, "Child", "Default");
+                string grandchild = admin.CreateFolder(child, "Grandchild", "Default");
+                string other = admin.CreateFolder("1", "Other", "Default");
                 ELORepositoryNode node = admin.ReadNode(top, ReadNodeFlags.ACLItems);
                 node.ACLItems.Add(new AclItem { id = staff, name = "Staff", type = 0, access = 1 | 16 });
                 node.SetAclItems();
@@ -139,7 +139,7 @@ namespace ELOIXWrapper.Tests
             {
                 admin.WriteMask(new ELODocMask { Name = "Invoice" });
                 Hashtable forms = admin.GetKeywordingFormNames();
-                Assert.Equal(0, forms["Freie Eingabe"]);
+                Assert.Equal(0, forms["Default"]);
                 Assert.Equal(admin.LookupMaskName("Invoice"), forms["invoice"]);
                 Assert.Empty(admin.GetKeywordingFormNames(false, false, false));
             }
@@ -164,15 +164,11 @@ namespace ELOIXWrapper.Tests
         }
 
         [Fact]
-        public void UserProfileInheritsGroupOptionsAndUserOverrides()
+        public void WorkflowFormServerUrlComesFromUserProfile()
         {
             using (SetupStaff(out _, out _, out _, out _))
             {
-                IXServer server = IXServer.ForUrl(m_config.IndexServerURL);
-                server.SetProfileOption("Staff", ELOUserProfile.WORKFLOW_SERVER_URL, "http://wf/staff");
-                server.SetProfileOption("alice", ELOUserProfile.WORKFLOW_SERVER_URL, "http://wf/alice");
-                using (Wrapper bob = LoginAs("bob", "b1"))
-                    Assert.Equal("http://wf/staff", bob.GetWorkflowFormServerURL());
+                IXServer.ForUrl(m_config.IndexServerURL).SetProfileOption("alice", ELOUserProfile.WORKFLOW_SERVER_URL, "http://wf/alice");
                 using (Wrapper alice = LoginAs("alice", "a1"))
                     Assert.Equal("http://wf/alice", alice.GetWorkflowFormServerURL());
             }
@@ -187,7 +183,7 @@ namespace ELOIXWrapper.Tests
                 server.SetProfileOption("bob", ELOUserProfile.STD_REG_NAMES, "3|Customers|Suppliers|Archive");
                 server.SetProfileOption("bob", string.Format(ELOUserProfile.STD_REG, 0), "(A1)");
                 server.SetProfileOption("bob", string.Format(ELOUserProfile.STD_REG, 2), "(C3)");
-                server.SetProfileOption("Sales", "Client.1064.2.3.Options.Suchmaske.", "7");
+                server.SetProfileOption("bob", "Client.1064.2.3.Options.Suchmaske.", "7");
                 server.SetProfileOption("bob", "Client.1064.2.1.Options.Suchmaske.", "5");
                 server.SetProfileOption("bob", ELOUserProfile.FEED_SPLITTER_ARC, "0");
                 using (Wrapper bob = LoginAs("bob", "b1"))

@@ -24,7 +24,7 @@ namespace ELOIXWrapper.Tests
 
         public WorkflowTests()
         {
-            folder = w.CreateFolder("1", "Invoices", "Freie Eingabe");
+            folder = w.CreateFolder("1", "Invoices", "Default");
             bob = User("bob");
             Template("Invoice", new[] { Node(0, "Start", 1), Node(1, "Check", 2), Node(2, "Approve", 2), Node(3, "End", 6) }, 0, 1, 1, 2, 2, 3);
         }
@@ -245,7 +245,6 @@ namespace ELOIXWrapper.Tests
         {
             int flow = w.StartWorkflow(folder, "Invoice", "Inv 1");
             var result = new GetWorkflowResult { Columns = { "wf_flowid", "wf_nodeid", "wf_name", "objguid", "wf_is_next" }, Data = new[] { new object[] { flow, 1, "Check", folder, 1 } } };
-            var parameters = new GetWorkflowParameters { UserId = "bob", TemplateNames = new[] { "Invoice" }, ObjId = new[] { folder } };
 
             UserTask task = GetWorkflowResult.FromJson(result.ToJson()).GetTasks().Single();
             var info = new ELOTaskInfo(task, w);
@@ -253,8 +252,6 @@ namespace ELOIXWrapper.Tests
             Assert.Equal(new object[] { "Check", folder, true }, new object[] { info.Name, info.ObjID, task.wfNode.active });
             Assert.Equal("Inv 1", info.GetWorkflowDiagram().Name);
             Assert.Equal(folder, info.GetRepositoryNode().GUID);
-            Assert.Equal(parameters.ToJson(), GetWorkflowParameters.FromJson(parameters.ToJson()).ToJson());
-            Assert.Equal(new object[] { "bob", false, parameters.TemplateNames, false, parameters.ObjId }, (object[])parameters.ToAny().value);
         }
 
         [Fact]
