@@ -57,9 +57,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 				if (ctx.MaskTranslations != null && ctx.MaskTranslations.Count > 0) {
 					if (ctx.MaskTranslations.ContainsKey(mdSrc.GUID) || ctx.MaskTranslations.ContainsKey(mdSrc.Name)) {
 						if (ctx.MaskTranslations.ContainsKey(mdSrc.GUID)) {
-							mdMapped = this.MaskCache[mdSrc.GUID];
+							mdMapped = targetWrapper.MaskCache[ctx.MaskTranslations[mdSrc.GUID]];
 						} else {
-							mdMapped = this.MaskCache[mdSrc.Name];
+							mdMapped = targetWrapper.MaskCache[ctx.MaskTranslations[mdSrc.Name]];
 						}
 					} else if (ctx.MaskTranslations.ContainsKey("*")) {
 						mdMapped = targetWrapper.MaskCache[ctx.MaskTranslations["*"]];
@@ -264,16 +264,13 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 		/// <returns>ELOTransportFolderResult.</returns>
 		public ELOTransportFolderResult TransportFolder(string sourceId, string targetId, ELOIXWrapper targetWrapper, ELOTransportFolderResult resFolder = null, ELOTransportContext ctx = null) {
 			// prepare contexts
+			if (ctx == null) { ctx = new ELOTransportContext(this, targetWrapper); }
 			EditInfoZ _ez = new EditInfoZ(EditInfoC.mbSordDoc.bset, new SordZ(EditInfoC.mbSordDoc.sordZ.bset | 2097152L));
 			// check for existing result folder
 			bool newResFolder = false;
 			bool restoreDeleted = false;
 			if (ctx != null && ctx.RestoreDeleted) { restoreDeleted = true; }
 			if (resFolder == null) { resFolder = new ELOTransportFolderResult(); newResFolder = true; }
-			// checkout target folder
-			EditInfo einfoTargetFolder = targetWrapper.IndexServer.checkoutSord(targetId, _ez, LockC.YES);
-			// transport new folder
-			this.TransportObject(sourceId, targetWrapper, einfoTargetFolder, true, null, ctx);
 			Dictionary<string, string> subfolders = new Dictionary<string, string>();
 			// init list with Sord and SordId pairs
 			int dstTargetFolderId = 0;
@@ -294,6 +291,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 					targetId = dstTargetFolderId.ToString();
 				} // if not in form of ARCPATH:/...
 			} // check
+			// checkout target folder
+			EditInfo einfoTargetFolder = targetWrapper.IndexServer.checkoutSord(targetId, _ez, LockC.YES);
+			// transport new folder
+			this.TransportObject(sourceId, targetWrapper, einfoTargetFolder, true, null, ctx);
 			int chunkSize = 50000;
 			List<Sord> srcResult = null;
 			List<Sord> dstResult = null;
@@ -488,6 +489,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 			// check if workflow already exists ...
 			try {
 				dstTmpl = dest.checkoutWorkflowTemplate(srcTmpl.guid, null, WFDiagramC.mbAll, LockC.YES);
+				lData = LockC.YES;
 			} catch (Exception) {
 				dstTmpl = dest.createWorkFlow(srcTmpl.name, WFTypeC.TEMPLATE);
 			}

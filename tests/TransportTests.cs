@@ -141,6 +141,40 @@ namespace ELOIXWrapper.Tests
             Assert.Equal(TransportObjectResultCode.Error, missing.ResultCode);
             Assert.NotNull(missing.ExceptionMessage);
         }
+
+        [Fact]
+        public void TransportObjectMapsMaskAndUnknownOwnerOntoTheTarget()
+        {
+            var mask = new ELODocMask { Name = "Agreement" };
+            mask.Lines.AddLine("NUMBER", "Number");
+            dst.WriteMask(mask);
+            UserInfo carol = src.IndexServer.createUser("0");
+            carol.name = "carol";
+            src.IndexServer.checkinUser(carol, CheckinUsersC.NEW_USER, LockC.NO);
+            UserInfo tina = dst.IndexServer.createUser("0");
+            tina.name = "tina";
+            tina.pwd = "pw";
+            dst.IndexServer.checkinUser(tina, CheckinUsersC.NEW_USER, LockC.NO);
+            ELOIXConfig config = dst.Config.Clone();
+            config.UserName = "tina";
+            config.Password = "pw";
+            string doc = Document("1", "Offer", "17", "v1");
+            Sord sord = src.IndexServer.checkoutSord(doc, SordC.mbAll, LockC.YES);
+            sord.ownerId = carol.id;
+            src.IndexServer.checkinSord(sord, SordC.mbAll, LockC.NO);
+            using (var asTina = TestRepo.Login(config))
+            {
+                foreach (string key in new[] { "Contract", src.MaskCache["Contract"].GUID })
+                {
+                    var ctx = new ELOTransportContext(src, asTina) { TranslateUsers = true };
+                    ctx.MaskTranslations[key] = "Agreement";
+                    var res = src.TransportObject(doc, asTina, null, false, "1", ctx);
+                    Ok(res);
+                    Assert.Equal("Agreement", dst.ReadNode(res.TargetObjectID).MaskName);
+                    Assert.Equal(tina.id, dst.ReadNode(res.TargetObjectID).OwnerId);
+                }
+            }
+        }
     }
 
     public class TransportFolderTests : TransportBase
@@ -194,6 +228,16 @@ namespace ELOIXWrapper.Tests
             Assert.All(again.ObjectResults, r => Assert.False(r.IsChanged));
             Assert.Equal(2, dst.ReadNode(target).ChildCount);
         }
+
+        [Fact]
+        public void TransportFolderWithoutContextCreatesItsTargetPath()
+        {
+            string projects = src.CreateFolder("1", "Projects", "Folder");
+            string year = src.CreateFolder(projects, "2024", "Folder");
+            var res = src.TransportFolder(projects, "ARCPATH:/Import/Projects", dst);
+            Assert.Equal(1, res.OkCount);
+            Assert.Equal("¶Import¶Projects", dst.GetArcPath(year, "¶", false));
+        }
     }
 
     public class TransportWorkflowTests
@@ -226,6 +270,7 @@ namespace ELOIXWrapper.Tests
 
                 int[] again = src.TransportWorkflow(main.ToString(), dst);
                 Assert.Equal(first[0], again[0]);
+                Assert.Equal(-1, dst.IndexServer.checkoutWorkflowTemplate(again[0].ToString(), null, WFDiagramC.mbAll, LockC.NO).lockId);
                 Assert.Equal(2, dst.IndexServer.checkoutUsers(null, CheckoutUsersC.ALL_USERS_RAW, LockC.NO).Length);
             }
         }

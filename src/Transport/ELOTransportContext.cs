@@ -216,7 +216,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Transport
                 }
                 else
                 {
-                        mapId = m_ixWrapperSrc.ActiveUserId;
+                        mapId = m_ixWrapperDst.ActiveUserId;
               }                
             }
 
