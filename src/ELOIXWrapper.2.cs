@@ -57,7 +57,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                             var ext = node.GetExtension();
                             if (string.Equals(ext, ".properties", StringComparison.OrdinalIgnoreCase))
                             {
-                                var lang = FormPropertiesFile.DetectLanguage(string.IsNullOrEmpty(node.FileName) ? node.ShortName : node.FileName);
+                                var lang = FormPropertiesFile.DetectLanguage(string.IsNullOrEmpty(node.FileName) ? node.ShortName + ext : node.FileName);
                                 var map = FormPropertiesFile.Parse(content);
                                 form.ApplyFieldLanguageCaptions(lang, map);
                                 continue;
@@ -88,7 +88,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                 var ext2 = txtNode.GetExtension();
                                 if (!string.Equals(ext2, ".properties", StringComparison.OrdinalIgnoreCase))
                                     continue;
-                                var lang = FormPropertiesFile.DetectLanguage(string.IsNullOrEmpty(txtNode.FileName) ? txtShort : txtNode.FileName);
+                                var lang = FormPropertiesFile.DetectLanguage(string.IsNullOrEmpty(txtNode.FileName) ? txtShort + ext2 : txtNode.FileName);
                                 var content = DownloadDocumentAsString(txtNode.GUID, Encoding.UTF8);
                                 var map = FormPropertiesFile.Parse(content);
                                 form.ApplyFieldLanguageCaptions(lang, map);
@@ -106,7 +106,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             {
                 throw new ArgumentException("Cannot find webform " + formName + " in repository");
             }
-            return form.IsValid ? form : null;
+            return form;
         }
 
         public string[] GetWebFormNames(string solutionName = null)

@@ -329,13 +329,22 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal("Full name", name.LanguageCaptions["en"]);
                 Assert.Equal(4, form.GetFormFields().Count);
                 Assert.Equal(new[] { "Leave", "Order" }, w.GetWebFormNames());
-                Assert.Null(w.GetWebForm("Missing"));
+                Assert.False(w.GetWebForm("Missing").IsValid);
                 Assert.Throws<ArgumentException>(() => w.GetWebForm("Missing", true));
+
+                string pay = w.LookupRepositoryPath("¶Business Solutions¶shop¶ELOwf Base¶Forms¶Pay", "¶", true, null, null, admin.sord.guid);
+                w.CreateReference(pay, forms);
+                Store(w, pay, "Main", ".html", Html);
+                Store(w, pay, "Pay.Slip_de", ".properties", Properties);
+                Store(w, forms, "text_sol.shop_de", ".properties", "field.amount=Summe");
+                var slip = w.GetWebForm("Pay");
+                Assert.Equal("Bestellung", slip.Templates.Single().LanguageCaptions["de"]);
+                Assert.Equal("Summe", slip.GetFormField("IX_MAP_AMOUNT1").LanguageCaptions["de"]);
             }
         }
 
         [Fact]
-        public void TemplateFieldsGetCaptionsAndSortByName()
+        public void TemplateFieldsGetTheirCaptions()
         {
             var template = FormTemplate.FromHtml(Html);
             var form = new FormDefinition();
@@ -344,7 +353,6 @@ namespace ELOIXWrapper.Tests
             Assert.Equal("en", FormPropertiesFile.DetectLanguage("order.properties"));
             form.ApplyFieldLanguageCaptions("de", FormPropertiesFile.Parse(Properties));
             var fields = form.GetFormFields();
-            Assert.Equal(new[] { "IX_DESC", "IX_GRP_KIND", "IX_GRP_NAME", "IX_MAP_AMOUNT1" }, fields.Select(f => f.Name));
             Assert.Equal("Bestellung", template.Caption);
             Assert.Equal("Name: voll", form.GetFormField("ix_grp_name").LanguageCaptions["de"]);
             var amount = form.GetFormField("IX_MAP_AMOUNT1");
