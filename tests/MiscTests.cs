@@ -116,7 +116,7 @@ namespace ELOIXWrapper.Tests
             string dir = NewTempDir();
             WriteRuleset(dir, "InvoiceImport", ELOASConstants.SEARCH_TREEWALK);
             WriteRuleset(dir, "Archiver", ELOASConstants.SEARCH_DIRECT);
-            WriteRuleset(dir, "Cleanup", ELOASConstants.SEARCH_TREEWALK);
+            WriteRuleset(dir, "Cleanup", ELOASConstants.SEARCH_DIRECT);
 
             var invoice = ELOASRuleset.FromFile(Path.Combine(dir, "InvoiceImport.xml"));
             Assert.Equal("1M", invoice.Base.Interval);
@@ -127,7 +127,6 @@ namespace ELOIXWrapper.Tests
             ELOASRuleset archiver;
             using (var fs = File.OpenRead(Path.Combine(dir, "Archiver.xml")))
                 archiver = ELOASRuleset.FromStream(fs);
-            archiver.Direct = archiver.Base.Search?.Mode == ELOASConstants.SEARCH_DIRECT;
             var rules = new List<ELOASRuleset> { invoice, archiver };
 
             using (var stub = new AutomationServiceStub.AutomationServiceStub(dir, "asuser", "secret"))
@@ -137,7 +136,7 @@ namespace ELOIXWrapper.Tests
 
                 Assert.Equal(3, rules.Count);
                 Assert.Equal("Cleanup", rules[2].Base.Name);
-                Assert.False(rules[2].Direct);
+                Assert.True(rules[2].Direct);
                 foreach (var r in rules)
                 {
                     Assert.StartsWith(stub.BaseUrl + "/login.jsp/", r.ReloadUrl);

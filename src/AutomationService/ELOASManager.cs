@@ -105,7 +105,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.AutomationService
                                 ELOASRuleset ruleset = rules.Where(i => i.Base != null && i.Base.Name == ruleName && i.Direct == bDirect).SingleOrDefault();
                                 if (ruleset == null)
                                 {
-                                    ruleset = new ELOASRuleset() { Base = new ELOASRulesetBase() { Name = ruleName } };
+                                    ruleset = new ELOASRuleset() { Base = new ELOASRulesetBase() { Name = ruleName }, Direct = bDirect };
                                     rules.Add(ruleset);
                                 }
 

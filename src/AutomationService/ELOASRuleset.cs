@@ -46,7 +46,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.AutomationService
         public static ELOASRuleset FromStream(Stream stm)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(ELOASRuleset));
-            return (ELOASRuleset)serializer.Deserialize(stm);
+            ELOASRuleset ruleset = (ELOASRuleset)serializer.Deserialize(stm);
+            ruleset.Direct = ruleset.Base?.Search?.Mode == ELOASConstants.SEARCH_DIRECT;
+            return ruleset;
         }
 
         public static ELOASRuleset FromFile(string fileName)
