@@ -720,7 +720,7 @@ namespace  Belveza.Runtime.Wrappers.ELOIndexServerBS
         {
           bret = true;
         }
-        else if (ParseGuid(svalue) != Guid.Empty)
+        else if (IsGUID(svalue))
         {
           bret = true;
         }

@@ -58,6 +58,7 @@ namespace ELOIXWrapper.Tests
             Assert.Equal("[\"x\",3,null]", list.ToJson());
             Assert.Equal("x;3;", list.ToString(";"));
             Assert.Equal("{\"a\":1,\"b\":\"c\"}", new SimpleParameterMap { { "a", 1 }, { "b", "c" } }.ToJson());
+            Assert.Equal("{\"a\":1}", new SimpleParameterMap { { "a", 1 } }.ToString());
 
             var wp = GetWorkflowParameters.FromJson(new GetWorkflowParameters { UserId = "5", IncludeGroups = true, ObjId = new[] { "9" } }.ToJson());
             Assert.Equal(new object[] { "5", true, null, false, new[] { "9" } }, (object[])wp.ToAny().value);
@@ -97,6 +98,7 @@ namespace ELOIXWrapper.Tests
             ChangeUserParameters cu = new ChangeUserParameters().FromJson("{\"FromWfTable\":\"T\",\"DefaultUser\":\"admin\"}");
             Assert.Equal("admin", cu.DefaultUser);
             Assert.Equal("T", cu.FromWfTable);
+            Assert.Equal(typeof(ChangeUserParameters), BusinessSolutionsWorkflowScripts.GetParametersType(BusinessSolutionsWorkflowScripts.CHANGE_USER));
 
             Assert.Equal("{\"SourceId\":\"(A)\",\"TargetId\":\"12\"}", new RFMoveObject { SourceId = "(A)", TargetId = "12" }.ToJson());
         }

@@ -247,10 +247,10 @@ namespace ELOIXWrapper.Tests
                 Assert.True(package.HasLevelId("(l2)") && !package.HasLevelId("(L3)"));
                 Assert.ThrowsAny<Exception>(() => package.GetLevelId("3"));
                 ELOAspect order = package.NewAspect("orders");
-                order.NewLine("item");
+                ELOAspectLine item = order.NewLine("item");
                 order.NewLine("qty", AspectLineType.Integer);
+                Assert.Same(item, order.NewLine("Item"));
                 Aspect aspect = (Aspect)order;
-                foreach (var line in order.Lines) aspect.lines[line.Key] = (AspectLine)line.Value;
                 order.Id = IXServer.ForUrl(config.IndexServerURL).DefineAspect(aspect);
                 Assert.Equal("shop.ORDERS", order.Name);
                 Assert.Equal("INSERT INTO asp_1(parentid,ITEM, QTY) VALUES (7, 'O''Neil', 3)", order.GetInsertStatment("7", new Dictionary<string, string> { { "ITEM", "O'Neil" }, { "QTY", "3" } }));
@@ -362,6 +362,7 @@ namespace ELOIXWrapper.Tests
             Assert.Equal("CUSTOMER_NAME", ELOTools.TranslateToEloFieldName("CustomerName"));
             Assert.Equal("CustomerName", ELOTools.TranslateToObjectPropertyName("CUSTOMER_NAME1"));
             Assert.True(ELOTools.IsGUID(ELOTools.NewGuid()) && !ELOTools.IsGUID("12"));
+            Assert.True(ELOTools.IsIDOrGUID("12") && ELOTools.IsIDOrGUID(ELOTools.NewGuid()) && !ELOTools.IsIDOrGUID("Invoices"));
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", ELOTools.MD5(new MemoryStream(Encoding.ASCII.GetBytes("abc"))));
             Assert.Equal("900150983CD24FB0D6963F7D28E17F72", ELOTools.MD5String("abc"));
             Assert.Equal(0x00332211, ELOTools.ConvertRGBToBGR(0x00112233));

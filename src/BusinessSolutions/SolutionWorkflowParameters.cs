@@ -26,6 +26,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.BusinessSolutions
                 if (String.Compare(val, funcName) == 0)
                 {
                    string className =fld.Name.Replace("_","");
+                   retType = thisType.Assembly.GetType(thisType.Namespace + "." + className + "Parameters", false, true);
                 }
             }
 

@@ -170,9 +170,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         {
             lineName = lineName.ToUpper();
             ELOAspectLine lnew = null;
-            if  (m_aspect.lines.ContainsKey(lineName))
+            if  (m_lines.ContainsKey(lineName))
             {
-                lnew = (ELOAspectLine)m_aspect.lines[lineName];
+                lnew = m_lines[lineName];
             }
             if  (lnew == null)
             {
@@ -187,6 +187,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
                 lnew.DisplayName = displayName;
             }
             m_lines[lineName] = lnew;
+            m_aspect.lines[lineName] = (AspectLine)lnew;
             return lnew;
         }
 

@@ -32,7 +32,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
         /// <returns></returns>
         public override string ToString()
         {
-            return base.ToString();
+            return ToJson();
         }
     }
 }
