@@ -58,6 +58,7 @@ namespace ELOIXWrapper.Tests
             Assert.Equal("[\"x\",3,null]", list.ToJson());
             Assert.Equal("x;3;", list.ToString(";"));
             Assert.Equal("{\"a\":1,\"b\":\"c\"}", new SimpleParameterMap { { "a", 1 }, { "b", "c" } }.ToJson());
+            Assert.Equal("{\"a\":1}", new SimpleParameterMap { { "a", 1 } }.ToString());
 
             var wp = GetWorkflowParameters.FromJson(new GetWorkflowParameters { UserId = "5", IncludeGroups = true, ObjId = new[] { "9" } }.ToJson());
             Assert.Equal(new object[] { "5", true, null, false, new[] { "9" } }, (object[])wp.ToAny().value);
@@ -97,6 +98,7 @@ namespace ELOIXWrapper.Tests
             ChangeUserParameters cu = new ChangeUserParameters().FromJson("{\"FromWfTable\":\"T\",\"DefaultUser\":\"admin\"}");
             Assert.Equal("admin", cu.DefaultUser);
             Assert.Equal("T", cu.FromWfTable);
+            Assert.Equal(typeof(ChangeUserParameters), BusinessSolutionsWorkflowScripts.GetParametersType(BusinessSolutionsWorkflowScripts.CHANGE_USER));
 
             Assert.Equal("{\"SourceId\":\"(A)\",\"TargetId\":\"12\"}", new RFMoveObject { SourceId = "(A)", TargetId = "12" }.ToJson());
         }
@@ -116,7 +118,7 @@ namespace ELOIXWrapper.Tests
             string dir = NewTempDir();
             WriteRuleset(dir, "InvoiceImport", ELOASConstants.SEARCH_TREEWALK);
             WriteRuleset(dir, "Archiver", ELOASConstants.SEARCH_DIRECT);
-            WriteRuleset(dir, "Cleanup", ELOASConstants.SEARCH_TREEWALK);
+            WriteRuleset(dir, "Cleanup", ELOASConstants.SEARCH_DIRECT);
 
             var invoice = ELOASRuleset.FromFile(Path.Combine(dir, "InvoiceImport.xml"));
             Assert.Equal("1M", invoice.Base.Interval);
@@ -127,7 +129,6 @@ namespace ELOIXWrapper.Tests
             ELOASRuleset archiver;
             using (var fs = File.OpenRead(Path.Combine(dir, "Archiver.xml")))
                 archiver = ELOASRuleset.FromStream(fs);
-            archiver.Direct = archiver.Base.Search?.Mode == ELOASConstants.SEARCH_DIRECT;
             var rules = new List<ELOASRuleset> { invoice, archiver };
 
             using (var stub = new AutomationServiceStub.AutomationServiceStub(dir, "asuser", "secret"))
@@ -137,7 +138,7 @@ namespace ELOIXWrapper.Tests
 
                 Assert.Equal(3, rules.Count);
                 Assert.Equal("Cleanup", rules[2].Base.Name);
-                Assert.False(rules[2].Direct);
+                Assert.True(rules[2].Direct);
                 foreach (var r in rules)
                 {
                     Assert.StartsWith(stub.BaseUrl + "/login.jsp/", r.ReloadUrl);
