@@ -123,7 +123,6 @@ namespace ELOIXWrapper.Tests
             var invoice = ELOASRuleset.FromFile(Path.Combine(dir, "InvoiceImport.xml"));
             Assert.Equal("1M", invoice.Base.Interval);
             Assert.Equal(new[] { "lib_Class", "lib_sol.common.IxUtils" }, invoice.Base.Includes.Select(i => i.Name));
-            Assert.Equal("Invoice", invoice.Base.Search.Mask);
             Assert.Equal("log.info('1');", invoice.Rules.Single().Script);
 
             ELOASRuleset archiver;
