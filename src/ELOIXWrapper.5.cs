@@ -288,9 +288,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 					string tpath = targetWrapper.CreateRepositoryPath(p, p.Substring(0, 1));
 					dstTargetFolderId = targetWrapper.GetSordID(tpath);
 					targetWrapper.SetSordType(tpath, foldertype);
-					targetId = dstTargetFolderId.ToString();
 				} // if not in form of ARCPATH:/...
 			} // check
+			targetId = dstTargetFolderId.ToString();
 			// checkout target folder
 			EditInfo einfoTargetFolder = targetWrapper.IndexServer.checkoutSord(targetId, _ez, LockC.YES);
 			// transport new folder

@@ -237,6 +237,10 @@ namespace ELOIXWrapper.Tests
             var res = src.TransportFolder(projects, "ARCPATH:/Import/Projects", dst);
             Assert.Equal(1, res.OkCount);
             Assert.Equal("¶Import¶Projects", dst.GetArcPath(year, "¶", false));
+            string other = src.CreateFolder("1", "Other", "Folder");
+            src.CreateFolder(other, "Q1", "Folder");
+            dst.CreateRepositoryPath("¶Archive¶Old", "¶");
+            Assert.Equal(1, src.TransportFolder(other, "ARCPATH:¶Archive¶Old", dst).OkCount);
         }
     }
 
