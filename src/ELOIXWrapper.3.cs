@@ -290,6 +290,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
                         m_eloix.checkinSord(s, SordC.mbAll, LockC.YES);
                     }
+                    else m_eloix.checkinSord(s, SordC.mbOnlyUnlock, LockC.YES);
 
                     setIxOmitFlag();
                 }

@@ -706,7 +706,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 {
                     string parentId = guidParent;
                     EditInfo editinfo = m_eloix.createDoc(parentId, "0", null, EditInfoC.mbSordDocAtt);
-                    repNode = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode(editinfo.sord, EditInfoC.mbSordDocAtt.sordZ, (ELOIXWrapper)null);
+                    repNode = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode(editinfo.sord, EditInfoC.mbSordDocAtt.sordZ, this);
                     setIxOmitFlag();  // Prevent ELO from indexing the object
                 }
             }

@@ -122,7 +122,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             ecd.AppendLine("EP");
             ecd.AppendLine(string.Format("A{0}", arcName));
             ecd.AppendLine(string.Format("G{0}", guid));
-            ecd.AppendLine(string.Format("I{0}", guid));
+            ecd.AppendLine(string.Format("I{0}", id));
             ecd.AppendLine("WTOP");
             ecd.AppendLine("T");
             return ecd.ToString();

@@ -71,7 +71,7 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(new[] { "AMOUNT", "DATE", "INVNO" }, read.Keys.Cast<ELOObjectKey>().Select(k => k.Name));
                 ELORepositoryNode doc = wrapper.CreateDocument(folderGuid);
                 doc.ShortName = "Scan";
-                wrapper.WriteNode(doc);
+                doc.WriteNode();
                 Assert.True(wrapper.ReadNode(doc.GUID).IsDocument);
                 Assert.Equal("Scan", wrapper.ReadNode(doc.GUID).ShortName);
                 Assert.Equal(2, wrapper.ReadNode(folderGuid).ChildCount);
@@ -138,6 +138,8 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(0, dw[1]);
                 wrapper.SetReplInfo(plain.GUID, new[] { 4 }, ReplSetMode.Replace, false, false);
                 Assert.Equal(16, ((Sord)wrapper.ReadNode(plain.GUID)).replSet.dw[0]);
+                wrapper.SetReplInfo(plain.GUID, new[] { 4 }, ReplSetMode.Add, false, false);
+                Assert.False(wrapper.ReadNode(plain.GUID).IsLocked);
             }
         }
 
@@ -304,6 +306,7 @@ namespace ELOIXWrapper.Tests
                 node.SetCaption("fr", "Produits");
                 node.SetCaption("de", "Waren");
                 Assert.Equal(new[] { "Waren", "Products (US)", "Produits" }, node.Captions.Select(c => c.Value));
+                Assert.Equal("Waren", ((ELORepositoryNodeLocalized)node.Clone()).GetCaption("de"));
             }
         }
 
@@ -347,6 +350,7 @@ namespace ELOIXWrapper.Tests
             {
                 ELORepositoryNode node = newNode(wrapper, "1", "Linked");
                 Assert.Equal("EP\r\nA" + wrapper.GetArcName() + "\r\nG" + node.GUID + "\r\nI" + node.ID + "\r\nWTOP\r\nT\r\n", wrapper.CreateECDLink(node).Replace(Environment.NewLine, "\r\n"));
+                Assert.Equal(wrapper.CreateECDLink(node), ((ELOIXWrapperBase)wrapper).CreateECDLink(node));
                 Assert.Equal("¶¶a¶b", wrapper.ConvertToMultiValueString(new[] { "a", "b" }));
                 Assert.Equal(new[] { "a", "b" }, wrapper.ConvertToMultiValueArray("¶¶a¶b"));
                 Assert.Equal(new[] { "a" }, wrapper.ConvertToMultiValueArray(wrapper.ConvertToMultiValueString(new[] { "a" })));

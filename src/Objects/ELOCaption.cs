@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 {
+    [Serializable]
     public class ELOCaption
     {
         public ELOCaption()
@@ -23,6 +24,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         public string Value { get; set; }
     }
 
+    [Serializable]
     public class ELOCaptionCollection : List<ELOCaption>
     {
         /// <summary>The caption of a language, or null.</summary>

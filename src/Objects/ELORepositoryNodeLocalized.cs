@@ -3,6 +3,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
     using ELOIXRef = Belveza.Runtime.Wrappers.ELOIndexServerBS.ELOIXWrapper;
     using EloixClient.IndexServer;
 
+    [System.Serializable]
     public class ELORepositoryNodeLocalized : ELORepositoryNode
     {
         protected ELOCaptionCollection m_captions = new ELOCaptionCollection();
