@@ -546,6 +546,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                         throw new System.Exception("Transfer was cancelled by transferStatus.Cancel flag");
 
                 }
+                if (md5Hash != null && fileLen == 0) md5Hash.TransformFinalBlock(buffer, 0);
                 log.DebugFormat("Bytes written: {0}", bytesRead);
                 if (bytesRead != fileLen)
                     throw new System.Exception("Error while uploading the file");

@@ -104,6 +104,11 @@ namespace ELOIXWrapper.Tests
                 string result = w.Upload(doc.docs[0].url, "big.bin", new MemoryStream(big), null, hash);
                 Assert.False(string.IsNullOrEmpty(result));
                 Assert.Equal(md5(big), hash.MD5);
+                p = ELOStoreDocumentParameters.NewFileUpload("empty.txt", "1");
+                p.DocFileStream = new MemoryStream();
+                p.BuildCheckSum = true;
+                w.StoreDocument(p);
+                Assert.Equal(md5(new byte[0]), p.MD5CheckSum);
             }
         }
 
