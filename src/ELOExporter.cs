@@ -138,7 +138,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             {
                 var qdocroots = new string[] { "Documents", "Attachments" };
 
-                var qcontents = new DocVersion[][] { qeditinfo.document.docs };
+                var qcontents = new DocVersion[][] { qeditinfo.document.docs, qeditinfo.document.atts };
 
                 int qindex = 0;
 

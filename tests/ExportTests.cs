@@ -93,6 +93,7 @@ namespace ELOIXWrapper.Tests
             {
                 NewUser(w, "bob");
                 string doc = Store(w, w.CreateFolder("1", "Invoices", "Invoice"), "Invoice 1", "alpha");
+                w.AddAttachment(doc, "note.txt", new MemoryStream(Encoding.UTF8.GetBytes("beta")));
                 Template(w, "Approval", 0);
                 int flow = w.StartWorkflow(doc, "Approval", "Approve 1");
                 var exporter = new ELOExporter(w) { ExportPath = NewDir() };
@@ -101,11 +102,11 @@ namespace ELOIXWrapper.Tests
                 exporter.ExportUsers(new ELOExportFilterCriteria());
                 exporter.ExportWorkflows(new ELOWorkflowExportFilterCriteria { ExportNameFormat = ExportNameFormat.Id, ExportAssociatedObjects = true });
 
-                var sord = w.IndexServer.checkoutDoc(doc, null, EditInfoC.mbSordDoc, LockC.NO);
+                var sord = w.IndexServer.checkoutDoc(doc, null, EditInfoC.mbSordDocAtt, LockC.NO);
                 var masks = w.IndexServer.checkoutSord("1", EditInfoC.mbSord, LockC.NO).maskNames;
-                int version = sord.document.docs[0].id;
+                int version = sord.document.docs[0].id, att = sord.document.atts[0].id;
                 var expected = masks.Select(m => "DocMasks/" + m.guid + ".xml")
-                    .Concat(new[] { "Common/Users.xml", "Documents/" + version, "Documents/" + version + "_document.txt", "Objects/" + sord.sord.id, "Workflows/" + flow + ".xml" });
+                    .Concat(new[] { "Common/Users.xml", "Documents/" + version, "Documents/" + version + "_document.txt", "Objects/" + sord.sord.id, "Workflows/" + flow + ".xml", "Attachments/" + att, "Attachments/" + att + "_document.txt" });
                 Assert.Equal(expected.OrderBy(n => n, StringComparer.Ordinal), Names(exporter.ExportPath));
 
                 var invoice = Read<DocMask>(Path.Combine(exporter.ExportPath, "DocMasks", masks.Single(m => m.name == "Invoice").guid + ".xml"));
@@ -114,6 +115,7 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal("Approve 1", Read<WFDiagram>(Path.Combine(exporter.ExportPath, "Workflows", flow + ".xml")).name);
                 Assert.Equal("Invoice 1", Read<Sord>(Path.Combine(exporter.ExportPath, "Objects", sord.sord.id.ToString())).name);
                 Assert.Equal("alpha", File.ReadAllText(Path.Combine(exporter.ExportPath, "Documents", version + "_document.txt")));
+                Assert.Equal("beta", File.ReadAllText(Path.Combine(exporter.ExportPath, "Attachments", att + "_document.txt")));
             }
         }
 
