@@ -239,6 +239,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 					docMask.lines = lines;
 
 					maskId = m_wrapper.IndexServer.checkinDocMask(docMask, DocMaskC.mbAll, lockZ);
+					m_wrapper.MaskCache.Clear();
 
 					log.InfoFormat("Doc type '{0}' written successfully (MaskID := {1})", docType.Name, maskId);
 				}

@@ -182,7 +182,10 @@ namespace ELOIXWrapper.Tests
                     + "</doctypelist></schema>";
                 var schema = (ELOSchemaFile)new XmlSerializer(typeof(ELOSchemaFile)).Deserialize(new StringReader(xml));
 
+                var node = w.CreateNode("1", false, "Invoice");
+                Assert.False(node.ConvertToDataSet().Tables[0].Columns.Contains("Vendor"));
                 new ELOExportImport(w).SynchronizeSchema(schema);
+                Assert.True(node.ConvertToDataSet().Tables[0].Columns.Contains("Vendor"));
 
                 var invoice = w.IndexServer.checkoutDocMask("Invoice", DocMaskC.mbAll, LockC.NO);
                 Assert.Equal(new[] { "INVNO:Number", "AMOUNT:Amount", "VENDOR:Vendor" }, invoice.lines.Select(l => l.key + ":" + l.name));
