@@ -408,7 +408,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                         newParentId = m_ixWrapper.CreateRepositoryPath(folderPath, folderPath.Substring(0, 1), null, null, newParentId);
                     }
 
-                    HandleImport(entry.FileName, entry.UncompressedSize, entry.LastModified, newParentId, inStream);
+                    HandleImport(Path.GetFileName(entry.FileName), entry.UncompressedSize, entry.LastModified, newParentId, inStream);
                 }
             }
         }

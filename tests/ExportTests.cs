@@ -237,6 +237,10 @@ namespace ELOIXWrapper.Tests
                 int children = w.CollectChildList(fromDir, "", true, true).Count;
                 fs.Import(new ELOFileSystemImportOptions { ImportPath = Path.Combine(dir, "Finance"), ParentID = fromDir, ImportFunction = fs.ImportFromFileSystem });
                 Assert.Equal(children, w.CollectChildList(fromDir, "", true, true).Count);
+                string zipFinance = w.LookupRepositoryPath("¶FromZip¶Finance", "¶");
+                children = w.CollectChildList(zipFinance, "", true, true).Count;
+                fs.Import(new ELOFileSystemImportOptions { ImportPath = zip, ParentID = fromZip, ImportFunction = fs.ImportFromZip });
+                Assert.Equal(children, w.CollectChildList(zipFinance, "", true, true).Count);
             }
         }
 
