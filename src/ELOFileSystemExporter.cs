@@ -542,12 +542,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                             }
 
                             ExportInternal(rootObjId, currentFolder, options);
-
-                            if (options.IncludeMetadata)
-                            {
-                                options.Context.ExportMetadata(outStream);
-                            }
                         }
+                        if (options.IncludeMetadata) options.Context.ExportMetadata(outStream);
                     }
                     if (File.Exists(options.ExportFileName))
                     {

@@ -225,6 +225,10 @@ namespace ELOIXWrapper.Tests
                     z["Invoice.csv"].Extract(csv);
                     Assert.Contains("\"3\";\"\"", Encoding.UTF8.GetString(csv.ToArray()));
                 }
+                options = fs.PrepareExportToZip(new[] { finance, w.LookupRepositoryPath("¶Finance¶2024", "¶") }, zip + "2");
+                options.IncludeMetadata = true;
+                fs.Export(options);
+                using (var z = ZipFile.Read(zip + "2")) Assert.Contains("2024/c.txt", z.EntryFileNames);
 
                 string fromDir = w.CreateFolder("1", "FromDir", "Invoice"), fromZip = w.CreateFolder("1", "FromZip", "Invoice");
                 fs.Import(new ELOFileSystemImportOptions { ImportPath = Path.Combine(dir, "Finance"), ParentID = fromDir, ImportFunction = fs.ImportFromFileSystem });
