@@ -736,7 +736,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                             {
                                                 DataColumn column = tbl.Columns[idx2];
                                                 ObjKey key = sord.objKeys[idx2];
-                                                System.Object val = null;
+                                                System.Object val = DBNull.Value;
                                                 String kname = "L" + idx2.ToString();
                                                 if (key.data != null && key.data.Length > 0 && key.data[0] != null && key.data[0].Length > 0)
                                                 {

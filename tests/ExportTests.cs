@@ -200,6 +200,9 @@ namespace ELOIXWrapper.Tests
         {
             using (var w = Login())
             {
+                var mask = w.ReadMask("Invoice");
+                mask.Lines.AddLine("PAID", "Paid", LineType.ISODate);
+                w.WriteMask(mask);
                 string finance = w.CreateFolder("1", "Finance", "Invoice");
                 Store(w, finance, "a", "alpha", "1");
                 Store(w, finance, "b", "beta", "2");
@@ -212,7 +215,7 @@ namespace ELOIXWrapper.Tests
                 Assert.False(fs.Export(options).IsError);
                 Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Metadata_Invoice.csv" }, Names(dir));
                 Assert.Equal("beta", File.ReadAllText(Path.Combine(dir, "Finance", "b.txt")));
-                Assert.Equal(new[] { "\"Number\";\"Amount\"", "\"1\";\"\"", "\"2\";\"\"", "\"3\";\"\"" }, File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv")));
+                Assert.Equal(new[] { "\"Number\";\"Amount\";\"Paid\"", "\"1\";\"\";\"\"", "\"2\";\"\";\"\"", "\"3\";\"\";\"\"" }, File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv")));
 
                 string zip = Path.Combine(NewDir(), "finance.zip");
                 options = fs.PrepareExportToZip(finance, zip);
