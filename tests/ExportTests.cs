@@ -339,7 +339,8 @@ namespace ELOIXWrapper.Tests
                 w.WriteMap(map);
                 node = w.ReadNode(node.GUID);
 
-                var ds = node.ConvertToDataSet(new Dictionary<string, string> { { "POS_", "Positions" } });
+                var ds = node.ConvertToDataSet(new Dictionary<string, string> { { "POS_", "Positions" }, { "NONE_", "None" } });
+                Assert.Equal(0, ds.Tables["None"].Rows.Count);
                 Assert.Equal("4711", ds.Tables["Invoice"].Rows[0]["Invno"]);
                 var positions = ds.Tables["Positions"];
                 Assert.Equal(new[] { "Pen:3", "Ink:5" }, positions.Rows.Cast<DataRow>().Select(r => r["Name"] + ":" + r["Qty"]));

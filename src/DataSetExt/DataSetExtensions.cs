@@ -180,7 +180,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DataSetExt
                 {
                     string tablePrefix = prefix.Key;
                     var mapRows = keys.Where(i => i.Key.StartsWith(tablePrefix)).ToList();
-                    var maxRows = mapRows.Select(i => i.LineIndex).Max();
+                    var maxRows = mapRows.Select(i => i.LineIndex).DefaultIfEmpty().Max();
 
                     string tableName = prefix.Value;
                     DataTable mapTable = null;
