@@ -86,15 +86,14 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         {
             int count = 0;
 
-            //Get all files first for fast search finally
-            var filesMain = Directory.GetFiles(m_postboxDir);
-            // filesMain is listed before any extraction, and it is the list that candidate names
-            // are compared with during name resolution.
             string[] files = Directory.GetFiles(m_postboxDir, "*.elozip");
             //Var collection  resolved names of extracted files
             //from one source archive
             foreach (var zipPath in files)
             {
+                // filesMain is listed anew before each archive, so files unpacked from earlier
+                // archives count too; it is the list candidate names are compared with.
+                var filesMain = Directory.GetFiles(m_postboxDir);
 
                 using (ZipFile unzipedFile = new ZipFile(zipPath))
                 {

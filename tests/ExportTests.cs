@@ -387,6 +387,11 @@ namespace ELOIXWrapper.Tests
                 var syncer = new ELOPostboxSyncer(wrapper.Connection, dir);
                 Assert.Equal(3, syncer.ConvertFilesToWinClient());
                 syncer.DownloadFiles();
+                var dir2 = NewDir();
+                foreach (var name in new[] { "a.elozip", "b.elozip" })
+                    using (var zip = new ZipFile()) { zip.AddEntry("x.txt", name); zip.Save(Path.Combine(dir2, name)); }
+                Assert.Equal(2, new ELOPostboxSyncer(wrapper.Connection, dir2).ConvertFilesToWinClient());
+                Assert.Equal(new[] { "x.txt", "x_2.txt" }, Names(dir2));
             }
 
             Assert.Equal(new[] { "memo.esw", "report.txt", "report_2.esw", "report_2.pdf" }, Names(dir));
