@@ -408,7 +408,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                         newParentId = m_ixWrapper.CreateRepositoryPath(folderPath, folderPath.Substring(0, 1), null, null, newParentId);
                     }
 
-                    HandleImport(entry.FileName, entry.UncompressedSize, entry.LastModified, newParentId, inStream);
+                    HandleImport(Path.GetFileName(entry.FileName), entry.UncompressedSize, entry.LastModified, newParentId, inStream);
                 }
             }
         }
@@ -542,12 +542,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                             }
 
                             ExportInternal(rootObjId, currentFolder, options);
-
-                            if (options.IncludeMetadata)
-                            {
-                                options.Context.ExportMetadata(outStream);
-                            }
                         }
+                        if (options.IncludeMetadata) options.Context.ExportMetadata(outStream);
                     }
                     if (File.Exists(options.ExportFileName))
                     {
@@ -740,7 +736,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                             {
                                                 DataColumn column = tbl.Columns[idx2];
                                                 ObjKey key = sord.objKeys[idx2];
-                                                System.Object val = null;
+                                                System.Object val = DBNull.Value;
                                                 String kname = "L" + idx2.ToString();
                                                 if (key.data != null && key.data.Length > 0 && key.data[0] != null && key.data[0].Length > 0)
                                                 {

@@ -93,6 +93,7 @@ namespace ELOIXWrapper.Tests
             {
                 NewUser(w, "bob");
                 string doc = Store(w, w.CreateFolder("1", "Invoices", "Invoice"), "Invoice 1", "alpha");
+                w.AddAttachment(doc, "note.txt", new MemoryStream(Encoding.UTF8.GetBytes("beta")));
                 Template(w, "Approval", 0);
                 int flow = w.StartWorkflow(doc, "Approval", "Approve 1");
                 var exporter = new ELOExporter(w) { ExportPath = NewDir() };
@@ -101,11 +102,11 @@ namespace ELOIXWrapper.Tests
                 exporter.ExportUsers(new ELOExportFilterCriteria());
                 exporter.ExportWorkflows(new ELOWorkflowExportFilterCriteria { ExportNameFormat = ExportNameFormat.Id, ExportAssociatedObjects = true });
 
-                var sord = w.IndexServer.checkoutDoc(doc, null, EditInfoC.mbSordDoc, LockC.NO);
+                var sord = w.IndexServer.checkoutDoc(doc, null, EditInfoC.mbSordDocAtt, LockC.NO);
                 var masks = w.IndexServer.checkoutSord("1", EditInfoC.mbSord, LockC.NO).maskNames;
-                int version = sord.document.docs[0].id;
+                int version = sord.document.docs[0].id, att = sord.document.atts[0].id;
                 var expected = masks.Select(m => "DocMasks/" + m.guid + ".xml")
-                    .Concat(new[] { "Common/Users.xml", "Documents/" + version, "Documents/" + version + "_document.txt", "Objects/" + sord.sord.id, "Workflows/" + flow + ".xml" });
+                    .Concat(new[] { "Common/Users.xml", "Documents/" + version, "Documents/" + version + "_document.txt", "Objects/" + sord.sord.id, "Workflows/" + flow + ".xml", "Attachments/" + att, "Attachments/" + att + "_document.txt" });
                 Assert.Equal(expected.OrderBy(n => n, StringComparer.Ordinal), Names(exporter.ExportPath));
 
                 var invoice = Read<DocMask>(Path.Combine(exporter.ExportPath, "DocMasks", masks.Single(m => m.name == "Invoice").guid + ".xml"));
@@ -114,6 +115,7 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal("Approve 1", Read<WFDiagram>(Path.Combine(exporter.ExportPath, "Workflows", flow + ".xml")).name);
                 Assert.Equal("Invoice 1", Read<Sord>(Path.Combine(exporter.ExportPath, "Objects", sord.sord.id.ToString())).name);
                 Assert.Equal("alpha", File.ReadAllText(Path.Combine(exporter.ExportPath, "Documents", version + "_document.txt")));
+                Assert.Equal("beta", File.ReadAllText(Path.Combine(exporter.ExportPath, "Attachments", att + "_document.txt")));
             }
         }
 
@@ -176,7 +178,10 @@ namespace ELOIXWrapper.Tests
                     + "</doctypelist></schema>";
                 var schema = (ELOSchemaFile)new XmlSerializer(typeof(ELOSchemaFile)).Deserialize(new StringReader(xml));
 
+                var node = w.CreateNode("1", false, "Invoice");
+                Assert.False(node.ConvertToDataSet().Tables[0].Columns.Contains("Vendor"));
                 new ELOExportImport(w).SynchronizeSchema(schema);
+                Assert.True(node.ConvertToDataSet().Tables[0].Columns.Contains("Vendor"));
 
                 var invoice = w.IndexServer.checkoutDocMask("Invoice", DocMaskC.mbAll, LockC.NO);
                 Assert.Equal(new[] { "INVNO:Number", "AMOUNT:Amount", "VENDOR:Vendor" }, invoice.lines.Select(l => l.key + ":" + l.name));
@@ -191,6 +196,9 @@ namespace ELOIXWrapper.Tests
         {
             using (var w = Login())
             {
+                var mask = w.ReadMask("Invoice");
+                mask.Lines.AddLine("PAID", "Paid", LineType.ISODate);
+                w.WriteMask(mask);
                 string finance = w.CreateFolder("1", "Finance", "Invoice");
                 Store(w, finance, "a", "alpha", "1");
                 Store(w, finance, "b", "beta", "2");
@@ -203,7 +211,7 @@ namespace ELOIXWrapper.Tests
                 Assert.False(fs.Export(options).IsError);
                 Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Metadata_Invoice.csv" }, Names(dir));
                 Assert.Equal("beta", File.ReadAllText(Path.Combine(dir, "Finance", "b.txt")));
-                Assert.Equal(new[] { "\"Number\";\"Amount\"", "\"1\";\"\"", "\"2\";\"\"", "\"3\";\"\"" }, File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv")));
+                Assert.Equal(new[] { "\"Number\";\"Amount\";\"Paid\"", "\"1\";\"\";\"\"", "\"2\";\"\";\"\"", "\"3\";\"\";\"\"" }, File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv")));
 
                 string zip = Path.Combine(NewDir(), "finance.zip");
                 options = fs.PrepareExportToZip(finance, zip);
@@ -216,6 +224,10 @@ namespace ELOIXWrapper.Tests
                     z["Invoice.csv"].Extract(csv);
                     Assert.Contains("\"3\";\"\"", Encoding.UTF8.GetString(csv.ToArray()));
                 }
+                options = fs.PrepareExportToZip(new[] { finance, w.LookupRepositoryPath("¶Finance¶2024", "¶") }, zip + "2");
+                options.IncludeMetadata = true;
+                fs.Export(options);
+                using (var z = ZipFile.Read(zip + "2")) Assert.Contains("2024/c.txt", z.EntryFileNames);
 
                 string fromDir = w.CreateFolder("1", "FromDir", "Invoice"), fromZip = w.CreateFolder("1", "FromZip", "Invoice");
                 fs.Import(new ELOFileSystemImportOptions { ImportPath = Path.Combine(dir, "Finance"), ParentID = fromDir, ImportFunction = fs.ImportFromFileSystem });
@@ -228,6 +240,10 @@ namespace ELOIXWrapper.Tests
                 int children = w.CollectChildList(fromDir, "", true, true).Count;
                 fs.Import(new ELOFileSystemImportOptions { ImportPath = Path.Combine(dir, "Finance"), ParentID = fromDir, ImportFunction = fs.ImportFromFileSystem });
                 Assert.Equal(children, w.CollectChildList(fromDir, "", true, true).Count);
+                string zipFinance = w.LookupRepositoryPath("¶FromZip¶Finance", "¶");
+                children = w.CollectChildList(zipFinance, "", true, true).Count;
+                fs.Import(new ELOFileSystemImportOptions { ImportPath = zip, ParentID = fromZip, ImportFunction = fs.ImportFromZip });
+                Assert.Equal(children, w.CollectChildList(zipFinance, "", true, true).Count);
             }
         }
 
@@ -319,7 +335,8 @@ namespace ELOIXWrapper.Tests
                 w.WriteMap(map);
                 node = w.ReadNode(node.GUID);
 
-                var ds = node.ConvertToDataSet(new Dictionary<string, string> { { "POS_", "Positions" } });
+                var ds = node.ConvertToDataSet(new Dictionary<string, string> { { "POS_", "Positions" }, { "NONE_", "None" } });
+                Assert.Equal(0, ds.Tables["None"].Rows.Count);
                 Assert.Equal("4711", ds.Tables["Invoice"].Rows[0]["Invno"]);
                 var positions = ds.Tables["Positions"];
                 Assert.Equal(new[] { "Pen:3", "Ink:5" }, positions.Rows.Cast<DataRow>().Select(r => r["Name"] + ":" + r["Qty"]));
@@ -361,9 +378,15 @@ namespace ELOIXWrapper.Tests
                 zip.AddEntry("report.index", "x");
                 zip.Save(Path.Combine(dir, "package.elozip"));
             }
-            var syncer = new ELOPostboxSyncer(new Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration.ELOIXConnCoreFactory(TestRepo.NewConfig()).GetConnection(), dir);
+            var connection = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration.ELOIXConnCoreFactory(TestRepo.NewConfig()).GetConnection();
+            var syncer = new ELOPostboxSyncer(connection, dir);
             Assert.Equal(3, syncer.ConvertFilesToWinClient());
             syncer.DownloadFiles();
+            var dir2 = NewDir();
+            foreach (var name in new[] { "a.elozip", "b.elozip" })
+                using (var zip = new ZipFile()) { zip.AddEntry("x.txt", name); zip.Save(Path.Combine(dir2, name)); }
+            Assert.Equal(2, new ELOPostboxSyncer(connection, dir2).ConvertFilesToWinClient());
+            Assert.Equal(new[] { "x.txt", "x_2.txt" }, Names(dir2));
 
             Assert.Equal(new[] { "memo.esw", "report.txt", "report_2.esw", "report_2.pdf" }, Names(dir));
             Assert.Equal("PDF", File.ReadAllText(Path.Combine(dir, "report_2.pdf")));
