@@ -13,21 +13,9 @@ namespace ELOIXWrapper.Tests
 {
     public class DocumentTests
     {
-        static string tempFile(string ext, string text)
-        {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
-            File.WriteAllText(path, text);
-            return path;
-        }
-
         static string md5(byte[] data)
         {
             return BitConverter.ToString(MD5.Create().ComputeHash(data)).Replace("-", "");
-        }
-
-        static string store(Wrapper w, string parent, string file, string name)
-        {
-            return w.StoreDocument(file, "", name, "", DateTime.Now, DateTime.Now, "", new string[0], new string[0], parent, "");
         }
 
         [Fact]
@@ -39,7 +27,7 @@ namespace ELOIXWrapper.Tests
                 mask.Lines.Add(new ELODocMaskLine("Amount", "AMOUNT"));
                 w.WriteMask(mask);
                 string folder = w.CreateFolder("1", "Invoices", "Default");
-                string file = tempFile(".txt", "invoice 4711");
+                string file = TestRepo.TempFile("f.txt", "invoice 4711");
 
                 string guid = w.StoreDocument(file, "", "Invoice 4711", "paid", new DateTime(2020, 1, 2), new DateTime(2019, 12, 31),
                     "Invoice", new[] { "amount" }, new[] { "12.50" }, folder, "");
@@ -69,7 +57,7 @@ namespace ELOIXWrapper.Tests
         {
             using (var w = TestRepo.Login())
             {
-                string file = tempFile(".bin", new string('x', 100000));
+                string file = TestRepo.TempFile("f.bin", new string('x', 100000));
                 var status = new ELOTransferStatus();
                 string guid = w.StoreDocument(file, "", "Big", "", DateTime.Now, DateTime.Now, "", new string[0], new string[0], "1", "", status);
                 Assert.Equal(100000, status.BytesTransferred);
@@ -117,8 +105,8 @@ namespace ELOIXWrapper.Tests
         {
             using (var w = TestRepo.Login())
             {
-                string guid = store(w, "1", tempFile(".txt", "first"), "Letter");
-                string versionId = w.StoreDocumentVersion(guid, tempFile(".txt", "second"), "");
+                string guid = TestRepo.Store(w, "1", "Letter", "first");
+                string versionId = w.StoreDocumentVersion(guid, TestRepo.TempFile("f.txt", "second"), "");
 
                 Assert.Equal("second", w.DownloadDocumentAsString(guid, Encoding.UTF8));
                 ELORepositoryNode node = w.ReadNode(guid, ReadNodeFlags.DocVersions);
@@ -133,7 +121,7 @@ namespace ELOIXWrapper.Tests
         {
             using (var w = TestRepo.Login())
             {
-                string guid = store(w, "1", tempFile(".pdf", "doc"), "Contract");
+                string guid = TestRepo.Store(w, "1", "Contract", "doc", ".pdf");
                 Assert.False(w.ReadNode(guid).HasAttachment);
                 w.AddAttachment(guid, "sig.p7s", new MemoryStream(Encoding.UTF8.GetBytes("signature")));
 
@@ -151,7 +139,7 @@ namespace ELOIXWrapper.Tests
         {
             using (var w = TestRepo.Login())
             {
-                string text = store(w, "1", tempFile(".txt", "the quick brown fox"), "Text");
+                string text = TestRepo.Store(w, "1", "Text", "the quick brown fox");
 
                 EditInfo einfo = null;
                 Assert.Equal("the quick brown fox", w.GetFulltextContent(text, null, ref einfo));
@@ -164,7 +152,7 @@ namespace ELOIXWrapper.Tests
         {
             using (var w = TestRepo.Login())
             {
-                string guid = store(w, "1", tempFile(".txt", "Grüße"), "Greeting");
+                string guid = TestRepo.Store(w, "1", "Greeting", "Grüße");
                 ELORepositoryNode node = w.ReadNode(guid);
                 Assert.Equal(Encoding.UTF8.GetBytes("Grüße"), node.DownloadAsStream().ToArray());
                 Assert.Equal("Grüße", node.DownloadAsText(Encoding.UTF8));
@@ -182,7 +170,7 @@ namespace ELOIXWrapper.Tests
         {
             using (var w = TestRepo.Login())
             {
-                string js = tempFile(".js", "alert(1);");
+                string js = TestRepo.TempFile("f.js", "alert(1);");
                 w.UploadConfigFile(ConfigFileType.Script, "start.js", js);
                 w.UploadConfigFile(ConfigFileType.Script, "readme.txt", new MemoryStream(Encoding.UTF8.GetBytes("read me")), new DateTime(2021, 5, 6, 7, 8, 9));
 

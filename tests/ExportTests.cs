@@ -20,41 +20,12 @@ namespace ELOIXWrapper.Tests
 {
     public class ExportTests
     {
-        /// <summary>A fresh repository with the mask "Invoice" (INVNO, AMOUNT).</summary>
-        static Wrapper Login()
-        {
-            return Login(out var config);
-        }
-
-        static Wrapper Login(out Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration.ELOIXConfig config)
-        {
-            config = TestRepo.NewConfig();
-            var w = TestRepo.Login(config);
-            var mask = new ELODocMask { Name = "Invoice" };
-            mask.Lines.AddLine("INVNO", "Number");
-            mask.Lines.AddLine("AMOUNT", "Amount");
-            w.WriteMask(mask);
-            return w;
-        }
-
-        static string NewDir()
-        {
-            var dir = Path.Combine(Path.GetTempPath(), "exp" + Guid.NewGuid().ToString("N").Substring(0, 8));
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
-
         static string[] Names(string dir)
         {
             return Directory.GetFiles(dir, "*", SearchOption.AllDirectories).Select(f => f.Substring(dir.Length + 1).Replace('\\', '/')).OrderBy(n => n, StringComparer.Ordinal).ToArray();
         }
 
-        static string Store(Wrapper w, string parent, string name, string text, string invNo = "")
-        {
-            var file = Path.Combine(NewDir(), name + ".txt");
-            File.WriteAllText(file, text);
-            return w.StoreDocument(file, "", name, "", DateTime.Now, DateTime.Now, "Invoice", new[] { "INVNO" }, new[] { invNo }, parent, "");
-        }
+        static string Store(Wrapper w, string parent, string name, string text, string invNo = "") => TestRepo.Store(w, parent, name, text, ".txt", "Invoice", "INVNO", invNo);
 
         static string Content(Wrapper w, string parent, string path)
         {
@@ -65,21 +36,9 @@ namespace ELOIXWrapper.Tests
             return Encoding.UTF8.GetString(ms.ToArray());
         }
 
-        static int NewUser(Wrapper w, string name)
-        {
-            var user = w.IndexServer.createUser("0");
-            user.name = name;
-            return w.IndexServer.checkinUser(user, CheckinUsersC.NEW_USER, LockC.NO);
-        }
-
         /// <summary>A template Start -> Check (user) -> End.</summary>
-        static int Template(Wrapper w, string name, int userId)
-        {
-            var t = w.IndexServer.createWorkFlow(name, WFTypeC.TEMPLATE);
-            t.nodes = new[] { new WFNode { id = 0, name = "Start", type = 1, userId = -1 }, new WFNode { id = 1, name = "Check", type = 2, userId = userId }, new WFNode { id = 2, name = "End", type = 6 } };
-            t.matrix.assocs = new[] { new WFNodeAssoc { nodeFrom = 0, nodeTo = 1 }, new WFNodeAssoc { nodeFrom = 1, nodeTo = 2 } };
-            return w.IndexServer.checkinWorkflowTemplate(t, WFDiagramC.mbAll, LockC.NO)[0];
-        }
+        static int Template(Wrapper w, string name, int userId) => TestRepo.Template(w, name,
+            new[] { new WFNode { id = 0, name = "Start", type = 1, userId = -1 }, new WFNode { id = 1, name = "Check", type = 2, userId = userId }, new WFNode { id = 2, name = "End", type = 6 } }, 0, 1, 1, 2);
 
         static T Read<T>(string file)
         {
@@ -89,14 +48,14 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void ExporterWritesMasksUsersAndWorkflowsWithTheirObjects()
         {
-            using (var w = Login())
+            using (var w = TestRepo.LoginWithInvoiceMask(out _))
             {
-                NewUser(w, "bob");
+                TestRepo.NewUser(w, "bob");
                 string doc = Store(w, w.CreateFolder("1", "Invoices", "Invoice"), "Invoice 1", "alpha");
                 w.AddAttachment(doc, "note.txt", new MemoryStream(Encoding.UTF8.GetBytes("beta")));
                 Template(w, "Approval", 0);
                 int flow = w.StartWorkflow(doc, "Approval", "Approve 1");
-                var exporter = new ELOExporter(w) { ExportPath = NewDir() };
+                var exporter = new ELOExporter(w) { ExportPath = TestRepo.NewDir() };
 
                 exporter.ExportMasks();
                 exporter.ExportUsers(new ELOExportFilterCriteria());
@@ -110,7 +69,7 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(expected.OrderBy(n => n, StringComparer.Ordinal), Names(exporter.ExportPath));
 
                 var invoice = Read<DocMask>(Path.Combine(exporter.ExportPath, "DocMasks", masks.Single(m => m.name == "Invoice").guid + ".xml"));
-                Assert.Equal(new[] { "INVNO", "AMOUNT" }, invoice.lines.Select(l => l.key));
+                Assert.Equal(new[] { "AMOUNT", "DATE", "INVNO" }, invoice.lines.Select(l => l.key));
                 Assert.Equal(new[] { "Administrator", "bob" }, Read<ELOUserInfoHolder>(Path.Combine(exporter.ExportPath, "Common", "Users.xml")).UserInfos.Select(u => u.name));
                 Assert.Equal("Approve 1", Read<WFDiagram>(Path.Combine(exporter.ExportPath, "Workflows", flow + ".xml")).name);
                 Assert.Equal("Invoice 1", Read<Sord>(Path.Combine(exporter.ExportPath, "Objects", sord.sord.id.ToString())).name);
@@ -122,14 +81,14 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void ExportMasksKeepsOnlyMasksMatchingTheFilter()
         {
-            using (var w = Login())
+            using (var w = TestRepo.LoginWithInvoiceMask(out _))
             {
                 w.WriteMask(new ELODocMask { Name = "Contract" });
                 w.WriteMask(new ELODocMask { Name = "Contact" });
                 int contract = w.LookupMaskName("Contract");
                 Func<ELOExportFilterCriteria, string[]> run = crit =>
                 {
-                    var exporter = new ELOExporter(w) { ExportPath = NewDir() };
+                    var exporter = new ELOExporter(w) { ExportPath = TestRepo.NewDir() };
                     crit.ExportNameFormat = ExportNameFormat.Id;
                     exporter.ExportMasks(crit);
                     return Names(exporter.ExportPath).Select(n => n.Substring(9, n.Length - 13)).ToArray();
@@ -142,11 +101,11 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void ExportWorkflowWritesTemplateNodesWithUserNamesAndAssocs()
         {
-            using (var w = Login())
+            using (var w = TestRepo.LoginWithInvoiceMask(out _))
             {
-                int id = Template(w, "Approval", NewUser(w, "bob"));
+                int id = Template(w, "Approval", TestRepo.NewUser(w, "bob"));
                 var export = new ELOExportImport(w);
-                var file = Path.Combine(NewDir(), "wf.xml");
+                var file = Path.Combine(TestRepo.NewDir(), "wf.xml");
 
                 export.ExportWorkflow("Approval", file);
 
@@ -170,7 +129,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void SchemaImportCreatesMasksAndAddsOnlyMissingFields()
         {
-            using (var w = Login())
+            using (var w = TestRepo.LoginWithInvoiceMask(out _))
             {
                 var xml = "<schema><doctypelist>"
                     + "<doctype><name>Invoice</name><keys><key groupname='invno' caption='No.'/><key groupname='VENDOR' caption='Vendor'/></keys></doctype>"
@@ -184,7 +143,7 @@ namespace ELOIXWrapper.Tests
                 Assert.True(node.ConvertToDataSet().Tables[0].Columns.Contains("Vendor"));
 
                 var invoice = w.IndexServer.checkoutDocMask("Invoice", DocMaskC.mbAll, LockC.NO);
-                Assert.Equal(new[] { "INVNO:Number", "AMOUNT:Amount", "VENDOR:Vendor" }, invoice.lines.Select(l => l.key + ":" + l.name));
+                Assert.Equal(new[] { "AMOUNT:Amount", "DATE:Date", "INVNO:Number", "VENDOR:Vendor" }, invoice.lines.Select(l => l.key + ":" + l.name));
                 Assert.Equal(2, invoice.lines[2].id);
                 var contract = w.IndexServer.checkoutDocMask("Contract", DocMaskC.mbAll, LockC.NO);
                 Assert.Equal("PARTNER:Partner", contract.lines.Single().key + ":" + contract.lines.Single().name);
@@ -194,26 +153,23 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void FolderTreeExportsToDirectoryAndZipWithMetadataAndImportsBack()
         {
-            using (var w = Login())
+            using (var w = TestRepo.LoginWithInvoiceMask(out _))
             {
-                var mask = w.ReadMask("Invoice");
-                mask.Lines.AddLine("PAID", "Paid", LineType.ISODate);
-                w.WriteMask(mask);
                 string finance = w.CreateFolder("1", "Finance", "Invoice");
                 Store(w, finance, "a", "alpha", "1");
                 Store(w, finance, "b", "beta", "2");
                 Store(w, w.CreateFolder(finance, "2024", "Invoice"), "c", "gamma", "3");
                 var fs = new ELOFileSystemExporter(w);
-                var dir = NewDir();
+                var dir = TestRepo.NewDir();
 
                 var options = fs.PrepareExportToFileSystem(finance, dir);
                 options.IncludeMetadata = true;
                 Assert.False(fs.Export(options).IsError);
                 Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Metadata_Invoice.csv" }, Names(dir));
                 Assert.Equal("beta", File.ReadAllText(Path.Combine(dir, "Finance", "b.txt")));
-                Assert.Equal(new[] { "\"Number\";\"Amount\";\"Paid\"", "\"1\";\"\";\"\"", "\"2\";\"\";\"\"", "\"3\";\"\";\"\"" }, File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv")));
+                Assert.Equal(new[] { "\"Amount\";\"Date\";\"Number\"", "\"\";\"\";\"1\"", "\"\";\"\";\"2\"", "\"\";\"\";\"3\"" }, File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv")));
 
-                string zip = Path.Combine(NewDir(), "finance.zip");
+                string zip = Path.Combine(TestRepo.NewDir(), "finance.zip");
                 options = fs.PrepareExportToZip(finance, zip);
                 options.IncludeMetadata = true;
                 Assert.False(fs.Export(options).IsError);
@@ -222,7 +178,7 @@ namespace ELOIXWrapper.Tests
                     Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Invoice.csv" }, z.Entries.Select(e => e.FileName).OrderBy(n => n, StringComparer.Ordinal));
                     var csv = new MemoryStream();
                     z["Invoice.csv"].Extract(csv);
-                    Assert.Contains("\"3\";\"\"", Encoding.UTF8.GetString(csv.ToArray()));
+                    Assert.Contains("\"\";\"\";\"3\"", Encoding.UTF8.GetString(csv.ToArray()));
                 }
                 options = fs.PrepareExportToZip(new[] { finance, w.LookupRepositoryPath("¶Finance¶2024", "¶") }, zip + "2");
                 options.IncludeMetadata = true;
@@ -250,7 +206,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void ExportFiltersByNameAndFunctionAndCountsFailedObjects()
         {
-            using (var w = Login())
+            using (var w = TestRepo.LoginWithInvoiceMask(out _))
             {
                 string finance = w.CreateFolder("1", "Finance", "Invoice"), sub = w.CreateFolder(finance, "2024", "Invoice");
                 Store(w, finance, "a", "alpha");
@@ -258,7 +214,7 @@ namespace ELOIXWrapper.Tests
                 Store(w, sub, "c", "gamma");
                 Store(w, sub, "d", "delta");
                 var fs = new ELOFileSystemExporter(w);
-                var dir = NewDir();
+                var dir = TestRepo.NewDir();
                 var options = fs.PrepareExportToFileSystem(finance, dir);
                 options.NameFilter = new Regex("^a");
                 options.ExcludeFilter = true;
@@ -280,9 +236,9 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void EswAndEs8SidecarsGiveBackShortNameMaskAndIndexValues()
         {
-            using (var w = Login())
+            using (var w = TestRepo.LoginWithInvoiceMask(out _))
             {
-                var dir = NewDir();
+                var dir = TestRepo.NewDir();
                 var doc = Path.Combine(dir, "invoice.pdf");
                 foreach (var ext in new[] { ELOESWSerializer.EXT_WINCLIENT, ELOESWSerializer.EXT_JAVACLIENT })
                 {
@@ -312,7 +268,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void NodeConvertsToDataSetsAndWritesXmlWithSchema()
         {
-            using (var w = Login(out var config))
+            using (var w = TestRepo.LoginWithInvoiceMask(out var config))
             {
                 var order = new ELOPackage { Namespace = "shop", Guid = "(P1)" }.NewAspect("orders");
                 order.NewLine("item");
@@ -351,7 +307,7 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal("4711", flat["inv.objKeys.INVNO"]);
                 Assert.Equal("Ink", flat["inv.mapKeys.POS_NAME2"]);
 
-                var file = Path.Combine(NewDir(), "invoice.xml");
+                var file = Path.Combine(TestRepo.NewDir(), "invoice.xml");
                 ds.WriteToFile(file);
                 var back = new DataSet();
                 back.ReadXmlSchema(Path.Combine(Path.GetDirectoryName(file), "invoice.Schema.xml"));
@@ -368,7 +324,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void PostboxUnpacksPackagesBesideExistingFilesAndTurnsEs8IntoEsw()
         {
-            var dir = NewDir();
+            var dir = TestRepo.NewDir();
             File.WriteAllText(Path.Combine(dir, "report.txt"), "there before");
             File.WriteAllText(Path.Combine(dir, "memo.doc.es8"), "[GENERAL]\nSHORTDESC=Memo\n", Encoding.UTF8);
             using (var zip = new ZipFile())
@@ -382,7 +338,7 @@ namespace ELOIXWrapper.Tests
             var syncer = new ELOPostboxSyncer(connection, dir);
             Assert.Equal(3, syncer.ConvertFilesToWinClient());
             syncer.DownloadFiles();
-            var dir2 = NewDir();
+            var dir2 = TestRepo.NewDir();
             foreach (var name in new[] { "a.elozip", "b.elozip" })
                 using (var zip = new ZipFile()) { zip.AddEntry("x.txt", name); zip.Save(Path.Combine(dir2, name)); }
             Assert.Equal(2, new ELOPostboxSyncer(connection, dir2).ConvertFilesToWinClient());

@@ -18,13 +18,6 @@ namespace ELOIXWrapper.Tests
 {
     public class MiscTests
     {
-        static string NewTempDir()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "misc-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
-
         [Fact]
         public void ScriptBuilderWritesOneFunctionPerEventFirstCodeWins()
         {
@@ -76,7 +69,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void PluginSearcherGroupsJarVersionsByName()
         {
-            string dir = NewTempDir();
+            string dir = TestRepo.NewDir();
             foreach (string f in new[] { "tools_1.2.jar", "Tools_1.10.jar", "ocr_2.0.jar", "readme.jar", "misc_latest.jar", "tools_3.0.txt" })
                 File.WriteAllText(Path.Combine(dir, f), "");
 
@@ -115,7 +108,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void AutomationServiceReloadUrlsComeFromStatusPage()
         {
-            string dir = NewTempDir();
+            string dir = TestRepo.NewDir();
             WriteRuleset(dir, "InvoiceImport", ELOASConstants.SEARCH_TREEWALK);
             WriteRuleset(dir, "Archiver", ELOASConstants.SEARCH_DIRECT);
             WriteRuleset(dir, "Cleanup", ELOASConstants.SEARCH_DIRECT);
@@ -149,7 +142,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void AutomationServiceWrongPasswordIsRefused()
         {
-            string dir = NewTempDir();
+            string dir = TestRepo.NewDir();
             WriteRuleset(dir, "InvoiceImport", ELOASConstants.SEARCH_TREEWALK);
             using (var stub = new AutomationServiceStub.AutomationServiceStub(dir, "asuser", "secret"))
             {

@@ -16,24 +16,6 @@ namespace ELOIXWrapper.Tests
 {
     public class NodeTests
     {
-        /// <summary>A fresh repository with a mask "Invoice" (AMOUNT number, DATE, INVNO).</summary>
-        static Wrapper login(out ELOIXConfig config)
-        {
-            config = TestRepo.NewConfig();
-            Wrapper wrapper = TestRepo.Login(config);
-            ELODocMask mask = new ELODocMask { Name = "Invoice" };
-            mask.Lines.AddLine("AMOUNT", "Amount", LineType.Number_F2);
-            mask.Lines.AddLine("DATE", "Date", LineType.ISODate);
-            mask.Lines.AddLine("INVNO", "Number");
-            wrapper.WriteMask(mask);
-            return wrapper;
-        }
-
-        static Wrapper login()
-        {
-            return login(out ELOIXConfig config);
-        }
-
         static ELORepositoryNode newNode(Wrapper wrapper, string parent, string name, string amount = "12.50")
         {
             ELORepositoryNode node = wrapper.CreateNode(parent, false, "Invoice");
@@ -46,7 +28,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void CreateFoldersPathAndNodeReadBack()
         {
-            using (var wrapper = login())
+            using (var wrapper = TestRepo.LoginWithInvoiceMask(out _))
             {
                 string pathId = wrapper.CreateRepositoryPath("¶Finance¶2024", "¶");
                 Assert.Equal(pathId, wrapper.LookupRepositoryPath("Finance|2024", "|"));
@@ -88,7 +70,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void ChangeNodesThroughWrapperCalls()
         {
-            using (var wrapper = login())
+            using (var wrapper = TestRepo.LoginWithInvoiceMask(out _))
             {
                 string folderA = wrapper.CreateFolder("1", "A", "Default");
                 string folderB = wrapper.CreateFolder("1", "B", "Default");
@@ -146,24 +128,16 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void LocksRefuseOtherUsers()
         {
-            using (var wrapper = login(out ELOIXConfig config))
+            using (var wrapper = TestRepo.LoginWithInvoiceMask(out ELOIXConfig config))
             {
-                UserInfo user = wrapper.IndexServer.createUser(null);
-                user.name = "bob";
-                user.type = 1;
-                user.pwd = "pw";
-                wrapper.IndexServer.checkinUser(user, CheckinUsersC.NEW_USER, LockC.NO);
-                ELOIXConfig bobConfig = TestRepo.NewConfig();
-                bobConfig.IndexServerURL = config.IndexServerURL;
-                bobConfig.UserName = "bob";
-                bobConfig.Password = "pw";
+                TestRepo.NewUser(wrapper, "bob", 1, "pw");
 
                 string folder = wrapper.CreateFolder("1", "Locked", "Default");
                 wrapper.LockSord(folder);
                 ELORepositoryNode node = wrapper.ReadNode(folder);
                 Assert.True(node.IsLocked);
                 Assert.Equal(wrapper.ActiveUserId, node.LockID);
-                using (var bob = TestRepo.Login(bobConfig))
+                using (var bob = TestRepo.LoginAs(config.IndexServerURL, "bob", "pw"))
                 {
                     Assert.ThrowsAny<Exception>(() => bob.LockSord(folder));
                     Assert.Contains("Administrator", Assert.ThrowsAny<Exception>(() => bob.UnlockSord(folder)).Message);
@@ -187,7 +161,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void CountersSetAndNumberObjects()
         {
-            using (var wrapper = login())
+            using (var wrapper = TestRepo.LoginWithInvoiceMask(out _))
             {
                 wrapper.IndexServer.checkinCounters(new[] { new CounterInfo { name = "INVOICES", value = 5 } }, LockC.NO);
                 wrapper.SetCounter("INVOICES", 10, 4);
@@ -208,7 +182,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void MasksReadWriteCacheAndSapFields()
         {
-            using (var wrapper = login())
+            using (var wrapper = TestRepo.LoginWithInvoiceMask(out _))
             {
                 ELODocMask mask = wrapper.ReadMask("Invoice");
                 Assert.Equal(3, mask.Lines.Count);
@@ -240,7 +214,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void AspectsOnMaskAndNode()
         {
-            using (var wrapper = login(out ELOIXConfig config))
+            using (var wrapper = TestRepo.LoginWithInvoiceMask(out ELOIXConfig config))
             {
                 ELOPackage package = new ELOPackage { Namespace = "shop", Guid = "(P1)" };
                 package.InnerPackage.levels = new List<PackageLevelData> { new PackageLevelData { level = 2, name = "Base", guid = "(L2)" } };
@@ -287,7 +261,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void LocalizedNodeTakesCaptionsFromLanguageFolders()
         {
-            using (var wrapper = login())
+            using (var wrapper = TestRepo.LoginWithInvoiceMask(out _))
             {
                 string products = wrapper.CreateFolder("1", "Products", "Default");
                 newNode(wrapper, products, "Price list");
@@ -313,7 +287,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void NodeMapDataExpressionsJsonAndClone()
         {
-            using (var wrapper = login())
+            using (var wrapper = TestRepo.LoginWithInvoiceMask(out _))
             {
                 ELORepositoryNode node = newNode(wrapper, "1", "Mapped");
                 ELOMapData map = wrapper.GetMapData(node.GUID);
@@ -346,7 +320,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void LinksMultiValuesAndTools()
         {
-            using (var wrapper = login())
+            using (var wrapper = TestRepo.LoginWithInvoiceMask(out _))
             {
                 ELORepositoryNode node = newNode(wrapper, "1", "Linked");
                 Assert.Equal("EP\r\nA" + wrapper.GetArcName() + "\r\nG" + node.GUID + "\r\nI" + node.ID + "\r\nWTOP\r\nT\r\n", wrapper.CreateECDLink(node).Replace(Environment.NewLine, "\r\n"));
@@ -376,7 +350,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void ResultWrappersPathsAndTimestamps()
         {
-            using (var wrapper = login())
+            using (var wrapper = TestRepo.LoginWithInvoiceMask(out _))
             {
                 ServerInfo info = wrapper.IndexServer.getServerInfo();
                 info.indexServers = info.indexServers.Concat(info.indexServers).ToArray();

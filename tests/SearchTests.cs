@@ -15,17 +15,10 @@ namespace ELOIXWrapper.Tests
 {
     public class SearchTests
     {
-        static Wrapper login(ELOIXConfig config = null)
-        {
-            config = config ?? TestRepo.NewConfig();
-            config.StructureMaskID = "0";
-            return TestRepo.Login(config);
-        }
-
         /// <summary>Stores a node below a parent: a folder (type 1) or a document (type 254).</summary>
         static ELORepositoryNode store(Wrapper w, string parent, string name, int type = 254, string key = null, string value = null)
         {
-            ELORepositoryNode node = w.CreateNode(parent);
+            ELORepositoryNode node = w.CreateNode(parent, false, "0");
             node.ShortName = name;
             node.Type = type;
             if (key != null) node.Keys.SetValue(key, value);
@@ -41,7 +34,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void FindOptionsFromFileFindPagesSortedThenClose()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 string folder = w.CreateFolder("1", "Invoices", "Default");
                 foreach (string name in new[] { "Invoice B", "Invoice D", "Offer", "Invoice A", "Invoice F", "Invoice E", "Invoice C" })
@@ -80,7 +73,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void IndexCriteriaFilterByKeysMasksDatesOwnerAndSearchMode()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 var contractMask = new ELODocMask { Name = "Contract" };
                 w.WriteMask(contractMask);
@@ -125,7 +118,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void ContainsDocumentPlainAndRecursiveAndTestObjectID()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 string top = w.CreateFolder("1", "Top", "Default");
                 string sub = w.CreateFolder(top, "Sub", "Default");
@@ -147,7 +140,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void ChildNodesAndChildListsOfAFolder()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 string folder = w.CreateFolder("1", "Files", "Default");
                 for (int i = 1; i <= 5; i++) store(w, folder, "Doc " + i);
@@ -172,7 +165,7 @@ namespace ELOIXWrapper.Tests
         public void AspectSearchFiltersByValuesOperatorsAndParent()
         {
             var config = TestRepo.NewConfig();
-            using (var w = login(config))
+            using (var w = TestRepo.Login(config))
             {
                 int aspectId = IXServer.ForUrl(config.IndexServerURL).DefineAspect(new Aspect
                 {
@@ -220,7 +213,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void ISearchQueriesAndSearchTermsFindByFieldsAndText()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 var mask = new ELODocMask { Name = "Invoice" };
                 w.WriteMask(mask);
@@ -250,7 +243,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void NotesSearchFindsByNoteTextAndType()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 ELORepositoryNode a = store(w, "1", "A"), b = store(w, "1", "B");
                 foreach (var (node, text, type) in new[] { (a, "call the customer", NoteType.Normal), (b, "call back", NoteType.Personal), (b, "customer complaint", NoteType.Normal) })
@@ -273,7 +266,7 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void RepairExtensionsHelperPagesToTheEnd()
         {
-            using (var w = login())
+            using (var w = TestRepo.Login())
             {
                 string folder = w.CreateFolder("1", "Many", "Default");
                 string sub = w.CreateFolder(folder, "Sub", "Default");

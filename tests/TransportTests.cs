@@ -83,18 +83,11 @@ namespace ELOIXWrapper.Tests
             Directory.Delete(m_dir, true);
         }
 
-        protected string File(string text)
-        {
-            string path = Path.Combine(m_dir, Guid.NewGuid().ToString("N") + ".txt");
-            System.IO.File.WriteAllText(path, text);
-            return path;
-        }
-
         protected string Document(string parent, string name, string number, params string[] versions)
         {
-            string guid = src.StoreDocument(File(versions[0]), "", name, "memo", DateTime.Now, DateTime.Now, "Contract", new[] { "NUMBER" }, new[] { number }, parent, "");
+            string guid = TestRepo.Store(src, parent, name, versions[0], ".txt", "Contract", "NUMBER", number);
             foreach (string v in versions.Skip(1))
-                src.StoreDocumentVersion(guid, File(v), "");
+                src.StoreDocumentVersion(guid, TestRepo.TempFile("v.txt", v), "");
             return guid;
         }
 
@@ -128,7 +121,7 @@ namespace ELOIXWrapper.Tests
             Assert.Equal("¶Projects¶2024", dst.GetArcPath(doc, "¶", false));
             Assert.Equal(2, Versions(doc));
 
-            src.StoreDocumentVersion(doc, File("v3"), "");
+            src.StoreDocumentVersion(doc, TestRepo.TempFile("v.txt", "v3"), "");
             var second = src.TransportObject(doc, dst, null, false, "1", ctx);
             Ok(second);
             Assert.False(second.Created);
@@ -148,21 +141,13 @@ namespace ELOIXWrapper.Tests
             var mask = new ELODocMask { Name = "Agreement" };
             mask.Lines.AddLine("NUMBER", "Number");
             dst.WriteMask(mask);
-            UserInfo carol = src.IndexServer.createUser("0");
-            carol.name = "carol";
-            src.IndexServer.checkinUser(carol, CheckinUsersC.NEW_USER, LockC.NO);
-            UserInfo tina = dst.IndexServer.createUser("0");
-            tina.name = "tina";
-            tina.pwd = "pw";
-            dst.IndexServer.checkinUser(tina, CheckinUsersC.NEW_USER, LockC.NO);
-            ELOIXConfig config = dst.Config.Clone();
-            config.UserName = "tina";
-            config.Password = "pw";
+            int carol = TestRepo.NewUser(src, "carol");
+            int tina = TestRepo.NewUser(dst, "tina", 1, "pw");
             string doc = Document("1", "Offer", "17", "v1");
             Sord sord = src.IndexServer.checkoutSord(doc, SordC.mbAll, LockC.YES);
-            sord.ownerId = carol.id;
+            sord.ownerId = carol;
             src.IndexServer.checkinSord(sord, SordC.mbAll, LockC.NO);
-            using (var asTina = TestRepo.Login(config))
+            using (var asTina = TestRepo.LoginAs(dst.Config.IndexServerURL, "tina", "pw"))
             {
                 foreach (string key in new[] { "Contract", src.MaskCache["Contract"].GUID })
                 {
@@ -171,7 +156,7 @@ namespace ELOIXWrapper.Tests
                     var res = src.TransportObject(doc, asTina, null, false, "1", ctx);
                     Ok(res);
                     Assert.Equal("Agreement", dst.ReadNode(res.TargetObjectID).MaskName);
-                    Assert.Equal(tina.id, dst.ReadNode(res.TargetObjectID).OwnerId);
+                    Assert.Equal(tina, dst.ReadNode(res.TargetObjectID).OwnerId);
                 }
             }
         }
@@ -187,15 +172,13 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void TransportFolderCopiesTreeReportsEachObjectAndMapsUsers()
         {
-            UserInfo carol = src.IndexServer.createUser("0");
-            carol.name = "carol";
-            src.IndexServer.checkinUser(carol, CheckinUsersC.NEW_USER, LockC.NO);
+            int carol = TestRepo.NewUser(src, "carol");
             string projects = src.CreateFolder("1", "Projects", "Folder");
             string offer = Document(projects, "Offer", "17", "offer");
             foreach (string owned in new[] { projects, offer })
             {
                 Sord sord = src.IndexServer.checkoutSord(owned, SordC.mbAll, LockC.YES);
-                sord.ownerId = carol.id;
+                sord.ownerId = carol;
                 src.IndexServer.checkinSord(sord, SordC.mbAll, LockC.NO);
             }
             Document(projects, "Draft", "0", "draft");
@@ -252,14 +235,12 @@ namespace ELOIXWrapper.Tests
             using (var src = TestRepo.Login())
             using (var dst = TestRepo.Login())
             {
-                UserInfo bob = src.IndexServer.createUser("0");
-                bob.name = "bob";
-                src.IndexServer.checkinUser(bob, CheckinUsersC.NEW_USER, LockC.NO);
-                int sub = Template(src, "Archive", new WFNode { id = 0, name = "Archive", type = 1, userId = 0, userName = "Administrator" });
-                int main = Template(src, "Review",
+                int bob = TestRepo.NewUser(src, "bob");
+                int sub = TestRepo.Template(src, "Archive", new[] { new WFNode { id = 0, name = "Archive", type = 1, userId = 0, userName = "Administrator" } });
+                int main = TestRepo.Template(src, "Review", new[] {
                     new WFNode { id = 0, name = "", type = 1, userId = 0, userName = "Administrator" },
-                    new WFNode { id = 1, name = "Check", type = 2, userId = bob.id, userName = "bob" },
-                    new WFNode { id = 2, name = "Sub", type = 9, userId = -1, subTemplateId = sub });
+                    new WFNode { id = 1, name = "Check", type = 2, userId = bob, userName = "bob" },
+                    new WFNode { id = 2, name = "Sub", type = 9, userId = -1, subTemplateId = sub } });
 
                 int[] first = src.TransportWorkflow(main.ToString(), dst);
                 WFDiagram copy = dst.IndexServer.checkoutWorkflowTemplate(first[0].ToString(), null, WFDiagramC.mbAll, LockC.NO);
@@ -278,14 +259,6 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(2, dst.IndexServer.checkoutUsers(null, CheckoutUsersC.ALL_USERS_RAW, LockC.NO).Length);
             }
         }
-
-        private static int Template(Wrapper w, string name, params WFNode[] nodes)
-        {
-            WFDiagram t = w.IndexServer.createWorkFlow(name, WFTypeC.TEMPLATE);
-            t.nodes = nodes;
-            t.aclItems = nodes.Where(n => n.userId > 0).Select(n => new AclItem { id = n.userId, name = n.userName, type = 0, access = 1 }).ToArray();
-            return w.IndexServer.checkinWorkflowTemplate(t, WFDiagramC.mbAll, LockC.NO)[0];
-        }
     }
 
     public class FormTests
@@ -298,14 +271,6 @@ namespace ELOIXWrapper.Tests
 
         internal const string Properties = "# captions\nform.title=Bestellung\nfield.name = Name\\: voll\nfield.amount:Betrag\n";
 
-        private static void Store(Wrapper w, string parent, string name, string ext, string text)
-        {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
-            System.IO.File.WriteAllText(file, text);
-            w.StoreDocument(file, "", name, "", DateTime.Now, DateTime.Now, "", new string[0], new string[0], parent, "");
-            System.IO.File.Delete(file);
-        }
-
         [Fact]
         public void WebFormIsReadFromTheFormsFolderWithItsCaptions()
         {
@@ -317,9 +282,9 @@ namespace ELOIXWrapper.Tests
                 string forms = w.LookupRepositoryPath("¶ELOwf Base¶Forms", "¶", true, null, null, w.IndexServer.checkinSord(admin.sord, SordC.mbAll, LockC.NO).ToString());
                 string order = w.CreateFolder(forms, "Order", "Folder");
                 w.CreateFolder(forms, "Leave", "Folder");
-                Store(w, order, "Main", ".html", Html);
-                Store(w, order, "Order_de", ".properties", Properties);
-                Store(w, order, "Order", ".properties", "form.title=Order\nfield.name=Full name");
+                TestRepo.Store(w, order, "Main", Html, ".html");
+                TestRepo.Store(w, order, "Order_de", Properties, ".properties");
+                TestRepo.Store(w, order, "Order", "form.title=Order\nfield.name=Full name", ".properties");
 
                 FormDefinition form = w.GetWebForm("Order");
                 Assert.Equal("Order", form.Name);
@@ -338,9 +303,9 @@ namespace ELOIXWrapper.Tests
 
                 string pay = w.LookupRepositoryPath("¶Business Solutions¶shop¶ELOwf Base¶Forms¶Pay", "¶", true, null, null, admin.sord.guid);
                 w.CreateReference(pay, forms);
-                Store(w, pay, "Main", ".html", Html);
-                Store(w, pay, "Pay.Slip_de", ".properties", Properties);
-                Store(w, forms, "text_sol.shop_de", ".properties", "field.amount=Summe");
+                TestRepo.Store(w, pay, "Main", Html, ".html");
+                TestRepo.Store(w, pay, "Pay.Slip_de", Properties, ".properties");
+                TestRepo.Store(w, forms, "text_sol.shop_de", "field.amount=Summe", ".properties");
                 var slip = w.GetWebForm("Pay");
                 Assert.Equal("Bestellung", slip.Templates.Single().LanguageCaptions["de"]);
                 Assert.Equal("Summe", slip.GetFormField("IX_MAP_AMOUNT1").LanguageCaptions["de"]);

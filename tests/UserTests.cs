@@ -15,35 +15,16 @@ namespace ELOIXWrapper.Tests
     {
         private readonly ELOIXConfig m_config = TestRepo.NewConfig();
 
-        /// <summary>Creates a user (type 1) or group (type 0) as an administrator would, through the client API.</summary>
-        private static int NewUser(Wrapper wrapper, string name, int type, string pwd = null, int flags = 0, params int[] groups)
-        {
-            UserInfo user = wrapper.IndexServer.createUser(null);
-            user.name = name;
-            user.type = type;
-            user.pwd = pwd;
-            user.flags = flags;
-            user.groupList = groups;
-            return wrapper.IndexServer.checkinUser(user, CheckinUsersC.NEW_USER, LockC.NO);
-        }
-
-        private Wrapper LoginAs(string name, string pwd)
-        {
-            ELOIXConfig config = TestRepo.NewConfig();
-            config.IndexServerURL = m_config.IndexServerURL;
-            config.UserName = name;
-            config.Password = pwd;
-            return TestRepo.Login(config);
-        }
+        private Wrapper LoginAs(string name, string pwd) => TestRepo.LoginAs(m_config.IndexServerURL, name, pwd);
 
         /// <summary>Staff (group) holds alice and the group Sales, which holds bob.</summary>
         private Wrapper SetupStaff(out int staff, out int sales, out int alice, out int bob)
         {
             Wrapper admin = TestRepo.Login(m_config);
-            staff = NewUser(admin, "Staff", 0);
-            sales = NewUser(admin, "Sales", 0, null, 0, staff);
-            alice = NewUser(admin, "alice", 1, "a1", 0, staff);
-            bob = NewUser(admin, "bob", 1, "b1", 0, sales);
+            staff = TestRepo.NewUser(admin, "Staff", 0);
+            sales = TestRepo.NewUser(admin, "Sales", 0, null, 0, staff);
+            alice = TestRepo.NewUser(admin, "alice", 1, "a1", 0, staff);
+            bob = TestRepo.NewUser(admin, "bob", 1, "b1", 0, sales);
             return admin;
         }
 
@@ -150,12 +131,12 @@ namespace ELOIXWrapper.Tests
         {
             using (Wrapper admin = TestRepo.Login(m_config))
             {
-                NewUser(admin, "carol", 1, "old");
+                TestRepo.NewUser(admin, "carol", 1, "old");
                 admin.SetUserPassword("carol", "new");
                 Assert.Equal("carol", LoginAs("carol", "new").ActiveUserName);
                 Assert.Contains("Login failed", Assert.ThrowsAny<Exception>(() => LoginAs("carol", "old")).Message);
 
-                NewUser(admin, "dave", 1, "d1", UserInfoC.FLAG_LOGIN_BLOCKED);
+                TestRepo.NewUser(admin, "dave", 1, "d1", UserInfoC.FLAG_LOGIN_BLOCKED);
                 Assert.Contains("locked", Assert.ThrowsAny<Exception>(() => LoginAs("dave", "d1")).Message);
                 admin.UnlockUser("dave");
                 Assert.False(admin.GetUserInfo("dave").IsLocked);

@@ -25,15 +25,8 @@ namespace ELOIXWrapper.Tests
         public WorkflowTests()
         {
             folder = w.CreateFolder("1", "Invoices", "Default");
-            bob = User("bob");
+            bob = TestRepo.NewUser(w, "bob");
             Template("Invoice", new[] { Node(0, "Start", 1), Node(1, "Check", 2), Node(2, "Approve", 2), Node(3, "End", 6) }, 0, 1, 1, 2, 2, 3);
-        }
-
-        private int User(string name)
-        {
-            UserInfo user = w.IndexServer.createUser("0");
-            user.name = name;
-            return w.IndexServer.checkinUser(user, CheckinUsersC.NEW_USER, LockC.NO);
         }
 
         private static WFNode Node(int id, string name, int type, string comment = null)
@@ -41,13 +34,7 @@ namespace ELOIXWrapper.Tests
             return new WFNode { id = id, name = name, type = type, comment = comment, userName = "Administrator", posX = 100 * id };
         }
 
-        private int Template(string name, WFNode[] nodes, params int[] fromTo)
-        {
-            WFDiagram t = w.IndexServer.createWorkFlow(name, WFTypeC.TEMPLATE);
-            t.nodes = nodes;
-            t.matrix.assocs = Enumerable.Range(0, fromTo.Length / 2).Select(i => new WFNodeAssoc { nodeFrom = fromTo[2 * i], nodeTo = fromTo[2 * i + 1] }).ToArray();
-            return w.IndexServer.checkinWorkflowTemplate(t, WFDiagramC.mbAll, LockC.NO)[0];
-        }
+        private int Template(string name, WFNode[] nodes, params int[] fromTo) => TestRepo.Template(w, name, nodes, fromTo);
 
         private string[] Names(ELOWorkflowDiagram d) => d.Nodes.Select(n => n.Name).ToArray();
 
