@@ -449,12 +449,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             lock (m_eloix)
             {
                 UserInfo[] groups = m_eloix.checkoutUsers(new string[] { userNameGroupId }, recursive ? CheckoutUsersC.GROUPS_OF_MEMBER_RECURSIVE : CheckoutUsersC.GROUPS_OF_MEMBER, LockC.NO);
-                if (groups.Length > 0)
-                {
-                    retVal = new ELOUserInfo[groups.Length];
-                    for (int i = 0; i < retVal.Length; i++) retVal[i] = castToUserInfo(groups[i]);
-                }
-                else retVal = new ELOUserInfo[0];
+                retVal = new ELOUserInfo[groups.Length];
+                for (int i = 0; i < retVal.Length; i++) retVal[i] = castToUserInfo(groups[i]);
             }
             return retVal;
         }

@@ -274,7 +274,6 @@ namespace ELOIXWrapper.Tests
                 order.NewLine("item");
                 order.NewLine("qty", AspectLineType.Integer);
                 var aspect = (Aspect)order;
-                foreach (var line in order.Lines) aspect.lines[line.Key] = (AspectLine)line.Value;
                 order.Id = IXServer.ForUrl(config.IndexServerURL).DefineAspect(aspect);
                 var mask = w.ReadMask("Invoice");
                 mask.InnerMask.aspectAssocs["ORDERS"] = new AspectAssoc { aspectId = order.Id, name = "ORDERS", cardinality = Cardinality.CARDINALITY_ONE_TO_MANY };
