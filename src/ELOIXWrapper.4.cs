@@ -411,6 +411,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                         }
                     }
 
+                    IndexServer.checkinWorkFlow(wfd, WFDiagramC.mbAll, LockC.YES);
+                    mustCheckinOnFail = false;
                 }
                 catch (Exception e)
                 {
