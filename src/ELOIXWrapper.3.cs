@@ -52,6 +52,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 {
                     log.Error("ELOIXWrapper::SetCounter() error occured: ", ex);
                     checkException(ex);
+                    throw;
                 }
                 finally
                 {

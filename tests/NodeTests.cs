@@ -164,7 +164,7 @@ namespace ELOIXWrapper.Tests
             using (var wrapper = TestRepo.LoginWithInvoiceMask(out _))
             {
                 wrapper.IndexServer.checkinCounters(new[] { new CounterInfo { name = "INVOICES", value = 5 } }, LockC.NO);
-                wrapper.SetCounter("INVOICES", 10, 4);
+                Assert.ThrowsAny<Exception>(() => wrapper.SetCounter("INVOICES", 10, 4));
                 Assert.Equal(5, wrapper.GetCounter("INVOICES", false));
                 wrapper.SetCounter("INVOICES", 10, 5);
                 Assert.Equal(10, wrapper.GetCounter("INVOICES", false));
