@@ -467,7 +467,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 if (res != null) m_eloix.findClose(res.searchId);
             }
             // 2. descend all subdirectories (depth first)
-            for (int i = 0; i < subdirList.Count; i++)
+            for (int i = 0; !docFound && i < subdirList.Count; i++)
             {
                 docFound = ContainsDocument(subdirList[i], recursive, false);
                 if (docFound)

@@ -132,6 +132,8 @@ namespace ELOIXWrapper.Tests
                 Assert.False(w.ContainsDocument(empty, true));
                 Assert.True(w.ContainsDocument(top, true, true));
                 Assert.False(w.ContainsDocument(empty, true, true));
+                store(w, empty, "Note");
+                Assert.True(w.ContainsDocument(empty, true));
                 Assert.True(w.TestObjectID(doc.GUID));
                 Assert.False(w.TestObjectID("999999"));
             }
