@@ -333,6 +333,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             {
                 log.Error("SetSordType() error occured: ", ex);
                 checkException(ex);
+                throw;
             }
             log.DebugFormat("ELOIXWrapper::SetSordType() exiting [Duration:=" + (Environment.TickCount - iStartMs).ToString() + "]");
         }
@@ -365,6 +366,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             {
                 log.Error("setShortDescription() error occured: ", ex);
                 checkException(ex);
+                throw;
             }
             log.DebugFormat("ELOIXWrapper::setShortDescription() exiting [Duration:=" + (Environment.TickCount - iStartMs).ToString() + "]");
         }

@@ -343,6 +343,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                 catch (Exception e)
                 {
                     if (log.IsErrorEnabled) log.Error("Error while restoring sord: ", e);
+                    throw;
                 }
             }
 

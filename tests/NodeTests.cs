@@ -112,6 +112,7 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(0, wrapper.ReadNode(folderB).ChildCount);
                 wrapper.UndeleteSord(plain.GUID);
                 Assert.False(wrapper.ReadNode(plain.GUID).IsDeleted);
+                Assert.ThrowsAny<Exception>(() => wrapper.UndeleteSord("99999"));
 
                 wrapper.SetReplInfo(plain.GUID, new[] { 1, 33 }, ReplSetMode.Add, false, false);
                 wrapper.SetReplInfo(plain.GUID, new[] { 33, 2 }, ReplSetMode.Remove, false, false);
@@ -141,7 +142,8 @@ namespace ELOIXWrapper.Tests
                 {
                     Assert.ThrowsAny<Exception>(() => bob.LockSord(folder));
                     Assert.Contains("Administrator", Assert.ThrowsAny<Exception>(() => bob.UnlockSord(folder)).Message);
-                    bob.SetShortDescription(folder, "Bob's");
+                    Assert.ThrowsAny<Exception>(() => bob.SetShortDescription(folder, "Bob's"));
+                    Assert.ThrowsAny<Exception>(() => bob.SetSordType(folder, 5));
                     Assert.ThrowsAny<Exception>(() => bob.WriteNode(bob.ReadNode(folder)));
                     Assert.Equal("Locked", wrapper.ReadNode(folder).ShortName);
 
