@@ -720,6 +720,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                                 groupName, levelArrayNew, currentLevel+1);
                 }
                 currentLevel++;
+                levelArrayNew.SetValue(currentLevel, levelArrayNew.GetUpperBound(0));
             }
             kwParent.InnerKeyword.children = (Keyword[])arList.ToArray(typeof(Keyword));
         }
