@@ -15,7 +15,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 						long sleepTime = m_pollingInterval;
 
 						int omit = Interlocked.Exchange(ref m_omitEvent, 0);
-						if (omit == 1 && running)
+						if (omit == 1)
 							running = true;
 						else {
 							if (m_ixWrapper.m_backgroundLogin && m_ixWrapper.m_clientInfo == null) {
