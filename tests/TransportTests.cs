@@ -7,6 +7,7 @@ using Belveza.Runtime.Wrappers.ELOIndexServerBS.Forms;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Transport;
 using System.Text;
+using System.Threading.Tasks;
 using Wrapper = Belveza.Runtime.Wrappers.ELOIndexServerBS.ELOIXWrapper;
 using EloixClient.IndexServer;
 using Newtonsoft.Json.Linq;
@@ -298,6 +299,9 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal("Full name", name.LanguageCaptions["en"]);
                 Assert.Equal(4, form.GetFormFields().Count);
                 Assert.Equal(new[] { "Leave", "Order" }, w.GetWebFormNames());
+                for (int i = 0; i < 999; i++) w.CreateFolder(forms, "Form" + i, "Folder");
+                var names = Task.Run(() => w.GetWebFormNames());
+                Assert.True(names.Wait(30000) && names.Result.Length == 1001);
                 Assert.False(w.GetWebForm("Missing").IsValid);
                 Assert.Throws<ArgumentException>(() => w.GetWebForm("Missing", true));
 
