@@ -288,6 +288,7 @@ namespace ELOIXWrapper.Tests
                 TestRepo.Store(w, order, "Order", "form.title=Order\nfield.name=Full name", ".properties");
 
                 FormDefinition form = w.GetWebForm("Order");
+                Assert.True(form.IsValid);
                 Assert.Equal("Order", form.Name);
                 Assert.Equal(order, form.GUID);
                 var main = form.Templates.Single();
