@@ -27,6 +27,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.MaskGenerator
             }
             catch (Exception)
             {
+                if (m_ixWrapper.GetKeywordingFormNames(true, true, true).ContainsKey(maskName)) throw;
                 if (createMask)
                 {
                     docMask = new ELODocMask();
