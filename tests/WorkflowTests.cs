@@ -120,6 +120,9 @@ namespace ELOIXWrapper.Tests
             Assert.Empty(w.GetWorkflowTable(WorkflowType.Finished, folder).Rows);
             Assert.Equal(new[] { "Invoice", "Invoice Big" }, w.GetWorkflowTemplates("Invoice").Rows.Cast<ELOWorkflowTableRow>().Select(r => r.Name));
             Assert.Equal(3, w.GetWorkflowTemplates().Rows.Count);
+            var travel = new ELOWorkflowDiagram(w.IndexServer.checkoutWorkflowTemplate("Travel", null, WFDiagramC.mbAll, LockC.NO)) { StartManually = false };
+            w.IndexServer.checkinWorkflowTemplate(travel.InnerDiagram, WFDiagramC.mbAll, LockC.NO);
+            Assert.False(w.GetWorkflowTemplates("Travel").Rows.Cast<ELOWorkflowTableRow>().Single().StartManually);
         }
 
         [Fact]

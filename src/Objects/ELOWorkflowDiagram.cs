@@ -181,7 +181,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
             get { return (m_innerDiagram.flags & WORKFLOW_AUTOSTART_FLAG) != WORKFLOW_AUTOSTART_FLAG; }
             set
             {
-                if (value == true)
+                if (value == false)
                     m_innerDiagram.flags = (m_innerDiagram.flags | WORKFLOW_AUTOSTART_FLAG);
                 else
                 {
