@@ -293,6 +293,8 @@ namespace ELOIXWrapper.Tests
                 ELOMapData map = wrapper.GetMapData(node.GUID);
                 map.KeyValues = new[] { new ELOKeyValue(new KeyValue { key = "ITEM1", value = "Pen" }), new ELOKeyValue(new KeyValue { key = "ITEM2", value = "" }) };
                 wrapper.WriteMap(map);
+                node.QueryMapData(new[] { "other" });
+                Assert.False(node.HasMapData());
                 node.QueryMapData();
                 Assert.True(node.HasMapData());
                 Assert.False(node.HasMapData("other"));

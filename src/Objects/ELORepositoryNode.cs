@@ -1345,10 +1345,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 
                     try
                     {
-                        // Looks up map data by this node's ID as a string. Any exception is caught
-                        // and ignored, so a failed fetch leaves the domain absent from the cache,
+                        // Looks up the domain's map data by this node's ID as a string. Any
+                        // exception, also for a domain name that is no ELOMapName, is caught and
+                        // ignored, so a failed fetch leaves the domain absent from the cache,
                         // and HasMapData then returns false.
-                        mapData = m_ixWrapper.GetMapData(this.ID.ToString());
+                        mapData = m_ixWrapper.GetMapData(this.ID.ToString(), (ELOMapName)Enum.Parse(typeof(ELOMapName), dn, true));
                         m_mapData.Add(mapData);
                     }
                     catch (System.Exception)
