@@ -51,6 +51,12 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(folder.ID, read.ParentID);
                 Assert.Equal("12.50", read.Keys.GetValue("AMOUNT"));
                 Assert.Equal(new[] { "AMOUNT", "DATE", "INVNO" }, read.Keys.Cast<ELOObjectKey>().Select(k => k.Name));
+                read.Keys.Clear();
+                Assert.True(read.IsDirty);
+                var keys = new ELOObjectKeyCollection(new Sord(), null);
+                keys.SetValue("INVNO", "4711");
+                keys.Remove(keys["INVNO"]);
+                Assert.Empty(keys);
                 ELORepositoryNode doc = wrapper.CreateDocument(folderGuid);
                 doc.ShortName = "Scan";
                 doc.WriteNode();

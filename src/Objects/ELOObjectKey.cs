@@ -268,7 +268,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
                 objKeys1[objKeys1.GetUpperBound(0)] = (ObjKey)eloObjKey;
             }
             m_innerSord.objKeys = objKeys1;
-            m_repositoryNode.SetDirty();
+            if (m_repositoryNode != null) m_repositoryNode.SetDirty();
             return eloObjKey;
         }
 
@@ -293,6 +293,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         public void Clear()
         {
             m_innerSord.objKeys = new ObjKey[0];
+            if (m_repositoryNode != null) m_repositoryNode.SetDirty();
         }
 
         public System.Collections.IEnumerator GetEnumerator()
@@ -366,7 +367,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
                 }
 
                 m_innerSord.objKeys = (ObjKey[]) l.ToArray(typeof(ObjKey));
-                m_repositoryNode.SetDirty();
+                if (m_repositoryNode != null) m_repositoryNode.SetDirty();
             }
         }
 
