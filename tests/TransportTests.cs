@@ -313,7 +313,7 @@ namespace ELOIXWrapper.Tests
         }
 
         [Fact]
-        public void TemplateFieldsGetTheirCaptions()
+        public void TemplateFieldsGetCaptionsAndSortByName()
         {
             var template = FormTemplate.FromHtml(Html);
             var form = new FormDefinition();
@@ -322,6 +322,7 @@ namespace ELOIXWrapper.Tests
             Assert.Equal("en", FormPropertiesFile.DetectLanguage("order.properties"));
             form.ApplyFieldLanguageCaptions("de", FormPropertiesFile.Parse(Properties));
             var fields = form.GetFormFields();
+            Assert.Equal(new[] { "IX_DESC", "IX_GRP_KIND", "IX_GRP_NAME", "IX_MAP_AMOUNT1" }, fields.Select(f => f.Name));
             Assert.Equal("Bestellung", template.Caption);
             Assert.Equal("Name: voll", form.GetFormField("ix_grp_name").LanguageCaptions["de"]);
             var amount = form.GetFormField("IX_MAP_AMOUNT1");

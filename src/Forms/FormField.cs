@@ -158,7 +158,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Forms
         #region IEquatable implementation
         public int CompareTo(FormField other)
         {
-            return string.Compare(other.Name, this.Name, false);
+            return string.Compare(this.Name, other.Name, false);
         }
 
         public bool Equals(FormField other)
