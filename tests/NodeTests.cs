@@ -203,6 +203,8 @@ namespace ELOIXWrapper.Tests
                 Assert.ThrowsAny<Exception>(() => wrapper.MaskCache.ResolveMaskIds(new[] { "NoSuchMask" }));
 
                 mask.Lines.AddLine("CUSTOMER", "Customer");
+                ELODocMaskLine rate = new ELODocMaskLine("Rate", "RATE") { Type = LineType.Number_F6 };
+                Assert.True(rate.IsDecimal && rate.IsNumberType);
                 wrapper.WriteMask(mask);
                 Assert.Equal(4, wrapper.MaskCache["Invoice"].Lines.Count);
                 Assert.ThrowsAny<Exception>(() => wrapper.WriteMask(new ELODocMask { Name = "invoice" }));

@@ -681,7 +681,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
     {
       get
       {
-        return Type == LineType.Number_F1 || Type == LineType.Number_F4 || Type == LineType.Number_F2;
+        return Type == LineType.Number_F1 || Type == LineType.Number_F4 || Type == LineType.Number_F2 || Type == LineType.Number_F6;
       }
     }
     /// <summary>
@@ -692,7 +692,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
     {
       get
       {
-        return Type == LineType.Number_F1 || Type == LineType.Number_F4 || Type == LineType.Number_F2 || Type == LineType.Number_F0 || Type == LineType.Number;
+        return Type == LineType.Number_F1 || Type == LineType.Number_F4 || Type == LineType.Number_F2 || Type == LineType.Number_F6 || Type == LineType.Number_F0 || Type == LineType.Number;
       }
     }
     /// <summary>
