@@ -382,6 +382,9 @@ namespace ELOIXWrapper.Tests
             Assert.Equal("secret", docPath.Password);
             Assert.Equal(@"\\srv\arc\preview", docPath.GetFullPreviewPath());
             Assert.Equal("/abs/fulltext", docPath.GetFullPath("/abs/fulltext"));
+            ELODocPath scans = new ELODocPath("Scans", "smb://scan%20user:p%40ss@srv/my%20scans");
+            Assert.Equal(new[] { @"\\srv\my scans", "scan user", "p@ss" }, new[] { scans.Path, scans.UserName, scans.Password });
+            Assert.Equal(@"C:\arc\my docs", new ELODocPath("Local", "file:///C:/arc/my%20docs").Path);
             Assert.Equal("2024.01.31.10.00.00", new ELOTimestamp("2024.01.31.10.00.00").ToUTCTimestamp());
 
             IdNameGuid path = new IdNameGuid("ARCPATH[12]:/a/b");

@@ -13,11 +13,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
             var scheme = uri.Scheme;
             if (scheme == Uri.UriSchemeFile)
             {
-                Path = uri.AbsolutePath.Replace('/', '\\');
+                Path = uri.LocalPath.Replace('/', '\\');
             }
             else if (scheme == "smb")
             {
-                Path = @"\\" + uri.Host + uri.AbsolutePath.Replace('/', '\\');
+                Path = @"\\" + uri.Host + Uri.UnescapeDataString(uri.AbsolutePath).Replace('/', '\\');
             }
             else if (scheme == "sftp")
             {
@@ -30,10 +30,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
             if (!string.IsNullOrEmpty(uri.UserInfo))
             {
                 var creds = uri.UserInfo.Split(new[] { ':' }, 2);
-                UserName = creds[0];
+                UserName = Uri.UnescapeDataString(creds[0]);
                 if (creds.Length > 1)
                 {
-                    Password = creds[1];
+                    Password = Uri.UnescapeDataString(creds[1]);
                 }
             }
             Name = name;
