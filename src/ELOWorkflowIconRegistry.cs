@@ -53,7 +53,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
               string outExt = null;
               m_ixWrapper.DownloadDocument(wfNode.IconId, ms, ref outExt, new ELOTransferStatus());
               ms.Seek(0, SeekOrigin.Begin);
-              resultImage = Image.FromStream(ms);
+              // The image reads from its stream for its whole lifetime, so it gets its own copy.
+              resultImage = Image.FromStream(new MemoryStream(ms.ToArray()));
             }
             catch (Exception exp)
             {
