@@ -51,6 +51,12 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(folder.ID, read.ParentID);
                 Assert.Equal("12.50", read.Keys.GetValue("AMOUNT"));
                 Assert.Equal(new[] { "AMOUNT", "DATE", "INVNO" }, read.Keys.Cast<ELOObjectKey>().Select(k => k.Name));
+                read.Keys.Clear();
+                Assert.True(read.IsDirty);
+                var keys = new ELOObjectKeyCollection(new Sord(), null);
+                keys.SetValue("INVNO", "4711");
+                keys.Remove(keys["INVNO"]);
+                Assert.Empty(keys);
                 ELORepositoryNode doc = wrapper.CreateDocument(folderGuid);
                 doc.ShortName = "Scan";
                 doc.WriteNode();
@@ -199,6 +205,8 @@ namespace ELOIXWrapper.Tests
                 Assert.ThrowsAny<Exception>(() => wrapper.MaskCache.ResolveMaskIds(new[] { "NoSuchMask" }));
 
                 mask.Lines.AddLine("CUSTOMER", "Customer");
+                ELODocMaskLine rate = new ELODocMaskLine("Rate", "RATE") { Type = LineType.Number_F6 };
+                Assert.True(rate.IsDecimal && rate.IsNumberType);
                 wrapper.WriteMask(mask);
                 Assert.Equal(4, wrapper.MaskCache["Invoice"].Lines.Count);
                 Assert.ThrowsAny<Exception>(() => wrapper.WriteMask(new ELODocMask { Name = "invoice" }));
@@ -295,6 +303,8 @@ namespace ELOIXWrapper.Tests
                 ELOMapData map = wrapper.GetMapData(node.GUID);
                 map.KeyValues = new[] { new ELOKeyValue(new KeyValue { key = "ITEM1", value = "Pen" }), new ELOKeyValue(new KeyValue { key = "ITEM2", value = "" }) };
                 wrapper.WriteMap(map);
+                node.QueryMapData(new[] { "other" });
+                Assert.False(node.HasMapData());
                 node.QueryMapData();
                 Assert.True(node.HasMapData());
                 Assert.False(node.HasMapData("other"));
@@ -374,6 +384,9 @@ namespace ELOIXWrapper.Tests
             Assert.Equal("secret", docPath.Password);
             Assert.Equal(@"\\srv\arc\preview", docPath.GetFullPreviewPath());
             Assert.Equal("/abs/fulltext", docPath.GetFullPath("/abs/fulltext"));
+            ELODocPath scans = new ELODocPath("Scans", "smb://scan%20user:p%40ss@srv/my%20scans");
+            Assert.Equal(new[] { @"\\srv\my scans", "scan user", "p@ss" }, new[] { scans.Path, scans.UserName, scans.Password });
+            Assert.Equal(@"C:\arc\my docs", new ELODocPath("Local", "file:///C:/arc/my%20docs").Path);
             Assert.Equal("2024.01.31.10.00.00", new ELOTimestamp("2024.01.31.10.00.00").ToUTCTimestamp());
 
             IdNameGuid path = new IdNameGuid("ARCPATH[12]:/a/b");
