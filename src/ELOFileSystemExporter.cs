@@ -500,6 +500,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 ExportInternal(rootObjId, currentFolder, options);
             }
 
+            foreach (KeyValuePair<String, String> kp in options.AdditionalFiles)
+            {
+                String s = String.Empty;
+                options.Handler(kp.Value, kp.Key, options, ref s);
+            }
+
             if (options.IncludeMetadata) options.Context.ExportMetadata(options.ExportFileName);
         }
 
@@ -544,17 +550,17 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                             ExportInternal(rootObjId, currentFolder, options);
                         }
                         if (options.IncludeMetadata) options.Context.ExportMetadata(outStream);
+
+                        foreach (KeyValuePair<String, String> kp in options.AdditionalFiles)
+                        {
+                            String s = String.Empty;
+                            options.Handler(kp.Value, kp.Key, options, ref s);
+                        }
                     }
                     if (File.Exists(options.ExportFileName))
                     {
                         File.SetAttributes(options.ExportFileName, FileAttributes.Normal);
                         File.Delete(options.ExportFileName);
-                    }
-
-                    foreach (KeyValuePair<String, String> kp in options.AdditionalFiles)
-                    {
-                        String s = String.Empty;
-                        options.Handler(kp.Value, kp.Key, options, ref s);
                     }
 
                     File.Move(tempFile, options.ExportFileName);
@@ -791,12 +797,6 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                         newFolder += EscapeFileName(kp.Value);
                         ExportInternal(kp.Key, newFolder, options);
                     }
-                }
-
-                foreach (KeyValuePair<String, String> kp in options.AdditionalFiles)
-                {
-                    String s = String.Empty;
-                    options.Handler(kp.Value, kp.Key, options, ref s);
                 }
             }
             finally

@@ -164,18 +164,21 @@ namespace ELOIXWrapper.Tests
 
                 var options = fs.PrepareExportToFileSystem(finance, dir);
                 options.IncludeMetadata = true;
+                string readme = TestRepo.TempFile("readme.txt", "read me");
+                options.AdditionalFiles[Path.Combine(dir, "readme.txt")] = readme;
                 Assert.False(fs.Export(options).IsError);
-                Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Metadata_Invoice.csv" }, Names(dir));
+                Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Metadata_Invoice.csv", "readme.txt" }, Names(dir));
                 Assert.Equal("beta", File.ReadAllText(Path.Combine(dir, "Finance", "b.txt")));
                 Assert.Equal(new[] { "\"Amount\";\"Date\";\"Number\"", "\"\";\"\";\"1\"", "\"\";\"\";\"2\"", "\"\";\"\";\"3\"" }, File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv")));
 
                 string zip = Path.Combine(TestRepo.NewDir(), "finance.zip");
                 options = fs.PrepareExportToZip(finance, zip);
                 options.IncludeMetadata = true;
+                options.AdditionalFiles["readme.txt"] = readme;
                 Assert.False(fs.Export(options).IsError);
                 using (var z = ZipFile.Read(zip))
                 {
-                    Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Invoice.csv" }, z.Entries.Select(e => e.FileName).OrderBy(n => n, StringComparer.Ordinal));
+                    Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Invoice.csv", "readme.txt" }, z.Entries.Select(e => e.FileName).OrderBy(n => n, StringComparer.Ordinal));
                     var csv = new MemoryStream();
                     z["Invoice.csv"].Extract(csv);
                     Assert.Contains("\"\";\"\";\"3\"", Encoding.UTF8.GetString(csv.ToArray()));
