@@ -513,6 +513,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         /// Exports the specified object to the given ZIP file
         /// </summary>
         /// <param name="options">The export options</param>
+        /// <exception cref="Exception">Any error that might occur, after it is logged</exception>
         public void ExportToZip(ELOFileSystemExportOptions options)
         {
             if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::ExportToZip([{0}], {1}) entering", String.Join(", ", options.RootObjectIDs), options.ExportFileName);
@@ -568,6 +569,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 catch (Exception ex)
                 {
                     if (log.IsErrorEnabled) log.Error("ExportToZip error occured: ", ex);
+                    throw;
                 }
             }
 

@@ -187,6 +187,7 @@ namespace ELOIXWrapper.Tests
                 options.IncludeMetadata = true;
                 fs.Export(options);
                 using (var z = ZipFile.Read(zip + "2")) Assert.Contains("2024/c.txt", z.EntryFileNames);
+                Assert.ThrowsAny<Exception>(() => fs.Export(fs.PrepareExportToZip(finance, Path.Combine(dir, "missing", "finance.zip"))));
 
                 string fromDir = w.CreateFolder("1", "FromDir", "Invoice"), fromZip = w.CreateFolder("1", "FromZip", "Invoice");
                 fs.Import(new ELOFileSystemImportOptions { ImportPath = Path.Combine(dir, "Finance"), ParentID = fromDir, ImportFunction = fs.ImportFromFileSystem });
