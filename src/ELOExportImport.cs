@@ -5,7 +5,8 @@
  * as child elements, with getOmitProperties choosing which properties to skip for each type.
  * ImportDocType merges a document type's keys into a new or existing mask and checks the mask back
  * in, and SynchronizeSchema runs it for every type in a schema. Every server call locks the
- * wrapper's shared IndexServer object, and failures are logged rather than rethrown.
+ * wrapper's shared IndexServer object. Export failures are logged and rethrown; import failures
+ * are logged rather than rethrown.
  */
 using System;
 using System.Collections.Generic;
@@ -38,8 +39,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 			XmlNode xmlDec = xmldoc.AppendChild(xmldoc.CreateProcessingInstruction("xml", "version=\"1.0\" encoding=\"utf-8\""));
 			XmlNode rootNode = xmldoc.AppendChild(xmldoc.CreateElement("eloexport"));
 			XmlNode rootParentNode = rootNode.AppendChild(xmldoc.CreateElement("workflows"));
-			// Builds eloexport/workflows/workflow. The file is saved even if the export fails,
-			// because that overload only logs its errors.
+			// Builds eloexport/workflows/workflow. The file is saved only if the export succeeds,
+			// because that overload rethrows its errors.
 			ExportWorkflow(wfNameOrId, rootParentNode);
 			xmldoc.Save(fileName);
 		}
@@ -89,6 +90,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 				catch (Exception ex)
 				{
 					log.Error("ELOExportImport::ExportWorkflow() error occured: ", ex);
+					throw;
 				}
 			}
 		}

@@ -120,7 +120,9 @@ namespace ELOIXWrapper.Tests
                 var xml = new XmlDocument();
                 var parent = xml.AppendChild(xml.CreateElement("list"));
                 export.ExportWorkflow(id.ToString(), parent);
-                export.ExportWorkflow("Unknown", parent);
+                Assert.ThrowsAny<Exception>(() => export.ExportWorkflow("Unknown", parent));
+                Assert.ThrowsAny<Exception>(() => export.ExportWorkflow("Unknown", file + "2"));
+                Assert.False(File.Exists(file + "2"));
                 Assert.Equal("Approval", parent.SelectSingleNode("workflow/name").InnerText);
                 Assert.Equal(1, parent.ChildNodes.Count);
             }
