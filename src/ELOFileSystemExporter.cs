@@ -603,7 +603,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
                 bool processSingle = false;
 
-                if (!String.IsNullOrEmpty(options.SearchId))
+                // the search gives a root object's entries; subfolders list their own children
+                if (!String.IsNullOrEmpty(options.SearchId) && options.RootObjectIDs.Contains(objectId))
                 {
                     fres = m_ixWrapper.IndexServer.findNextSords(options.SearchId, 0, 100, a_zChildrenSordZ);
                 }

@@ -172,6 +172,11 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Metadata_Invoice.csv", "readme.txt" }, Names(dir));
                 Assert.Equal("beta", File.ReadAllText(Path.Combine(dir, "Finance", "b.txt")));
                 Assert.Equal(new[] { "\"Amount\";\"Date\";\"Number\"", "\"\";\"\";\"1\"", "\"\";\"\";\"2\"", "\"\";\"\";\"3\"" }, File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv")));
+                var found = TestRepo.NewDir();
+                options = fs.PrepareExportToFileSystem(finance, found);
+                options.SearchId = w.IndexServer.findFirstSords(new FindInfo { findChildren = new FindChildren { parentId = finance } }, 1, SordC.mbAll).searchId;
+                fs.Export(options);
+                Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt" }, Names(found));
 
                 string zip = Path.Combine(TestRepo.NewDir(), "finance.zip");
                 options = fs.PrepareExportToZip(finance, zip);
