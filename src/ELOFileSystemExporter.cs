@@ -744,10 +744,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                             while (idx2 < tbl.Columns.Count)
                                             {
                                                 DataColumn column = tbl.Columns[idx2];
-                                                ObjKey key = sord.objKeys[idx2];
+                                                ObjKey key = idx2 < sord.objKeys.Length ? sord.objKeys[idx2] : null;
                                                 System.Object val = DBNull.Value;
                                                 String kname = "L" + idx2.ToString();
-                                                if (key.data != null && key.data.Length > 0 && key.data[0] != null && key.data[0].Length > 0)
+                                                if (key != null && key.data != null && key.data.Length > 0 && key.data[0] != null && key.data[0].Length > 0)
                                                 {
                                                     val = String.Join("¶", key.data);
 
@@ -756,6 +756,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                                         DateTime dt;
                                                         if (DateTime.TryParseExact((String)val, "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out dt))
                                                             val = dt;
+                                                        else
+                                                            val = DBNull.Value;
                                                     }
                                                 }
                                                 dr[kname] = val;

@@ -222,11 +222,15 @@ namespace ELOIXWrapper.Tests
                 string finance = w.CreateFolder("1", "Finance", "Invoice"), sub = w.CreateFolder(finance, "2024", "Invoice");
                 Store(w, finance, "a", "alpha");
                 string b = Store(w, finance, "b", "beta");
-                Store(w, sub, "c", "gamma");
+                TestRepo.Store(w, sub, "c", "gamma", ".txt", "Invoice", "DATE", "1.3.2024");
                 Store(w, sub, "d", "delta");
+                var mask = w.ReadMask("Invoice");
+                mask.Lines.AddLine("VENDOR", "Vendor");
+                w.WriteMask(mask);
                 var fs = new ELOFileSystemExporter(w);
                 var dir = TestRepo.NewDir();
                 var options = fs.PrepareExportToFileSystem(finance, dir);
+                options.IncludeMetadata = true;
                 options.NameFilter = new Regex("^a");
                 options.ExcludeFilter = true;
                 options.FilterFunction = node =>
@@ -237,7 +241,8 @@ namespace ELOIXWrapper.Tests
 
                 var result = fs.Export(options);
 
-                Assert.Equal(new[] { "Finance/2024/c.txt" }, Names(dir));
+                Assert.Equal(new[] { "Finance/2024/c.txt", "Metadata_Invoice.csv" }, Names(dir));
+                Assert.Equal("\"\";\"\";\"\";\"\"", File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv"))[1]);
                 Assert.True(result.IsError);
                 Assert.Equal(new[] { w.ReadNode(b).GUID }, result.ErrorObjects.Keys);
                 Assert.Equal("no b", result.ErrorObjects.Values.Single().Message);
