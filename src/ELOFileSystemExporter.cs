@@ -408,7 +408,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                         newParentId = m_ixWrapper.CreateRepositoryPath(folderPath, folderPath.Substring(0, 1), null, null, newParentId);
                     }
 
-                    HandleImport(Path.GetFileName(entry.FileName), entry.UncompressedSize, entry.LastModified, newParentId, inStream);
+                    if (!entry.IsDirectory) HandleImport(Path.GetFileName(entry.FileName), entry.UncompressedSize, entry.LastModified, newParentId, inStream);
                 }
             }
         }

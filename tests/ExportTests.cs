@@ -211,6 +211,12 @@ namespace ELOIXWrapper.Tests
                 children = w.CollectChildList(zipFinance, "", true, true).Count;
                 fs.Import(new ELOFileSystemImportOptions { ImportPath = zip, ParentID = fromZip, ImportFunction = fs.ImportFromZip });
                 Assert.Equal(children, w.CollectChildList(zipFinance, "", true, true).Count);
+
+                string plain = Path.Combine(TestRepo.NewDir(), "plain.zip"), fromPlain = w.CreateFolder("1", "FromPlain", "Invoice");
+                using (var z = new ZipFile()) { z.AddDirectoryByName("Empty"); z.AddEntry("Docs/x.txt", Encoding.ASCII.GetBytes("x")); z.Save(plain); }
+                fs.Import(new ELOFileSystemImportOptions { ImportPath = plain, ParentID = fromPlain, ImportFunction = fs.ImportFromZip });
+                Assert.Equal(new[] { "Docs", "Empty" }, w.CollectChildList(fromPlain, "", true, true).Select(n => n.ShortName).OrderBy(n => n));
+                Assert.Equal("x", Content(w, fromPlain, "¶Docs¶x"));
             }
         }
 
