@@ -68,7 +68,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
                 if (!string.IsNullOrEmpty(this.Options.CSVQuotes))
                 {
-                    qcols[qi] = this.Options.CSVQuotes + qcols[qi] + this.Options.CSVQuotes;
+                    qcols[qi] = this.Options.CSVQuotes + qcols[qi].Replace(this.Options.CSVQuotes, this.Options.CSVQuotes + this.Options.CSVQuotes) + this.Options.CSVQuotes;
                 }
             }
 
@@ -91,7 +91,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
                     if (!string.IsNullOrEmpty(this.Options.CSVQuotes))
                     {
-                        qcols[qi] = this.Options.CSVQuotes + qcols[qi] + this.Options.CSVQuotes;
+                        qcols[qi] = this.Options.CSVQuotes + qcols[qi].Replace(this.Options.CSVQuotes, this.Options.CSVQuotes + this.Options.CSVQuotes) + this.Options.CSVQuotes;
                     }
                 }
 

@@ -159,7 +159,7 @@ namespace ELOIXWrapper.Tests
             {
                 string finance = w.CreateFolder("1", "Finance", "Invoice");
                 Store(w, finance, "a", "alpha", "1");
-                Store(w, finance, "b", "beta", "2");
+                Store(w, finance, "b", "beta", "2\"");
                 Store(w, w.CreateFolder(finance, "2024", "Invoice"), "c", "gamma", "3");
                 var fs = new ELOFileSystemExporter(w);
                 var dir = TestRepo.NewDir();
@@ -171,7 +171,7 @@ namespace ELOIXWrapper.Tests
                 Assert.False(fs.Export(options).IsError);
                 Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Metadata_Invoice.csv", "readme.txt" }, Names(dir));
                 Assert.Equal("beta", File.ReadAllText(Path.Combine(dir, "Finance", "b.txt")));
-                Assert.Equal(new[] { "\"Amount\";\"Date\";\"Number\"", "\"\";\"\";\"1\"", "\"\";\"\";\"2\"", "\"\";\"\";\"3\"" }, File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv")));
+                Assert.Equal(new[] { "\"Amount\";\"Date\";\"Number\"", "\"\";\"\";\"1\"", "\"\";\"\";\"2\"\"\"", "\"\";\"\";\"3\"" }, File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv")));
                 var found = TestRepo.NewDir();
                 options = fs.PrepareExportToFileSystem(finance, found);
                 options.SearchId = w.IndexServer.findFirstSords(new FindInfo { findChildren = new FindChildren { parentId = finance } }, 1, SordC.mbAll).searchId;
