@@ -295,6 +295,7 @@ namespace ELOIXWrapper.Tests
                 var order = new ELOPackage { Namespace = "shop", Guid = "(P1)" }.NewAspect("orders");
                 order.NewLine("item");
                 order.NewLine("qty", AspectLineType.Integer);
+                order.NewLine("unit_price");
                 var aspect = (Aspect)order;
                 order.Id = IXServer.ForUrl(config.IndexServerURL).DefineAspect(aspect);
                 var mask = w.ReadMask("Invoice");
@@ -306,6 +307,7 @@ namespace ELOIXWrapper.Tests
                 node.SetMetaData("ORDERS.ITEM", "Pen");
                 node.SetMetaData("qty", 3, "orders", 0);
                 node.SetMetaData("item", "Ink", "orders", 1);
+                node.SetMetaData("unit_price", "1.50", "orders", 1);
                 w.WriteNode(node);
                 var map = w.GetMapData(node.GUID);
                 map.KeyValues = new[] { Kv("POS_NAME1", "Pen"), Kv("POS_QTY1", "3"), Kv("POS_NAME2", "Ink"), Kv("POS_QTY2", "5") };
@@ -323,6 +325,7 @@ namespace ELOIXWrapper.Tests
                 var orders = gen2.Tables["Orders"];
                 Assert.Equal(typeof(int), orders.Columns["Orders.Qty"].DataType);
                 Assert.Equal(new[] { "Pen:3", "Ink:" }, orders.Rows.Cast<DataRow>().Select(r => r["Orders.Item"] + ":" + r["Orders.Qty"]));
+                Assert.Equal("1.50", node.ConvertToDataSetGen2(false).Tables["ORDERS"].Rows[1]["ORDERS.UNIT_PRICE"]);
 
                 var flat = node.ConvertToFlatDataSet("inv").Tables[0].Rows[0];
                 Assert.Equal("4711", flat["inv.objKeys.INVNO"]);

@@ -106,7 +106,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DataSetExt
                         foreach (var kp in data)
                         {
                             object value = kp.Value;
-                            string colName = ELOTools.TranslateToObjectPropertyName(kp.Key);
+                            string colName = translateNames ? ELOTools.TranslateToObjectPropertyName(kp.Key) : kp.Key;
 
                             if (value == null)
                             {
