@@ -10,6 +10,7 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.DataSetExt;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Forms;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using EloixClient.IndexServer;
 using Ionic.Zip;
@@ -320,6 +321,11 @@ namespace ELOIXWrapper.Tests
                 var positions = ds.Tables["Positions"];
                 Assert.Equal(new[] { "Pen:3", "Ink:5" }, positions.Rows.Cast<DataRow>().Select(r => r["Name"] + ":" + r["Qty"]));
                 Assert.Equal(typeof(decimal), positions.Columns["Qty"].DataType);
+                var form = new FormDefinition();
+                form.Templates.Add(new FormTemplate());
+                form.Templates[0].FormFields.Add(new FormField { Name = "IX_MAP_POS_NAME1" });
+                positions = node.ConvertToDataSet(new Dictionary<string, string> { { "POS_", "Positions" } }, true, form).Tables["Positions"];
+                Assert.Equal(new[] { "Pen", "Ink" }, positions.Rows.Cast<DataRow>().Select(r => r["Name"]));
 
                 var gen2 = node.ConvertToDataSetGen2();
                 var orders = gen2.Tables["Orders"];

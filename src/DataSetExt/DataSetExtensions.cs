@@ -250,6 +250,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DataSetExt
                                 colName = colName.Substring(tablePrefix.Length);
                                 colName = ELOTools.TranslateToObjectPropertyName(colName);
                             }
+                            // a key with no field in the form definition has no column
+                            if (!mapTable.Columns.Contains(colName)) continue;
 
                             object value = keyValue.Value;
               
