@@ -63,7 +63,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 }
                 if (el.Type == StructureElementType.Reference)
                 {
-                    references.Add(baseObjectID, el.Type);
+                    references[baseObjectID] = el.Type;
                 }
 
                 if (el.Type != StructureElementType.Reference && el.Type != StructureElementType.Document)

@@ -42,6 +42,8 @@ namespace ELOIXWrapper.Tests
                 customer.Add("Concat('Contracts ', [YEAR])").Children.Add(new ELOStructureElement { Type = StructureElementType.Document });
                 els.Add("'Archive'").Condition = "[YEAR] < 2000";
                 els.Add("'Inbox'");
+                els.Add(new ELOStructureElement { Type = StructureElementType.Reference });
+                els.Add(new ELOStructureElement { Type = StructureElementType.Reference });
 
                 var gen = new ELOStructureGenerator(w);
                 gen.Generate(els, dic);
@@ -51,6 +53,7 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(1001, acme.details.sortOrder);
                 Assert.Equal(1, At(w, "¶Customers").kind);
                 Assert.Equal(At(w, "¶Customers¶ACME¶Contracts 2024").id.ToString(), gen.GetParentId());
+                Assert.Equal(new[] { "1" }, gen.GetReferences().Keys);
                 Assert.NotNull(At(w, "¶Inbox"));
                 Assert.Null(At(w, "¶Archive"));
                 Assert.Equal("-- Customers [Color := Red]\n---- ACME [Color := Red]\n------ Contracts 2024 [Color := Black]\n-- Inbox [Color := Black]\n",
