@@ -748,6 +748,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Serialization
 				{
 					case "WebPage":
 						WebPageDescriptor wpdDescriptor = (WebPageDescriptor)colWebPages[relNode.Keys.GetValue("ALIAS")];
+						// an alias with no page collected from the content folder gives no entry
+						if (wpdDescriptor == null) continue;
 						XmlNode xmlNewNode = xmlNavEntries.AppendChild(xmlDoc.CreateElement("naventry"));
 
 						xmlNewNode.Attributes.SetNamedItem(xmlDoc.CreateAttribute("name")).InnerText = wpdDescriptor.AliasName;
