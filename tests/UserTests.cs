@@ -189,6 +189,7 @@ namespace ELOIXWrapper.Tests
         {
             Keyword root = new Keyword { id = "Countries", children = new[] { Kw("Europe", Kw("Germany"), Kw("France")), Kw("Asia", Kw("Japan")) } };
             root.children[0].children[1].enabled = false;
+            root.children[0].children[1].add = true;
             root.children[1].add = true;
             IXServer.ForUrl(m_config.IndexServerURL).SetKeywordList(root);
         }
@@ -230,6 +231,7 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal(new[] { "Europe", "Asia" }, read.children.Select(k => k.text));
                 Assert.Equal(new[] { "Germany", "France" }, read.children[0].children.Select(k => k.text));
                 Assert.Equal(new[] { true, false }, read.children[0].children.Select(k => k.enabled));
+                Assert.Equal(new[] { false, true }, read.children[0].children.Select(k => k.add));
                 Assert.Equal(new[] { false, true }, read.children.Select(k => k.add));
             }
         }
