@@ -408,7 +408,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                         newParentId = m_ixWrapper.CreateRepositoryPath(folderPath, folderPath.Substring(0, 1), null, null, newParentId);
                     }
 
-                    HandleImport(Path.GetFileName(entry.FileName), entry.UncompressedSize, entry.LastModified, newParentId, inStream);
+                    if (!entry.IsDirectory) HandleImport(Path.GetFileName(entry.FileName), entry.UncompressedSize, entry.LastModified, newParentId, inStream);
                 }
             }
         }
@@ -500,6 +500,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 ExportInternal(rootObjId, currentFolder, options);
             }
 
+            foreach (KeyValuePair<String, String> kp in options.AdditionalFiles)
+            {
+                String s = String.Empty;
+                options.Handler(kp.Value, kp.Key, options, ref s);
+            }
+
             if (options.IncludeMetadata) options.Context.ExportMetadata(options.ExportFileName);
         }
 
@@ -507,6 +513,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         /// Exports the specified object to the given ZIP file
         /// </summary>
         /// <param name="options">The export options</param>
+        /// <exception cref="Exception">Any error that might occur, after it is logged</exception>
         public void ExportToZip(ELOFileSystemExportOptions options)
         {
             if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::ExportToZip([{0}], {1}) entering", String.Join(", ", options.RootObjectIDs), options.ExportFileName);
@@ -544,6 +551,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                             ExportInternal(rootObjId, currentFolder, options);
                         }
                         if (options.IncludeMetadata) options.Context.ExportMetadata(outStream);
+
+                        foreach (KeyValuePair<String, String> kp in options.AdditionalFiles)
+                        {
+                            String s = String.Empty;
+                            options.Handler(kp.Value, kp.Key, options, ref s);
+                        }
                     }
                     if (File.Exists(options.ExportFileName))
                     {
@@ -551,17 +564,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                         File.Delete(options.ExportFileName);
                     }
 
-                    foreach (KeyValuePair<String, String> kp in options.AdditionalFiles)
-                    {
-                        String s = String.Empty;
-                        options.Handler(kp.Value, kp.Key, options, ref s);
-                    }
-
                     File.Move(tempFile, options.ExportFileName);
                 }
                 catch (Exception ex)
                 {
                     if (log.IsErrorEnabled) log.Error("ExportToZip error occured: ", ex);
+                    throw;
                 }
             }
 
@@ -595,7 +603,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
                 bool processSingle = false;
 
-                if (!String.IsNullOrEmpty(options.SearchId))
+                // the search gives a root object's entries; subfolders list their own children
+                if (!String.IsNullOrEmpty(options.SearchId) && options.RootObjectIDs.Contains(objectId))
                 {
                     fres = m_ixWrapper.IndexServer.findNextSords(options.SearchId, 0, 100, a_zChildrenSordZ);
                 }
@@ -735,10 +744,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                             while (idx2 < tbl.Columns.Count)
                                             {
                                                 DataColumn column = tbl.Columns[idx2];
-                                                ObjKey key = sord.objKeys[idx2];
+                                                ObjKey key = idx2 < sord.objKeys.Length ? sord.objKeys[idx2] : null;
                                                 System.Object val = DBNull.Value;
                                                 String kname = "L" + idx2.ToString();
-                                                if (key.data != null && key.data.Length > 0 && key.data[0] != null && key.data[0].Length > 0)
+                                                if (key != null && key.data != null && key.data.Length > 0 && key.data[0] != null && key.data[0].Length > 0)
                                                 {
                                                     val = String.Join("¶", key.data);
 
@@ -747,6 +756,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                                         DateTime dt;
                                                         if (DateTime.TryParseExact((String)val, "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out dt))
                                                             val = dt;
+                                                        else
+                                                            val = DBNull.Value;
                                                     }
                                                 }
                                                 dr[kname] = val;
@@ -791,12 +802,6 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                         newFolder += EscapeFileName(kp.Value);
                         ExportInternal(kp.Key, newFolder, options);
                     }
-                }
-
-                foreach (KeyValuePair<String, String> kp in options.AdditionalFiles)
-                {
-                    String s = String.Empty;
-                    options.Handler(kp.Value, kp.Key, options, ref s);
                 }
             }
             finally

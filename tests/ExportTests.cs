@@ -10,6 +10,7 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.DataSetExt;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Forms;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using EloixClient.IndexServer;
 using Ionic.Zip;
@@ -120,7 +121,9 @@ namespace ELOIXWrapper.Tests
                 var xml = new XmlDocument();
                 var parent = xml.AppendChild(xml.CreateElement("list"));
                 export.ExportWorkflow(id.ToString(), parent);
-                export.ExportWorkflow("Unknown", parent);
+                Assert.ThrowsAny<Exception>(() => export.ExportWorkflow("Unknown", parent));
+                Assert.ThrowsAny<Exception>(() => export.ExportWorkflow("Unknown", file + "2"));
+                Assert.False(File.Exists(file + "2"));
                 Assert.Equal("Approval", parent.SelectSingleNode("workflow/name").InnerText);
                 Assert.Equal(1, parent.ChildNodes.Count);
             }
@@ -157,25 +160,33 @@ namespace ELOIXWrapper.Tests
             {
                 string finance = w.CreateFolder("1", "Finance", "Invoice");
                 Store(w, finance, "a", "alpha", "1");
-                Store(w, finance, "b", "beta", "2");
+                Store(w, finance, "b", "beta", "2\"");
                 Store(w, w.CreateFolder(finance, "2024", "Invoice"), "c", "gamma", "3");
                 var fs = new ELOFileSystemExporter(w);
                 var dir = TestRepo.NewDir();
 
                 var options = fs.PrepareExportToFileSystem(finance, dir);
                 options.IncludeMetadata = true;
+                string readme = TestRepo.TempFile("readme.txt", "read me");
+                options.AdditionalFiles[Path.Combine(dir, "readme.txt")] = readme;
                 Assert.False(fs.Export(options).IsError);
-                Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Metadata_Invoice.csv" }, Names(dir));
+                Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Metadata_Invoice.csv", "readme.txt" }, Names(dir));
                 Assert.Equal("beta", File.ReadAllText(Path.Combine(dir, "Finance", "b.txt")));
-                Assert.Equal(new[] { "\"Amount\";\"Date\";\"Number\"", "\"\";\"\";\"1\"", "\"\";\"\";\"2\"", "\"\";\"\";\"3\"" }, File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv")));
+                Assert.Equal(new[] { "\"Amount\";\"Date\";\"Number\"", "\"\";\"\";\"1\"", "\"\";\"\";\"2\"\"\"", "\"\";\"\";\"3\"" }, File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv")));
+                var found = TestRepo.NewDir();
+                options = fs.PrepareExportToFileSystem(finance, found);
+                options.SearchId = w.IndexServer.findFirstSords(new FindInfo { findChildren = new FindChildren { parentId = finance } }, 1, SordC.mbAll).searchId;
+                fs.Export(options);
+                Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt" }, Names(found));
 
                 string zip = Path.Combine(TestRepo.NewDir(), "finance.zip");
                 options = fs.PrepareExportToZip(finance, zip);
                 options.IncludeMetadata = true;
+                options.AdditionalFiles["readme.txt"] = readme;
                 Assert.False(fs.Export(options).IsError);
                 using (var z = ZipFile.Read(zip))
                 {
-                    Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Invoice.csv" }, z.Entries.Select(e => e.FileName).OrderBy(n => n, StringComparer.Ordinal));
+                    Assert.Equal(new[] { "Finance/2024/c.txt", "Finance/a.txt", "Finance/b.txt", "Invoice.csv", "readme.txt" }, z.Entries.Select(e => e.FileName).OrderBy(n => n, StringComparer.Ordinal));
                     var csv = new MemoryStream();
                     z["Invoice.csv"].Extract(csv);
                     Assert.Contains("\"\";\"\";\"3\"", Encoding.UTF8.GetString(csv.ToArray()));
@@ -184,6 +195,7 @@ namespace ELOIXWrapper.Tests
                 options.IncludeMetadata = true;
                 fs.Export(options);
                 using (var z = ZipFile.Read(zip + "2")) Assert.Contains("2024/c.txt", z.EntryFileNames);
+                Assert.ThrowsAny<Exception>(() => fs.Export(fs.PrepareExportToZip(finance, Path.Combine(dir, "missing", "finance.zip"))));
 
                 string fromDir = w.CreateFolder("1", "FromDir", "Invoice"), fromZip = w.CreateFolder("1", "FromZip", "Invoice");
                 fs.Import(new ELOFileSystemImportOptions { ImportPath = Path.Combine(dir, "Finance"), ParentID = fromDir, ImportFunction = fs.ImportFromFileSystem });
@@ -200,6 +212,12 @@ namespace ELOIXWrapper.Tests
                 children = w.CollectChildList(zipFinance, "", true, true).Count;
                 fs.Import(new ELOFileSystemImportOptions { ImportPath = zip, ParentID = fromZip, ImportFunction = fs.ImportFromZip });
                 Assert.Equal(children, w.CollectChildList(zipFinance, "", true, true).Count);
+
+                string plain = Path.Combine(TestRepo.NewDir(), "plain.zip"), fromPlain = w.CreateFolder("1", "FromPlain", "Invoice");
+                using (var z = new ZipFile()) { z.AddDirectoryByName("Empty"); z.AddEntry("Docs/x.txt", Encoding.ASCII.GetBytes("x")); z.Save(plain); }
+                fs.Import(new ELOFileSystemImportOptions { ImportPath = plain, ParentID = fromPlain, ImportFunction = fs.ImportFromZip });
+                Assert.Equal(new[] { "Docs", "Empty" }, w.CollectChildList(fromPlain, "", true, true).Select(n => n.ShortName).OrderBy(n => n));
+                Assert.Equal("x", Content(w, fromPlain, "¶Docs¶x"));
             }
         }
 
@@ -211,11 +229,15 @@ namespace ELOIXWrapper.Tests
                 string finance = w.CreateFolder("1", "Finance", "Invoice"), sub = w.CreateFolder(finance, "2024", "Invoice");
                 Store(w, finance, "a", "alpha");
                 string b = Store(w, finance, "b", "beta");
-                Store(w, sub, "c", "gamma");
+                TestRepo.Store(w, sub, "c", "gamma", ".txt", "Invoice", "DATE", "1.3.2024");
                 Store(w, sub, "d", "delta");
+                var mask = w.ReadMask("Invoice");
+                mask.Lines.AddLine("VENDOR", "Vendor");
+                w.WriteMask(mask);
                 var fs = new ELOFileSystemExporter(w);
                 var dir = TestRepo.NewDir();
                 var options = fs.PrepareExportToFileSystem(finance, dir);
+                options.IncludeMetadata = true;
                 options.NameFilter = new Regex("^a");
                 options.ExcludeFilter = true;
                 options.FilterFunction = node =>
@@ -226,7 +248,8 @@ namespace ELOIXWrapper.Tests
 
                 var result = fs.Export(options);
 
-                Assert.Equal(new[] { "Finance/2024/c.txt" }, Names(dir));
+                Assert.Equal(new[] { "Finance/2024/c.txt", "Metadata_Invoice.csv" }, Names(dir));
+                Assert.Equal("\"\";\"\";\"\";\"\"", File.ReadAllLines(Path.Combine(dir, "Metadata_Invoice.csv"))[1]);
                 Assert.True(result.IsError);
                 Assert.Equal(new[] { w.ReadNode(b).GUID }, result.ErrorObjects.Keys);
                 Assert.Equal("no b", result.ErrorObjects.Values.Single().Message);
@@ -273,6 +296,7 @@ namespace ELOIXWrapper.Tests
                 var order = new ELOPackage { Namespace = "shop", Guid = "(P1)" }.NewAspect("orders");
                 order.NewLine("item");
                 order.NewLine("qty", AspectLineType.Integer);
+                order.NewLine("unit_price");
                 var aspect = (Aspect)order;
                 order.Id = IXServer.ForUrl(config.IndexServerURL).DefineAspect(aspect);
                 var mask = w.ReadMask("Invoice");
@@ -284,6 +308,7 @@ namespace ELOIXWrapper.Tests
                 node.SetMetaData("ORDERS.ITEM", "Pen");
                 node.SetMetaData("qty", 3, "orders", 0);
                 node.SetMetaData("item", "Ink", "orders", 1);
+                node.SetMetaData("unit_price", "1.50", "orders", 1);
                 w.WriteNode(node);
                 var map = w.GetMapData(node.GUID);
                 map.KeyValues = new[] { Kv("POS_NAME1", "Pen"), Kv("POS_QTY1", "3"), Kv("POS_NAME2", "Ink"), Kv("POS_QTY2", "5") };
@@ -296,11 +321,17 @@ namespace ELOIXWrapper.Tests
                 var positions = ds.Tables["Positions"];
                 Assert.Equal(new[] { "Pen:3", "Ink:5" }, positions.Rows.Cast<DataRow>().Select(r => r["Name"] + ":" + r["Qty"]));
                 Assert.Equal(typeof(decimal), positions.Columns["Qty"].DataType);
+                var form = new FormDefinition();
+                form.Templates.Add(new FormTemplate());
+                form.Templates[0].FormFields.Add(new FormField { Name = "IX_MAP_POS_NAME1" });
+                positions = node.ConvertToDataSet(new Dictionary<string, string> { { "POS_", "Positions" } }, true, form).Tables["Positions"];
+                Assert.Equal(new[] { "Pen", "Ink" }, positions.Rows.Cast<DataRow>().Select(r => r["Name"]));
 
                 var gen2 = node.ConvertToDataSetGen2();
                 var orders = gen2.Tables["Orders"];
                 Assert.Equal(typeof(int), orders.Columns["Orders.Qty"].DataType);
                 Assert.Equal(new[] { "Pen:3", "Ink:" }, orders.Rows.Cast<DataRow>().Select(r => r["Orders.Item"] + ":" + r["Orders.Qty"]));
+                Assert.Equal("1.50", node.ConvertToDataSetGen2(false).Tables["ORDERS"].Rows[1]["ORDERS.UNIT_PRICE"]);
 
                 var flat = node.ConvertToFlatDataSet("inv").Tables[0].Rows[0];
                 Assert.Equal("4711", flat["inv.objKeys.INVNO"]);

@@ -106,7 +106,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DataSetExt
                         foreach (var kp in data)
                         {
                             object value = kp.Value;
-                            string colName = ELOTools.TranslateToObjectPropertyName(kp.Key);
+                            string colName = translateNames ? ELOTools.TranslateToObjectPropertyName(kp.Key) : kp.Key;
 
                             if (value == null)
                             {
@@ -250,6 +250,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DataSetExt
                                 colName = colName.Substring(tablePrefix.Length);
                                 colName = ELOTools.TranslateToObjectPropertyName(colName);
                             }
+                            // a key with no field in the form definition has no column
+                            if (!mapTable.Columns.Contains(colName)) continue;
 
                             object value = keyValue.Value;
               
