@@ -53,6 +53,7 @@ namespace ELOIXWrapper.Tests
         {
             string json = Path.Combine(m_dir, "p.json");
             Sample().Save(json);
+            Assert.DoesNotContain("s3cret", File.ReadAllText(json));
             var fromJson = ELOIXConfig.FromFile(json);
             Assert.Equal("Sample", fromJson.Name);
             Assert.Equal("s3cret", fromJson.Password);
@@ -97,8 +98,11 @@ namespace ELOIXWrapper.Tests
             Assert.Equal("Administrator", db.UserName);
 
             string xpoFile = Path.Combine(m_dir, "xpo.json");
-            new ELOIXConfigXpo { ArcName = "Arc", DocBasePath = "/docs" }.Save(xpoFile);
-            Assert.Equal("Arc", ELOIXConfigXpo.FromFile(xpoFile).ArcName);
+            new ELOIXConfigXpo { ArcName = "Arc", DocBasePath = "/docs", Password = "s3cret" }.Save(xpoFile);
+            Assert.DoesNotContain("s3cret", File.ReadAllText(xpoFile));
+            var xpo = ELOIXConfigXpo.FromFile(xpoFile);
+            Assert.Equal("Arc", xpo.ArcName);
+            Assert.Equal("s3cret", xpo.Password);
 
             var clone = Sample().Clone();
             Assert.Equal("s3cret", clone.Password);

@@ -499,7 +499,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration
             string fileExt = Path.GetExtension(fileName);
             if (string.Compare(fileExt, ".json", true) == 0)
             {
-                string jsonText = this.ToJson();
+                ELOIXConfig saved = this.Clone();
+#pragma warning disable 0612
+                saved.m_password = Utils.EncryptPassword(m_password);
+#pragma warning restore 0612
+                string jsonText = saved.ToJson();
                 File.WriteAllText(fileName, jsonText, Encoding.UTF8);
             }
             else
@@ -1023,7 +1027,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration
         /// </summary>
         public void Save(string fileName)
         {
-            string json = this.ToJson();
+            ELOIXConfigXpo saved = (ELOIXConfigXpo)this.Clone();
+#pragma warning disable 0612
+            saved.m_password = Utils.EncryptPassword(m_password);
+#pragma warning restore 0612
+            string json = saved.ToJson();
             File.WriteAllText(fileName, json, Encoding.UTF8);
         }
     }
