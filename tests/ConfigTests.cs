@@ -24,6 +24,8 @@ namespace ELOIXWrapper.Tests
             cfg.AliasNames = new[] { "Alias1" };
             cfg.PollingInterval = 5000;
             cfg.StructureMaskID = "7";
+            cfg.RunAsCurrentUser = true;
+            cfg.AutoCultureMode = AutoCultureMode.UseClientDefault;
             return cfg;
         }
 
@@ -39,12 +41,16 @@ namespace ELOIXWrapper.Tests
             Assert.Equal("http://localhost:9090/ix-Sample/ix", back.IndexServerURL);
             Assert.Equal(5000, back.PollingInterval);
             Assert.Equal("7", back.StructureMaskID);
+            Assert.True(back.RunAsCurrentUser);
+            Assert.Equal(AutoCultureMode.UseClientDefault, back.AutoCultureMode);
             Assert.True(back.MatchNameOrAliasOrId("alias1"));
             Assert.False(back.MatchNameOrAliasOrId("alias1", false));
 
             var doc = new XmlDocument();
             var root = doc.AppendChild(doc.CreateElement("configuration"));
             back.ToXmlNode(root);
+            root.AppendChild(doc.CreateComment("first"));
+            root.AppendChild(doc.CreateComment("second"));
             Assert.Equal("Administrator", ELOIXConfig.FromXmlNode(root).UserName);
         }
 
@@ -71,19 +77,23 @@ namespace ELOIXWrapper.Tests
         [Fact]
         public void ArgumentsAndRegistryFillProfile()
         {
-            var cfg = ELOIXConfig.FromArguments(new[] { "--IndexServerURL", "http://localhost:9090/ix-A/ix", "/ConnectionTimeout", "42", "-Extra", "x" });
+            var cfg = ELOIXConfig.FromArguments(new[] { "--IndexServerURL", "http://localhost:9090/ix-A/ix", "/ConnectionTimeout", "42", "-Extra", "x", "/AutoCultureMode", "UseClientDefault", "-Verbose" });
             Assert.Equal("http://localhost:9090/ix-A/ix", cfg.IndexServerURL);
             Assert.Equal(42, cfg.ConnectionTimeout);
             Assert.Equal("x", cfg.OtherParameters["Extra"]);
+            Assert.Equal(AutoCultureMode.UseClientDefault, cfg.AutoCultureMode);
+            Assert.Equal("y", ELOIXConfig.FromArguments(cfg, new[] { "-extra", "y" }).OtherParameters["Extra"]);
 
             string keyName = @"Software\ELOIXWrapperTests\" + Guid.NewGuid().ToString("N");
             using (var key = Registry.CurrentUser.CreateSubKey(keyName))
             {
                 key.SetValue("UserName", "RegUser");
                 key.SetValue("RetryTimeout", "123");
+                key.SetValue("AutoCultureMode", 1);
                 var fromReg = ELOIXConfig.FromRegistryKey(key);
                 Assert.Equal("RegUser", fromReg.UserName);
                 Assert.Equal(123, fromReg.RetryTimeout);
+                Assert.Equal(AutoCultureMode.UseClientDefault, fromReg.AutoCultureMode);
             }
             Registry.CurrentUser.DeleteSubKeyTree(keyName);
         }

@@ -274,13 +274,15 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration
                 else if(tmpArg.StartsWith("/") || tmpArg.StartsWith("-"))
                     argName = tmpArg.Substring(1);
 
-                if(!string.IsNullOrEmpty(argName))
+                if(!string.IsNullOrEmpty(argName) && i + 1 < args.Length)
                 {
                     object argValue = args[++i];
                     PropertyInfo pInfo = cfg.GetType().GetProperty(argName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase | BindingFlags.SetProperty);
                     if (pInfo != null)
                     {
-                        if (!pInfo.PropertyType.Equals(typeof(string)))
+                        if (pInfo.PropertyType.IsEnum)
+                            argValue = Enum.Parse(pInfo.PropertyType, (string)argValue, true);
+                        else if (!pInfo.PropertyType.Equals(typeof(string)))
                             argValue = Convert.ChangeType(argValue, pInfo.PropertyType);
                         
                         pInfo.SetValue(cfg, argValue);
@@ -288,7 +290,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration
                     else
                     {
                         // Save all other arguments in other parameters list.
-                        cfg.OtherParameters.Add(argName, Convert.ToString(argValue));
+                        cfg.OtherParameters[argName] = Convert.ToString(argValue);
                     }
                 }
             }
@@ -410,7 +412,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration
                         cfg.TicketNumber = tagValue;
                         break;
                     default:
-                        cfg.OtherParameters.Add(tagName, tagValue);
+                        cfg.OtherParameters[tagName] = tagValue;
                         break;
                 }
             }
@@ -550,6 +552,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration
 #pragma warning restore 0612
             if (this.m_runAs != String.Empty)
                 rootNode.AppendChild(doc.CreateElement("runas")).InnerText = m_runAs;
+            if (this.m_runAsCurrentUser)
+                rootNode.AppendChild(doc.CreateElement("runascurrentuser")).InnerText = "true";
+            if (this.m_autoCultureMode != Configuration.AutoCultureMode.UseServerDefault)
+                rootNode.AppendChild(doc.CreateElement("autoculturemode")).InnerText = Convert.ToString((int)m_autoCultureMode);
             if (this.m_useSSO)
                 rootNode.AppendChild(doc.CreateElement("usesso")).InnerText = "true";
             if (this.m_useAdmin)
