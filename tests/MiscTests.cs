@@ -136,6 +136,11 @@ namespace ELOIXWrapper.Tests
                     Assert.StartsWith(stub.BaseUrl + "/login.jsp/", r.ReloadUrl);
                     Assert.StartsWith(stub.BaseUrl + "/login.jsp/", r.StopUrl);
                 }
+
+                foreach (string f in Directory.GetFiles(dir)) File.Delete(f);
+                var none = new List<ELOASRuleset>();
+                new ELOASManager(stub.BaseUrl, "asuser", "secret").ParseReloadUrls(none);
+                Assert.Empty(none);
             }
         }
 

@@ -80,7 +80,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.AutomationService
                     doc.OptionFixNestedTags = true;
                     doc.LoadHtml(str);
 
-                    var links = doc.DocumentNode.SelectNodes("//a");
+                    var links = doc.DocumentNode.SelectNodes("//a") ?? new HtmlNodeCollection(doc.DocumentNode);
 
                     foreach (HtmlNode link in links)
                     {
@@ -96,7 +96,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.AutomationService
                             HtmlNode trNode = tdNode.ParentNode;
 
                             HtmlNodeCollection cells = trNode.SelectNodes("td");
-                            if (cells.Count > 2)
+                            if (cells != null && cells.Count > 3)
                             {
                                 string ruleName = cells[1].InnerText.Trim();
                                 string ruleMode = cells[3].InnerText.Trim();
