@@ -196,8 +196,11 @@ namespace ELOIXWrapper.Tests
                 Sord candidate = w.IndexServer.checkoutSord(id, SordC.mbAll, LockC.NO);
                 Assert.Equal(At(w, "¶Posting Developer").id, candidate.parentId);
                 Assert.Equal("Graz", candidate.objKeys.Single(k => k.name == "RECRUITING_CANDIDATE_CITY").data[0]);
+                var open = (System.Collections.IDictionary)typeof(IXServer).GetField("searches", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(IXServer.ForUrl(w.Config.IndexServerURL));
+                int before = open.Count;
                 Assert.Equal(candidate.guid, helper.QueryItem("ann@example.org"));
                 Assert.Null(helper.QueryItem("bob@example.org"));
+                Assert.Equal(before, open.Count);
                 Assert.ThrowsAny<Exception>(() => helper.CreateItem(new RecruitingItem { LastName = "X" }, "(no-such-posting)"));
             }
         }

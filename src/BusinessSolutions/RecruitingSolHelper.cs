@@ -59,6 +59,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.BusinessSolutions
             findInfo.findOptions.orderBy = "objidate DESC";
             
             FindResult findResult =((IXServicePortIFAuth)m_ixWrapper.IndexServer).findFirstSords(findInfo,10, SordC.mbLean);
+            m_ixWrapper.IndexServer.findClose(findResult.searchId);
 
             if (findResult.sords.Length > 0)
             {
