@@ -161,6 +161,8 @@ namespace ELOIXWrapper.Tests
             string wf = new WorkflowURLBuilder("http://srv/wf").BuildURL("12", "3", "4", "approve");
             Assert.StartsWith("http://srv/wf/approve.jsp?objid=12&wfid=3&nodeid=4&lang=", wf);
             Assert.Contains("&random=", wf);
+            Assert.StartsWith("eloobjid.jsp?objid=12&lang=", new WorkflowURLBuilder().BuildURL("12"));
+            Assert.Equal("https://" + Environment.MachineName + ":9093/web-Contracts/pages/startup.jsp?guid=(G)", new WebClientURLBuilder { ArcName = "Contracts" }.BuildURL("(G)"));
         }
     }
 }

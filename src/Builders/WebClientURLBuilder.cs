@@ -45,6 +45,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Builders
             m_baseUrl = baseUrl;
         }
 
+        public string ArcName
+        {
+            get { return m_arcName; }
+            set { m_arcName = value; }
+        }
+
         public string BuildURL(string objId = null, string flowId = null, string nodeId = null, bool useSSO = false)
         {
             string url = GetBaseUrl();

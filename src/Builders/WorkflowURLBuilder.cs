@@ -42,7 +42,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Builders
 
             parameters.Add("random", Environment.TickCount.ToString());
 
-            if (!baseUrl.EndsWith("/"))
+            if (baseUrl != null && !baseUrl.EndsWith("/"))
             {
                 baseUrl += "/";
             }
