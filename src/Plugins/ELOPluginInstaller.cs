@@ -15,6 +15,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
     public class ELOPluginInstaller
     {
         // Fields
+        private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         private ELOPluginInstallMethod m_installMethod = ELOPluginInstallMethod.FileSystem;
         private ELOIXWrapper m_ixWrapper = null;
 
@@ -134,7 +135,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
         /// <param name="stm">The stm.</param>
         /// <param name="res">The res.</param>
         /// <exception cref="ELOPluginInstallException">
-        /// Cannot stop/uninstall plugin  + plugin.Name + :  + ex.Message
+        /// Cannot stop/uninstall plugin  + plugin.Name + :  + ex.Message, or
+        /// Cannot install plugin  + plugin.Name + :  + ex.Message
         /// </exception>
         public void InstallSinglePlugin(ELOPlugin plugin, string fileOrUrl=null, string installVersion = null, Stream stm = null, ELOPluginInstallationResult res = null)
         {
@@ -172,6 +174,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
                         }
                     }
 
+                    bool copied = false, replaced = false;
                     foreach (var diru in validDirs)
                     {
                         var targetFile = System.IO.Path.Combine(diru, System.IO.Path.GetFileName(fileOrUrl));
@@ -181,7 +184,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
                         string justName = flparts[0];
                         if(m_useHotfix)
                         {
-                            var files = Directory.GetFiles(diru, justName + "*.jar");
+                            var files = Directory.GetFiles(diru, justName + "_*.jar");
                             if (files.Length > 0)
                             {
                                 WriteVerbose("Hotfix mode patching the file " + files[0]);
@@ -190,12 +193,15 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
                         }
                         try
                         { 
-                            if  (System.IO.File.Exists(targetFile))
+                            bool exists = System.IO.File.Exists(targetFile);
+                            if  (exists)
                             {
                                 System.IO.File.Copy(targetFile, targetFile + ".backup" + System.DateTime.Now.ToString("yyyyMMddHHmmss"));
                             }
                             WriteVerbose("Copying file " + fileOrUrl + " --> " + targetFile);
                             System.IO.File.Copy(fileOrUrl, targetFile, true);
+                            copied = true;
+                            replaced |= exists;
                         }
                         catch  (Exception x)
                         { 
@@ -203,6 +209,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
                                
                         }
 
+                    }
+                    if (copied && res != null)
+                    {
+                        (replaced ? res.PluginsUpdated : res.PluginsInstalled).Add(plugin);
+                        res.RestartRequired = true;
                     }
                 }
                 else
@@ -283,6 +294,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
                         {
                             if (ex is ELOPluginInstallException)
                                 throw;
+                            throw new ELOPluginInstallException("Cannot install plugin " + plugin.Name + ": " + ex.Message);
                         }
                     }
                 }
@@ -309,6 +321,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
         /// <param name="msg">The MSG.</param>
         protected void WriteWarning(string msg)
         {
+            log.Warn(msg);
         }
 
     }
