@@ -266,14 +266,19 @@ namespace ELOIXWrapper.Tests
         }
 
         [Fact]
-        public void RepairExtensionsHelperPagesToTheEnd()
+        public void RepairExtensionsHelperPagesToTheEndAndRepairsTheSearchedExtension()
         {
             using (var w = TestRepo.Login())
             {
                 string folder = w.CreateFolder("1", "Many", "Default");
                 string sub = w.CreateFolder(folder, "Sub", "Default");
-                for (int i = 0; i < 205; i++) store(w, i % 2 == 0 ? folder : sub, "Doc " + i);
+                string[] docs = Enumerable.Range(0, 205).Select(i => TestRepo.Store(w, i % 2 == 0 ? folder : sub, "Doc " + i, "text")).ToArray();
+                string pdf = TestRepo.Store(w, sub, "Scan", "%PDF-1.7", ".bin"), mail = TestRepo.TempFile("Mail.dat", "");
+                File.WriteAllBytes(mail, new byte[] { 0xD0, 0xCF, 0x11, 0xE0 });
+                string msg = w.StoreDocument(mail, "", "Mail", "", DateTime.Now, DateTime.Now, "", new string[0], new string[0], sub, "");
                 Assert.True(Task.Run(() => new RepairExtensionsHelper(w, folder, ".pdf")).Wait(30000));
+                Func<string, string> ext = id => { string e = null; w.DownloadDocument(id, new MemoryStream(), ref e); return e; };
+                Assert.Equal(new[] { "pdf", "dat", "txt" }, new[] { ext(pdf), ext(msg), ext(docs[0]) });
             }
         }
 

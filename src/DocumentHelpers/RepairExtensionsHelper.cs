@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using EloixClient.IndexServer;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DocumentHelpers
@@ -27,7 +28,24 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DocumentHelpers
             {
                 foreach (Sord pChildSord in result.sords)
                 {
-
+                    // a PDF or MSG document stored under another extension gets a new version under its own
+                    // (searchExtension, when given, is the only one repaired)
+                    string tempFile = Path.GetTempFileName(), ext = null;
+                    try
+                    {
+                        using (FileStream fs = File.Create(tempFile)) ixWrapper.DownloadDocument(pChildSord.guid, fs, ref ext);
+                        string realExt = DocumentHelpers.IsPDFFile(tempFile) ? ".pdf" : DocumentHelpers.IsMSGFile(tempFile) ? ".msg" : null;
+                        if (realExt == null || string.Compare(realExt, "." + (ext ?? "").TrimStart('.'), true) == 0) continue;
+                        if (searchExtension != null && string.Compare(realExt, "." + searchExtension.TrimStart('.'), true) != 0) continue;
+                        string fileName = Path.ChangeExtension(tempFile, realExt);
+                        File.Move(tempFile, fileName);
+                        tempFile = fileName;
+                        ixWrapper.StoreDocumentVersion(pChildSord.guid, fileName, null);
+                    }
+                    finally
+                    {
+                        File.Delete(tempFile);
+                    }
                 }
                 nPosition = nPosition + result.sords.Length;
 
