@@ -160,6 +160,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                             {
                                 case ExportNameFormat.Guid: qfnamebase2 += qdoc.guid; break;
                                 case ExportNameFormat.Id: qfnamebase2 += qdoc.id.ToString(); break;
+                                default: qfnamebase2 += EncodeFileName(qso.name); break;
                             }
 
                             this.SerializeAny(qfnamebase2, qdoc);

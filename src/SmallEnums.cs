@@ -25,6 +25,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
     {
         Guid,
         Id,
+        Name,
     }
 
     public enum FilterMode

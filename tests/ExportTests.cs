@@ -76,6 +76,10 @@ namespace ELOIXWrapper.Tests
                 Assert.Equal("Invoice 1", Read<Sord>(Path.Combine(exporter.ExportPath, "Objects", sord.sord.id.ToString())).name);
                 Assert.Equal("alpha", File.ReadAllText(Path.Combine(exporter.ExportPath, "Documents", version + "_document.txt")));
                 Assert.Equal("beta", File.ReadAllText(Path.Combine(exporter.ExportPath, "Attachments", att + "_document.txt")));
+
+                exporter.ExportPath = TestRepo.NewDir();
+                exporter.ExportWorkflows(new ELOWorkflowExportFilterCriteria { ExportNameFormat = ExportNameFormat.Name, ExportAssociatedObjects = true });
+                Assert.Equal(new[] { "Attachments/Invoice 1", "Attachments/Invoice 1_document.txt", "Documents/Invoice 1", "Documents/Invoice 1_document.txt", "Objects/Invoice 1", "Workflows/Approve 1.xml" }, Names(exporter.ExportPath));
             }
         }
 
