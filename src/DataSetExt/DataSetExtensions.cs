@@ -28,7 +28,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DataSetExt
                 
 
                 string aspectName = (aspect.Assoc != null) ? aspect.Assoc.name : aspect.Name;
-                var isSingleTable = aspect.Assoc.cardinality == EloixClient.IndexServer.Cardinality.CARDINALITY_ONE_TO_MANY || aspect.Assoc.cardinality == EloixClient.IndexServer.Cardinality.CARDINALITY_SINGLE;
+                var isSingleTable = aspect.Assoc != null && (aspect.Assoc.cardinality == EloixClient.IndexServer.Cardinality.CARDINALITY_ONE_TO_MANY || aspect.Assoc.cardinality == EloixClient.IndexServer.Cardinality.CARDINALITY_SINGLE);
                 var aspectPrefix = translateNames ? ELOTools.TranslateToObjectPropertyName(aspectName) : aspectName;
                 if (isSingleTable)
                 {
@@ -81,7 +81,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DataSetExt
                         throw new Exception("Duplicate field name "+lineName+" among aspects");
                 }
 
-                int c = repNode.GetAspectLineCount(aspect.Assoc.name);
+                int c = repNode.GetAspectLineCount(aspectName);
 
                 for (int i = 0; i < c; i++)
                 {
