@@ -2,7 +2,6 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 {
     using System;
     using System.ComponentModel;
-    using ELOIXRef = Belveza.Runtime.Wrappers.ELOIndexServerBS.ELOIXWrapper;
     using EloixClient.IndexServer;
 
     /// <summary>

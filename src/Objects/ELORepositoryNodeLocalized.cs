@@ -1,6 +1,5 @@
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 {
-    using ELOIXRef = Belveza.Runtime.Wrappers.ELOIndexServerBS.ELOIXWrapper;
     using EloixClient.IndexServer;
 
     [System.Serializable]
@@ -8,7 +7,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
     {
         protected ELOCaptionCollection m_captions = new ELOCaptionCollection();
 
-        public ELORepositoryNodeLocalized(Sord innerSord, SordZ sordz, ELOIXRef wrapper) : base(innerSord, sordz, null)
+        public ELORepositoryNodeLocalized(Sord innerSord, SordZ sordz, ELOIXWrapper wrapper) : base(innerSord, sordz, null)
         {
             if (wrapper is not null)
             {

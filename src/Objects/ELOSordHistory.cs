@@ -1,7 +1,6 @@
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 {
     using System;
-    using ELOIXRef = Belveza.Runtime.Wrappers.ELOIndexServerBS.ELOIXWrapper;
     using EloixClient.IndexServer;
 
     public class ELOSordHistory

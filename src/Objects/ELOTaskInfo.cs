@@ -2,7 +2,6 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 {
     using System;
     using System.Xml.Serialization;
-    using ELOIXRef = Belveza.Runtime.Wrappers.ELOIndexServerBS.ELOIXWrapper;
     using EloixClient.IndexServer;
 
     /// <summary>
@@ -14,7 +13,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         private Reminder m_reminder = null;
         private Activity m_activity = null;
         private WFCollectNode m_wfNode = null;
-        private ELOIXRef m_ixWrapper = null;
+        private ELOIXWrapper m_ixWrapper = null;
         private ELORepositoryNode m_repNode = null;
         private ELOWorkflowDiagram m_wfDiag = null;
 
@@ -31,7 +30,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         /// </summary>
         /// <param name="userTask">The <typeparamref name="UserTask"/> from the IndexServer.</param>
         /// <param name="ixWrapper">A <typeparamref name="ELOIXWrapper"/> object.</param>
-        public ELOTaskInfo(UserTask userTask, ELOIXRef ixWrapper = null)
+        public ELOTaskInfo(UserTask userTask, ELOIXWrapper ixWrapper = null)
         {
             m_userTask = userTask;
             m_reminder = userTask.reminder;
