@@ -16,7 +16,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
             if (aspectLine == null)
             {
                 aspectLine = new AspectLine();
-                aspectLine.type = 3100;
+                aspectLine.type = (int)AspectLineType.Text;
             }
             m_aspectLine = aspectLine;
         }

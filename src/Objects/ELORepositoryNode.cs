@@ -1200,7 +1200,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
             {
                 // For example, type 254 is a document, while types 253 and 9999 are not. IsFolder
                 // is exactly the complement of this test.
-                return (this.Type >= 254) && (this.Type != 9999);
+                return (this.Type >= SordC.LBT_DOCUMENT) && (this.Type != 9999);
             }
         }
 
@@ -1230,7 +1230,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
             get
             {
                 // For example, types 0 to 253 and 9999 are folders, while 254 and 5000 are not.
-                return (this.Type < 254) || (this.Type == 9999);
+                return (this.Type < SordC.LBT_DOCUMENT) || (this.Type == 9999);
             }
         }
 
@@ -1500,17 +1500,17 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
                     // found by the key's index.
                     if(theVal != null && !"".Equals(theVal) && mask != null)
                     {
-                        ELODocMaskLine mastLine = mask.Lines.GetByIndex(key.Index);
+                        ELODocMaskLine maskLine = mask.Lines.GetByIndex(key.Index);
 
-                        if(mastLine != null)
+                        if(maskLine != null)
                         {
-                            if (mastLine.IsNumberType)
+                            if (maskLine.IsNumberType)
                             {
                                 // Number fields become decimals, and ISO date fields become
                                 // nullable dates.
                                 theVal =  ELOTools.ConvertNumberToDecimal(key.Value);
                             }
-                            else if(mastLine.IsISODate)
+                            else if(maskLine.IsISODate)
                             {
                                 theVal = ELOTools.ConvertISODateNullable(key.Value);
                             }
@@ -1852,10 +1852,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
                                     {
                                         // The related node is read in full and flattened with the
                                         // same flags, so its own relations are expanded in turn.
-                                        IndexValueType cln = ivt;
-
                                         ELORepositoryNode relNode = m_ixWrapper.ReadNode(theValue.ToString());
-                                        Dictionary<string, object> theMetaData = relNode.GetMetaData(cln);
+                                        Dictionary<string, object> theMetaData = relNode.GetMetaData(ivt);
 
                                         foreach (KeyValuePair<string, object> relPair in theMetaData)
                                         {
@@ -2114,19 +2112,19 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
                         // Translates the definition's line type into the IndexValue type: 3113
                         // gives 1, 3106 gives 8, 3118 gives 7, 3132 gives 6, 3116 gives 2, 3130
                         // gives 4, 3131 gives 5, and any other type gives 3.
-                        if (theType == 3113)
+                        if (theType == (int)AspectLineType.Integer)
                             theType = 1;
-                        else if (theType == 3106)
+                        else if (theType == (int)AspectLineType.User)
                             theType = 8;
-                        else if (theType == 3118)
+                        else if (theType == (int)AspectLineType.Relation)
                             theType = 7;
-                        else if (theType == 3132)
+                        else if (theType == (int)AspectLineType.ISODateTime)
                             theType = 6;
-                        else if (theType == 3116)
+                        else if (theType == (int)AspectLineType.Double)
                             theType = 2;
-                        else if (theType == 3130)
+                        else if (theType == (int)AspectLineType.ISODateOnly)
                             theType = 4;
-                        else if (theType == 3131)
+                        else if (theType == (int)AspectLineType.Time)
                             theType = 5;
                         else
                             theType = 3;
