@@ -162,38 +162,38 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
             {
                 if (value != null)
                 {
-                    System.Array temp = null;
+                    System.Array items = null;
                     if (!(value is System.Array))
                     {
-                        temp = System.Array.CreateInstance(typeof(object), 1);
-                        temp.SetValue(value, 0);
+                        items = System.Array.CreateInstance(typeof(object), 1);
+                        items.SetValue(value, 0);
                     }
                     else
                     {
-                        temp = (System.Array)value;
+                        items = (System.Array)value;
                     }
-                    List<string> l = new List<string>();
-                    for(int i=0; i<temp.Length;i++)
+                    List<string> strings = new List<string>();
+                    for(int i=0; i<items.Length;i++)
                     {
-                        object item = temp.GetValue(i);
+                        object item = items.GetValue(i);
                         if(item is string)
                         {
-                            l.Add((string)item);
+                            strings.Add((string)item);
                         }
                         else if(item is int || item is short || item is long)
                         {
-                            l.Add(Convert.ToInt64(item).ToString());
+                            strings.Add(Convert.ToInt64(item).ToString());
                         }
                         else if(item is double || item is decimal || item is float)
                         {
-                            l.Add(Convert.ToDecimal(item).ToString("0.00", m_cinfo));
+                            strings.Add(Convert.ToDecimal(item).ToString("0.00", m_cinfo));
                         }
                         else if(item is DateTime)
                         {
-                            l.Add(Convert.ToDateTime(item).ToShortDateString());
+                            strings.Add(Convert.ToDateTime(item).ToShortDateString());
                         }
                     }
-                    Values = l.ToArray();
+                    Values = strings.ToArray();
                 }
                 m_value = value;
             }
@@ -255,19 +255,19 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         public ELOObjectKey Add(ELOObjectKey eloObjKey)
         {
             ObjKey[] objKeys = m_innerSord.objKeys;
-            ObjKey[] objKeys1 = null;
+            ObjKey[] newKeys = null;
             if (objKeys == null)
             {
-                objKeys1 = new ObjKey[1];
-                objKeys1[0] = (ObjKey)eloObjKey;
+                newKeys = new ObjKey[1];
+                newKeys[0] = (ObjKey)eloObjKey;
             }
             else
             {
-                objKeys1 = new ObjKey[m_innerSord.objKeys.Length + 1];
-                objKeys.CopyTo(objKeys1, 0);
-                objKeys1[objKeys1.GetUpperBound(0)] = (ObjKey)eloObjKey;
+                newKeys = new ObjKey[m_innerSord.objKeys.Length + 1];
+                objKeys.CopyTo(newKeys, 0);
+                newKeys[newKeys.GetUpperBound(0)] = (ObjKey)eloObjKey;
             }
-            m_innerSord.objKeys = objKeys1;
+            m_innerSord.objKeys = newKeys;
             if (m_repositoryNode != null) m_repositoryNode.SetDirty();
             return eloObjKey;
         }
@@ -354,19 +354,19 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         {
             if (m_innerSord.objKeys != null)
             {
-                ArrayList l = new ArrayList();
-                l.AddRange(m_innerSord.objKeys);
-                for (int i = 0; i < l.Count; i++)
+                ArrayList keys = new ArrayList();
+                keys.AddRange(m_innerSord.objKeys);
+                for (int i = 0; i < keys.Count; i++)
                 {
-                    ObjKey objKey = (ObjKey)l[i];
+                    ObjKey objKey = (ObjKey)keys[i];
                     if (String.Compare(objKey.name, eloObjKey.Name, true) == 0)
                     {
-                        l.RemoveAt(i);
+                        keys.RemoveAt(i);
                         i--;
                     }
                 }
 
-                m_innerSord.objKeys = (ObjKey[]) l.ToArray(typeof(ObjKey));
+                m_innerSord.objKeys = (ObjKey[]) keys.ToArray(typeof(ObjKey));
                 if (m_repositoryNode != null) m_repositoryNode.SetDirty();
             }
         }
@@ -428,16 +428,16 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 
         public void SetValue(string groupName, object[] val)
         {
-            string[] strvl = new string[val.Length];
+            string[] strings = new string[val.Length];
             for (int i = 0; i < val.Length; i++)
             {
                 if (val[i] is DateTime)
-                    strvl[i] = ((DateTime)val[i]).ToString("dd.MM.yyyy");
+                    strings[i] = ((DateTime)val[i]).ToString("dd.MM.yyyy");
                 else
-                    strvl[i] = Convert.ToString(val[i]);
+                    strings[i] = Convert.ToString(val[i]);
             }
 
-            SetValue(groupName, strvl);
+            SetValue(groupName, strings);
         }
 
         public void SetValue(string groupName, string[] val)
@@ -463,11 +463,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
                 ObjKey objKey = null;
                 if (m_innerSord.objKeys != null)
                 {
-                    foreach (ObjKey objkey in m_innerSord.objKeys)
+                    foreach (ObjKey key in m_innerSord.objKeys)
                     {
-                        if (string.Compare(name.ToUpper(), objkey.name.ToUpper()) == 0)
+                        if (string.Compare(name.ToUpper(), key.name.ToUpper()) == 0)
                         {
-                            objKey = objkey;
+                            objKey = key;
                             break;
                         }
                     }
@@ -483,11 +483,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
             ObjKey objKey = null;
             if (m_innerSord.objKeys != null)
             {
-                foreach (ObjKey objkey in m_innerSord.objKeys)
+                foreach (ObjKey key in m_innerSord.objKeys)
                 {
-                    if (objkey.id == index)
+                    if (key.id == index)
                     {
-                        objKey = objkey;
+                        objKey = key;
                         break;
                     }
                 }
