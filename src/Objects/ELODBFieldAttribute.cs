@@ -19,13 +19,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         public static Dictionary<ELODBFieldAttribute,PropertyInfo> GetAttributes(Type type)
         {
             var map = new Dictionary<ELODBFieldAttribute,PropertyInfo>();
-            var flags = BindingFlags.Instance | BindingFlags.Public;
             foreach (var prop in type.GetProperties())
             {
-                var xmlAttr = prop.GetCustomAttribute<ELODBFieldAttribute>();
-                if (xmlAttr != null)
+                var fieldAttr = prop.GetCustomAttribute<ELODBFieldAttribute>();
+                if (fieldAttr != null)
                 {
-                    map[xmlAttr] = prop; // Nome del campo DB | Nome della proprietà C#
+                    map[fieldAttr] = prop; // Nome del campo DB | Nome della proprietà C#
                 }
             }
             return map;

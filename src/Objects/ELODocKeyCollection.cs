@@ -10,17 +10,17 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
     {
         public ELODocKey[] CollectKeys(string innerName)
         {
-            System.Collections.ArrayList things = new System.Collections.ArrayList();
+            System.Collections.ArrayList keys = new System.Collections.ArrayList();
 
             foreach (ELODocKey key in this)
             {
                 if (string.Compare(key.GetInnerName(), innerName, true) == 0)
                 {
-                    things.Add(key);
+                    keys.Add(key);
                 }
             }
 
-            return (ELODocKey[])things.ToArray(typeof(ELODocKey));
+            return (ELODocKey[])keys.ToArray(typeof(ELODocKey));
         }
 
         public ELODocKey this[string name]

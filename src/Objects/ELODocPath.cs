@@ -91,17 +91,17 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
                     string separator;
                     string fixedPath;
                     fixedPath = Path.TrimEnd('/').TrimEnd('\\');
-                    var indexN = fixedPath.LastIndexOf("/");
-                    var indexH = fixedPath.LastIndexOf("\\");
-                    if (indexN != -1)
+                    var slashIndex = fixedPath.LastIndexOf("/");
+                    var backslashIndex = fixedPath.LastIndexOf("\\");
+                    if (slashIndex != -1)
                     {
                         separator = "/";
-                        fixedPath = fixedPath.Substring(0, indexN + 1);
+                        fixedPath = fixedPath.Substring(0, slashIndex + 1);
                     }
-                    else if (indexH != -1)
+                    else if (backslashIndex != -1)
                     {
                         separator = "\\";
-                        fixedPath = fixedPath.Substring(0, indexH + 1);
+                        fixedPath = fixedPath.Substring(0, backslashIndex + 1);
                     }
                     path = fixedPath + path;
                 }

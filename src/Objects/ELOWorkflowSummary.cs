@@ -49,10 +49,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 		public void Transform(string xslFileName, string outputFileName)
 		{
 			//XSL-Datei in Speicher laden
-			XslCompiledTransform xtCustomerTransform = new XslCompiledTransform();
-			xtCustomerTransform.Load(xslFileName);
+			XslCompiledTransform xslTransform = new XslCompiledTransform();
+			xslTransform.Load(xslFileName);
 			//TRansformation aufrufen
-			Transform(xtCustomerTransform, outputFileName);
+			Transform(xslTransform, outputFileName);
 		}
 
 		/// <summary>
@@ -77,26 +77,26 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 		/// <param name="stm">Der Stream, an den die Instanz zu schreiben ist.</param>
 		public void Transform(XslCompiledTransform xslTransform, Stream stm)
 		{
-			using (MemoryStream msDoc01 = new MemoryStream())
-			using (MemoryStream msDoc02 = new MemoryStream())
+			using (MemoryStream sourceStream = new MemoryStream())
+			using (MemoryStream resultStream = new MemoryStream())
 			{
 				//aktuelle Instanz in memstream schreiben (das ist nötig, da XmlTextReader selbst keinen Stream lesen kann)
-				this.Save(msDoc01);
+				this.Save(sourceStream);
 				//Das XsltTransform-Objekt arbeitet Cursor basiert.
 				//DOM-Knoten ist daher in einen XPathNavigator umzuwandeln.
-				msDoc01.Position = 0;
-				XPathDocument xp = new XPathDocument(msDoc01);
+				sourceStream.Position = 0;
+				XPathDocument xp = new XPathDocument(sourceStream);
 
 				//memory stream zum Schreiben einrichten...
-				 XmlTextWriter xtWriter = new XmlTextWriter(msDoc02, Encoding.UTF8);
+				 XmlTextWriter xtWriter = new XmlTextWriter(resultStream, Encoding.UTF8);
 
 				//Transfomation ausführen (und zwar in memstream)
 				xslTransform.Transform(xp, null, xtWriter);
 				xtWriter.Flush();
 
 				//memstream in den gegebenen Ziel-Stream übergeben (am Anfang positionieren!)
-				msDoc02.Position = 0;
-				msDoc02.WriteTo(stm);
+				resultStream.Position = 0;
+				resultStream.WriteTo(stm);
 
 				//XmlTextWriter wird nicht mehr benötigt
 				xtWriter.Close();
