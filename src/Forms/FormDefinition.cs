@@ -178,9 +178,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Forms
         {
             FormField field = null;
             
-            foreach(FormTemplate templates in fd.Templates)
+            foreach(FormTemplate template in fd.Templates)
             {
-                field = templates.FormFields.SingleOrDefault(i => string.Compare(fieldName, i.Name) == 0);
+                field = template.FormFields.SingleOrDefault(i => string.Compare(fieldName, i.Name) == 0);
 
                 if (field != null)
                 {
@@ -201,9 +201,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Forms
         {
             List<FormField> resultList = new List<FormField>();
 
-            foreach (FormTemplate templates in fd.Templates)
+            foreach (FormTemplate template in fd.Templates)
             {
-                foreach (FormField newField in templates.FormFields)
+                foreach (FormField newField in template.FormFields)
                 {
                     if (!resultList.Contains(newField))
                     {

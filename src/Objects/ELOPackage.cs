@@ -109,7 +109,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         }
         public ELOAspect NewAspect(string aspectName = null)
         {
-            var result = new ELOAspect(null as AspectData, null);
+            var result = new ELOAspect(null, null);
             if (!string.IsNullOrEmpty(aspectName))
             {
                 aspectName = BuildAspectName(aspectName);

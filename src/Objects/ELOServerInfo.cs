@@ -94,8 +94,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
             {
                 try
                 {
-                    string txt = item.Name + ": " + item.GetValue(this)?.ToString();
-                    sb.AppendLine(txt);
+                    sb.AppendLine(item.Name + ": " + item.GetValue(this)?.ToString());
                 }
                 catch (System.Exception)
                 {

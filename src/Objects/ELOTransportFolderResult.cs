@@ -30,11 +30,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
             get
             {
                 double err = this.ErrorCount;
-                double ok = this.OkCount;
-                double warn = this.WarnCount;
                 double cnt = this.ObjectResults.Count;
-                double perc = (1.00 - (err / cnt)) * 100.0;
-                return perc;
+                return (1.00 - (err / cnt)) * 100.0;
             }
         }
 
@@ -82,8 +79,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         public static ELOTransportFolderResult FromStream(Stream stm)
         {
             XmlSerializer xs = new(typeof(ELOTransportFolderResult));
-            object obj = xs.Deserialize(stm);
-            return (ELOTransportFolderResult)obj;
+            return (ELOTransportFolderResult)xs.Deserialize(stm);
         }
 
 

@@ -53,8 +53,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         public bool IsFeedEnabled()
         {
             bool enabled = true;
-            string opt1 = this[FEED_SPLITTER_ARC];
-            if (!String.IsNullOrEmpty(opt1) && opt1.CompareTo("0") == 0)
+            string arcSplitter = this[FEED_SPLITTER_ARC];
+            if (!String.IsNullOrEmpty(arcSplitter) && arcSplitter.CompareTo("0") == 0)
             {
                 enabled = false;
             }
@@ -233,12 +233,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
             {
                 if (value != null)
                 {
-                    EloixClient.IndexServer.KeyValue[] nval = new EloixClient.IndexServer.KeyValue[value.Length];
-                    for (int i = 0; i < nval.Length; i++)
+                    EloixClient.IndexServer.KeyValue[] innerValues = new EloixClient.IndexServer.KeyValue[value.Length];
+                    for (int i = 0; i < innerValues.Length; i++)
                     {
-                        nval[i] = value[i].InnerValue;
+                        innerValues[i] = value[i].InnerValue;
                     }
-                    m_innerProfile.options = nval;
+                    m_innerProfile.options = innerValues;
                 }
             }
         }
