@@ -169,26 +169,26 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         public ELOAspectLine NewLine(string lineName, AspectLineType lineType = AspectLineType.Text, string displayName = null)
         {
             lineName = lineName.ToUpper();
-            ELOAspectLine lnew = null;
+            ELOAspectLine line = null;
             if  (m_lines.ContainsKey(lineName))
             {
-                lnew = m_lines[lineName];
+                line = m_lines[lineName];
             }
-            if  (lnew == null)
+            if  (line == null)
             {
-                lnew = new ELOAspectLine(null);
-                lnew.Key = lineName;
-                lnew.Type = lineType;
+                line = new ELOAspectLine(null);
+                line.Key = lineName;
+                line.Type = lineType;
                 if (Package != null)      
-                    lnew.NameTranslationKey = m_aspect.name + ".FIELD."  + lineName;
+                    line.NameTranslationKey = m_aspect.name + ".FIELD."  + lineName;
             }
             if (!string.IsNullOrEmpty(displayName))
             {
-                lnew.DisplayName = displayName;
+                line.DisplayName = displayName;
             }
-            m_lines[lineName] = lnew;
-            m_aspect.lines[lineName] = (AspectLine)lnew;
-            return lnew;
+            m_lines[lineName] = line;
+            m_aspect.lines[lineName] = (AspectLine)line;
+            return line;
         }
 
         //

@@ -20,7 +20,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 
         public ELODocMaskLine ConvertFromELOMaskLine(DocMaskLine dline)
         {
-            var result = new Runtime.Wrappers.ELOIndexServerBS.Objects.ELODocMaskLine();
+            var result = new ELODocMaskLine();
 
             result.InnerMaskLine = dline;
             result.Comment = dline.comment;
