@@ -93,20 +93,20 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             {
                 path = new string[] { path[0], "*", path[1] };
             }
-            AspectAssoc ass = docMask.aspectAssocs[path[0]];
-            if(ass != null)
+            AspectAssoc assoc = docMask.aspectAssocs[path[0]];
+            if(assoc != null)
             {
-                Aspect aspect = ixWrapper.IndexServer.checkoutAspect(ass.aspectId.ToString(), AspectC.mbAll, LockC.NO);
+                Aspect aspect = ixWrapper.IndexServer.checkoutAspect(assoc.aspectId.ToString(), AspectC.mbAll, LockC.NO);
                 foreach(KeyValuePair<string, AspectLine> line in aspect.lines)
                 {
                     if(string.Compare(line.Key, path[path.Length -1], true) == 0)
                     {
                         AspectLine aLine = line.Value;
-                        if (aLine.type == 3113)
+                        if (aLine.type == (int)AspectLineType.Integer)
                         {
                             val = Convert.ToInt32(val);
                         }
-                        else if(aLine.type == 3116)
+                        else if(aLine.type == (int)AspectLineType.Double)
                         {
                             val = Convert.ToDouble(val);
                         }
@@ -114,12 +114,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 }
                 if(path[1] == "*")
                 {
-                    path[1] = ass.aspectId.ToString();
+                    path[1] = assoc.aspectId.ToString();
                 }
             }
             aspectFilter = string.Join("¶", path);
             FindByAspectValue aspectValue = new FindByAspectValue();
-            IndexSearchValue val2 = new IndexSearchValue();
+            IndexSearchValue searchValue = new IndexSearchValue();
             IndexSearchOperator indexSearchOperator = IndexSearchOperator.eq;
             if (!string.IsNullOrEmpty(@operator))
             {
@@ -133,7 +133,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             if(val is string || val is DateTime)
             {
                 IndexSearchStringValue stringValue = new IndexSearchStringValue();
-                val2.stringValue = stringValue;
+                searchValue.stringValue = stringValue;
                 stringValue.@operator = indexSearchOperator;
                 if (val is DateTime)
                     stringValue.operand = ((DateTime)val).ToString("yyyyMMddHHmmss");
@@ -143,14 +143,14 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             else if(val is Int32 || val is Int64)
             {
                 IndexSearchIntegerValue integerValue = new IndexSearchIntegerValue();
-                val2.intValue = integerValue;
+                searchValue.intValue = integerValue;
                 integerValue.@operator = indexSearchOperator;
                 integerValue.operand = Convert.ToInt32(val);
             }
             else if(val is double)
             {
                 IndexSearchDoubleValue doubleValue = new IndexSearchDoubleValue();
-                val2.doubleValue = doubleValue;
+                searchValue.doubleValue = doubleValue;
                 doubleValue.@operator = indexSearchOperator;
                 doubleValue.operand = (double)val;
             }
@@ -159,7 +159,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 if (val == null) throw new ArgumentNullException("Value is null. This is not supported");
                 throw new ArgumentException("Unsupported value type " + val.GetType().Name);
             }
-            aspectValue.condition = val2;
+            aspectValue.condition = searchValue;
             if (fbi.aspects == null) fbi.aspects = new Dictionary<string, FindByAspectValue>();
             fbi.aspects[aspectFilter] = aspectValue;
         }
