@@ -146,7 +146,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     // logic for RegisteredFunction-search
                     FindByRegisteredFunction fbrf = new FindByRegisteredFunction();
                     if (m_registeredFunctionName == null || m_registeredFunctionName.Length == 0) throw new ArgumentException("Registered Function Name is empty");
-                    fbrf.functionName = (string)m_registeredFunctionName;
+                    fbrf.functionName = m_registeredFunctionName;
                     if (m_registeredFunctionParameters != null)
                         fbrf.args = AnyToObject.fromObject(m_registeredFunctionParameters);
                     info.findByRegisteredFunction = fbrf;
@@ -189,8 +189,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                         else
                         {
                             fbt = new FindByType();
-                            fbt.typeDocuments = (bool)iSearchDocs;
-                            fbt.typeStructures = (bool)iSearchFolders;
+                            fbt.typeDocuments = iSearchDocs;
+                            fbt.typeStructures = iSearchFolders;
                         }
                     }
 
@@ -297,7 +297,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     if (this.PathId != null)
                         fbi.pathId = this.PathId.Value.ToString();
                     if (this.RegionId != null)
-                        fbi.regionId = (int)this.RegionId.Value;
+                        fbi.regionId = this.RegionId.Value;
                     if (this.KindId != null)
                         fbi.kind = this.KindId.Value.ToString();
 
