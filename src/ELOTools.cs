@@ -64,8 +64,8 @@ namespace  Belveza.Runtime.Wrappers.ELOIndexServerBS
     {
       if (val != null)
       {
-        Type u = Nullable.GetUnderlyingType(t);
-        if (u == null)
+        Type underlyingType = Nullable.GetUnderlyingType(t);
+        if (underlyingType == null)
           val = Convert.ChangeType(val, t);
         else
         {
@@ -658,8 +658,8 @@ namespace  Belveza.Runtime.Wrappers.ELOIndexServerBS
       int? result = null;
       if (dat != System.DateTime.MinValue)
       {
-        DateTime dtTemp = new DateTime(1899, 12, 30);
-        result = (int)(dat - dtTemp).TotalMinutes;
+        DateTime dtStart = new DateTime(1899, 12, 30);
+        result = (int)(dat - dtStart).TotalMinutes;
       }
       return result;
     }
@@ -882,10 +882,10 @@ namespace  Belveza.Runtime.Wrappers.ELOIndexServerBS
     public static int ConvertBGRToRGB(int rgb)
     {
       byte[] bc = BitConverter.GetBytes(rgb);
-      byte bc1 = bc[2];
-      byte bc3 = bc[0];
-      bc[0] = bc1;
-      bc[2] = bc3;
+      byte byte2 = bc[2];
+      byte byte0 = bc[0];
+      bc[0] = byte2;
+      bc[2] = byte0;
       bc[3] = 0;
       return BitConverter.ToInt32(bc, 0);
     }
@@ -893,10 +893,10 @@ namespace  Belveza.Runtime.Wrappers.ELOIndexServerBS
     public static int ConvertRGBToBGR(int rgb)
     {
       byte[] bc = BitConverter.GetBytes(rgb);
-      byte bc1 = bc[0];
-      byte bc3 = bc[2];
-      bc[0] = bc3;
-      bc[2] = bc1;
+      byte byte0 = bc[0];
+      byte byte2 = bc[2];
+      bc[0] = byte2;
+      bc[2] = byte0;
       bc[3] = 0;
       return BitConverter.ToInt32(bc, 0);
     }
