@@ -93,7 +93,7 @@ namespace  Belveza.Runtime.Wrappers.ELOIndexServerBS
       {
         try
         {
-          decimal? typedOut = ELOTools.ConvertToDecimalSafe(valueArray[i], true);
+          ELOTools.ConvertToDecimalSafe(valueArray[i], true);
           typeok++;
         }
         catch(Exception excp)
@@ -636,10 +636,7 @@ namespace  Belveza.Runtime.Wrappers.ELOIndexServerBS
     /// </summary>
     public static string GetISODate(DateTime dat)
     {
-      string sdate = "";
-
-      sdate = dat.ToString("yyyyMMddHHmmss");
-      return sdate;
+      return dat.ToString("yyyyMMddHHmmss");
     }
     public static string GetISODateNullable(DateTime? dat)
     {
@@ -772,11 +769,7 @@ namespace  Belveza.Runtime.Wrappers.ELOIndexServerBS
     {
       System.Security.Cryptography.MD5 md5 = new MD5CryptoServiceProvider();
       byte[] retVal = md5.ComputeHash(stm);
-      string md5hash = String.Empty;
-
-      md5hash = BitConverter.ToString(retVal).Replace("-", "").ToLower();
-
-      return md5hash;
+      return BitConverter.ToString(retVal).Replace("-", "").ToLower();
     }
 
     /// <summary>
@@ -788,8 +781,7 @@ namespace  Belveza.Runtime.Wrappers.ELOIndexServerBS
       System.Security.Cryptography.MD5 md5 = new MD5CryptoServiceProvider();
       byte[] bytes = Encoding.Default.GetBytes(str);
       byte[] encodedBytes = md5.ComputeHash(bytes);
-      string result = BitConverter.ToString(encodedBytes);
-      return result.Replace("-", "");
+      return BitConverter.ToString(encodedBytes).Replace("-", "");
     }
 
     public static string NewGuid()
@@ -871,8 +863,7 @@ namespace  Belveza.Runtime.Wrappers.ELOIndexServerBS
         strin = strin.ToLower();
         cmp = cmp.ToLower();
       }
-      int result = ELOTools.StrLike(strin, cmp) ? 0 : 1;
-      return result;
+      return ELOTools.StrLike(strin, cmp) ? 0 : 1;
     }
     /// <summary>
     /// Swaps bytes 0 and 2 and clears byte 3, so on a little-endian machine 0x00112233 becomes
