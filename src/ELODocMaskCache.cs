@@ -53,17 +53,17 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
             var qmask = (ELODocMask)null;
 
-            var qided = new IdNameGuid(maskNameId, null, null);
+            var wanted = new IdNameGuid(maskNameId, null, null);
 
             for (int qi = 0; qi < m_maskCache.Count; qi += 1)
             {
-                var qcmp = (ELODocMask)m_maskCache[qi];
+                var cached = (ELODocMask)m_maskCache[qi];
 
-                if (qcmp == null) continue;
+                if (cached == null) continue;
 
-                if (qided.HasID && qcmp.Number == qided.ID.Value) qmask = qcmp;
-                else if (qided.HasGUID && qcmp.GUID == qided.GUID) qmask = qcmp;
-                else if (qided.HasName && string.Compare(qided.Name, qcmp.Name, true) == 0) qmask = qcmp;
+                if (wanted.HasID && cached.Number == wanted.ID.Value) qmask = cached;
+                else if (wanted.HasGUID && cached.GUID == wanted.GUID) qmask = cached;
+                else if (wanted.HasName && string.Compare(wanted.Name, cached.Name, true) == 0) qmask = cached;
 
                 if (qmask != null) break;
             }
@@ -91,13 +91,13 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
                     if (qmask != null)
                     {
-                        var qidented = new IdNameGuid(
+                        var resolved = new IdNameGuid(
                             qmask.Number.ToString(),
                             qmask.GUID,
                             qmask.Name
                             );
 
-                        qresult.Add(qidented);
+                        qresult.Add(resolved);
                     }
                     else
                     {
