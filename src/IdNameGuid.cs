@@ -24,14 +24,14 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
       int localid;
       string localGuidOut = String.Empty;
 
-      Match mparser = m_rexPath.Match(guidOrId);
-      if (mparser.Success)
+      Match match = m_rexPath.Match(guidOrId);
+      if (match.Success)
       {
-        PathType = mparser.Groups["PathType"].Value;
-        Path = mparser.Groups["Path"].Value;
+        PathType = match.Groups["PathType"].Value;
+        Path = match.Groups["Path"].Value;
         // Without brackets this group is empty, so the reference falls through to an empty Name
         // and HasName stays false.
-        guidOrId = mparser.Groups["IdOrGuid"].Value;
+        guidOrId = match.Groups["IdOrGuid"].Value;
       }
       if (int.TryParse(guidOrId, out localid))
       {
