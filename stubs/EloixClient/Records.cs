@@ -688,8 +688,8 @@ namespace EloixClient.IndexServer.esearch.query
     }
     public partial class QueryFilter : QueryObject
     {
-        public EloixClient.IndexServer.esearch.query.SearchFieldE searchField;
-        public EloixClient.IndexServer.esearch.query.FieldTypeE fieldType;
+        public SearchFieldE searchField;
+        public FieldTypeE fieldType;
         public string docMaskLine;
         public SingleValue value;
     }

@@ -231,8 +231,7 @@ namespace EloixClient.IndexServer
         {
             List<string> tokens = Regex.Matches(query ?? "", @"[()]|[^\s()]+").Cast<Match>().Select(m => m.Value).ToList();
             int pos = 0;
-            Func<Sord, bool> result = parseOr(tokens, ref pos, searchIn);
-            return result;
+            return parseOr(tokens, ref pos, searchIn);
         }
 
         private Func<Sord, bool> parseOr(List<string> tokens, ref int pos, long searchIn)
