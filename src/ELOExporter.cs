@@ -97,11 +97,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             foreach (var qmask in qmaskresp.maskNames)
             {
                 // skipped when it misses one of the given filters
-                bool qprocess = (crit.Names != null && !Array.Exists(crit.Names, n => string.Equals(n, qmask.name, StringComparison.OrdinalIgnoreCase)))
+                bool qskip = (crit.Names != null && !Array.Exists(crit.Names, n => string.Equals(n, qmask.name, StringComparison.OrdinalIgnoreCase)))
                     || (crit.IDList != null && !Array.Exists(crit.IDList, n => n == qmask.id.ToString() || string.Equals(n, qmask.guid, StringComparison.OrdinalIgnoreCase)))
                     || (!string.IsNullOrEmpty(crit.Regex) && !System.Text.RegularExpressions.Regex.IsMatch(qmask.name ?? string.Empty, crit.Regex));
 
-                if (qprocess) continue;
+                if (qskip) continue;
 
                 this.ExportSingleMask(crit, qmask.id.ToString());
             }
