@@ -7,7 +7,6 @@ using EloixClient.IndexServer;
 
 using Ionic.Zip;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
-using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using System.Data;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
@@ -253,9 +252,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                                                     Path.GetFileName(fileName),
                                                                     stm,
                                                                     new ELOTransferStatus(),
-                                                                    (ELOMD5Hash)null,
+                                                                    null,
                                                                     fileSize,
-                                                                    (String)null);
+                                                                    null);
 
                 m_ixWrapper.IndexServer.checkinDocEnd(sord, EditInfoC.mbSordDoc.sordZ, document, lck);
             }
@@ -592,13 +591,13 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             try
             {
                 int idx = 0;
-                SordZ a_zChildrenSordZ = new SordZ(SordC.mbOnlyId.bset | 32L | 8L | 18014398509481984L);
+                SordZ childrenSordZ = new SordZ(SordC.mbOnlyId.bset | 32L | 8L | 18014398509481984L);
                 List<String> resultFiles = new List<String>();
 
                 if (options.IncludeMetadata || options.FilterFunction != null)
                 {
-                    a_zChildrenSordZ.bset |= 8192L;
-                    a_zChildrenSordZ.bset |= 9007199254740992L;
+                    childrenSordZ.bset |= 8192L;
+                    childrenSordZ.bset |= 9007199254740992L;
                 }
 
                 bool processSingle = false;
@@ -606,20 +605,20 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 // the search gives a root object's entries; subfolders list their own children
                 if (!String.IsNullOrEmpty(options.SearchId) && options.RootObjectIDs.Contains(objectId))
                 {
-                    fres = m_ixWrapper.IndexServer.findNextSords(options.SearchId, 0, 100, a_zChildrenSordZ);
+                    fres = m_ixWrapper.IndexServer.findNextSords(options.SearchId, 0, 100, childrenSordZ);
                 }
                 else
                 {
                     if (fndinf != null)
                     {
-                        fres = m_ixWrapper.IndexServer.findFirstSords(fndinf, 100, a_zChildrenSordZ);
+                        fres = m_ixWrapper.IndexServer.findFirstSords(fndinf, 100, childrenSordZ);
                     }
                     else
                     {
                         FindResult res = new FindResult();
                         res.sords = new Sord[]
                         {
-                            m_ixWrapper.IndexServer.checkoutSord(objectId, new EditInfoZ(0, a_zChildrenSordZ), LockC.NO).sord
+                            m_ixWrapper.IndexServer.checkoutSord(objectId, new EditInfoZ(0, childrenSordZ), LockC.NO).sord
                         };
                         fres = res;
                         processSingle = true;
@@ -658,7 +657,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
                                 if (options.FilterFunction != null)
                                 {
-                                    ELORepositoryNode nd = new ELORepositoryNode(sord, a_zChildrenSordZ, m_ixWrapper);
+                                    ELORepositoryNode nd = new ELORepositoryNode(sord, childrenSordZ, m_ixWrapper);
                                     FilterMode mode = options.FilterFunction(nd);
                                     if (mode == FilterMode.Exclude)
                                     {
@@ -688,16 +687,16 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                         else
                                         {
                                             // file exists, try something with a counter
-                                            int idor = 1;
+                                            int counter = 1;
                                             while (true)
                                             {
-                                                fileName = EscapeFileName(sord.name) + "_" + idor.ToString() + fileExt;
+                                                fileName = EscapeFileName(sord.name) + "_" + counter.ToString() + fileExt;
                                                 if (!resultFiles.Contains(fileName.ToLower()))
                                                 {
                                                     resultFiles.Add(fileName.ToLower());
                                                     break;
                                                 }
-                                                idor++;
+                                                counter++;
                                             }
                                         }
 
@@ -726,7 +725,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
                                                     switch (line.type)
                                                     {
-                                                        case 3004:
+                                                        case (int)LineType.ISODate:
                                                             columnType = typeof(DateTime);
                                                             break;
                                                     }
@@ -783,7 +782,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
                     if (!fres.moreResults) break;
 
-                    fres = m_ixWrapper.IndexServer.findNextSords(fres.searchId, idx, 100, a_zChildrenSordZ);
+                    fres = m_ixWrapper.IndexServer.findNextSords(fres.searchId, idx, 100, childrenSordZ);
                 }
 
                 if (fres != null && fndinf != null)
