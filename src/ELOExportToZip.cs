@@ -80,14 +80,14 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             {
                 for (int qi = 0; qi < qcols.Length; qi += 1)
                 {
-                    var qo = qrow[qi];
+                    var qvalue = qrow[qi];
 
-                    if (qo == null) qo = string.Empty;
-                    else if (Convert.IsDBNull(qo)) qo = string.Empty;
-                    else if (qo is DateTime) qo = ((DateTime)qo).ToString("dd.MM.yyyy");
-                    else qo = Convert.ToString(qo);
+                    if (qvalue == null) qvalue = string.Empty;
+                    else if (Convert.IsDBNull(qvalue)) qvalue = string.Empty;
+                    else if (qvalue is DateTime) qvalue = ((DateTime)qvalue).ToString("dd.MM.yyyy");
+                    else qvalue = Convert.ToString(qvalue);
 
-                    qcols[qi] = (string)qo;
+                    qcols[qi] = (string)qvalue;
 
                     if (!string.IsNullOrEmpty(this.Options.CSVQuotes))
                     {
