@@ -36,7 +36,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 		public void ExportWorkflow(string wfNameOrId, string fileName)
 		{
 			XmlDocument xmldoc = new XmlDocument();
-			XmlNode xmlDec = xmldoc.AppendChild(xmldoc.CreateProcessingInstruction("xml", "version=\"1.0\" encoding=\"utf-8\""));
+			xmldoc.AppendChild(xmldoc.CreateProcessingInstruction("xml", "version=\"1.0\" encoding=\"utf-8\""));
 			XmlNode rootNode = xmldoc.AppendChild(xmldoc.CreateElement("eloexport"));
 			XmlNode rootParentNode = rootNode.AppendChild(xmldoc.CreateElement("workflows"));
 			// Builds eloexport/workflows/workflow. The file is saved only if the export succeeds,
@@ -220,19 +220,19 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 					else
 						lines = new DocMaskLine[listKeys.Count];
 
-					int c = (docMask.lines == null ? 0 : docMask.lines.Length);
+					int lineIndex = (docMask.lines == null ? 0 : docMask.lines.Length);
 
 					for (int i = 0; i < docKeys.Length; i++)
 					{
-						lines[c] = new DocMaskLine();
+						lines[lineIndex] = new DocMaskLine();
 
 						// Each new line gets type 3000 and an id equal to its index in the lines
 						// array.
-						lines[c].type = 3000;
-						lines[c].name = docKeys[i].GetCaption();
-						lines[c].key = docKeys[i].GroupName;
-						lines[c].id = c;
-						c++;
+						lines[lineIndex].type = (int)LineType.Text;
+						lines[lineIndex].name = docKeys[i].GetCaption();
+						lines[lineIndex].key = docKeys[i].GroupName;
+						lines[lineIndex].id = lineIndex;
+						lineIndex++;
 					}
 
 					// The mask name is overwritten with the document type name. Checkin returns

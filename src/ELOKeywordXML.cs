@@ -27,7 +27,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         public static void Export(System.IO.Stream stm, Keyword rootKeyword)
         {
             XmlDocument xmldoc = new XmlDocument();
-            XmlNode xmlDec = xmldoc.AppendChild(xmldoc.CreateProcessingInstruction("xml", "version=\"1.0\" encoding=\"utf-8\""));
+            xmldoc.AppendChild(xmldoc.CreateProcessingInstruction("xml", "version=\"1.0\" encoding=\"utf-8\""));
             XmlElement xmlRoot = (XmlElement)xmldoc.AppendChild(xmldoc.CreateElement("buzzwords"));
             xmlRoot.SetAttribute("group", rootKeyword.id);
             InternalExport(xmlRoot, rootKeyword);
