@@ -43,9 +43,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
             // The source is read as UTF-8 but saved below as Unicode (UTF-16), so the new file
             // differs in encoding as well as in name.
-            INIFile file_1 = INIFile.Load(fileName, System.Text.Encoding.UTF8);
+            INIFile iniFile = INIFile.Load(fileName, System.Text.Encoding.UTF8);
 
-            foreach (INISection section in file_1.Sections)
+            foreach (INISection section in iniFile.Sections)
             {
                 if (section.Name.CompareTo("GENERAL") == 0)
                 {
@@ -68,9 +68,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             }
 
             //Write back the file
-            file_1.UseQuotes = true;
-            file_1.Encoding = System.Text.Encoding.Unicode;
-            file_1.Save(newFileName);
+            iniFile.UseQuotes = true;
+            iniFile.Encoding = System.Text.Encoding.Unicode;
+            iniFile.Save(newFileName);
 
             // Clearing the attributes first lets File.Delete remove a read-only source, which it
             // would otherwise refuse to delete.
@@ -95,7 +95,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 // archives count too; it is the list candidate names are compared with.
                 var filesMain = Directory.GetFiles(m_postboxDir);
 
-                using (ZipFile unzipedFile = new ZipFile(zipPath))
+                using (ZipFile zipFile = new ZipFile(zipPath))
                 {
                     // Maps an entry's base name to the name chosen for it, ignoring case, so a
                     // content file and its .es8 metadata from the same archive get the same
@@ -103,7 +103,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     System.Collections.Generic.Dictionary<string, string> resolvedNames =
                     new System.Collections.Generic.Dictionary<string, string>(StringComparer.CurrentCultureIgnoreCase);
 
-                    foreach (ZipEntry entry in unzipedFile.Entries)
+                    foreach (ZipEntry entry in zipFile.Entries)
                     {
 
                         // GetFileNameWithoutExtension also drops any folder path in the entry
@@ -123,39 +123,39 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                             //No need to process it.
                             continue;
                         }
-                        string resovledDirName = resolvedNames.ContainsKey(destinationFileName) ? resolvedNames[destinationFileName] : null;
-                        if (resovledDirName == null)
+                        string resolvedName = resolvedNames.ContainsKey(destinationFileName) ? resolvedNames[destinationFileName] : null;
+                        if (resolvedName == null)
                         {
-                            int dblIndex = 1; bool essentialNameResolved = true;
+                            int dblIndex = 1; bool nameTaken = true;
                             // Tries the plain name first, then appends _2, _3 and so on until no
                             // non-archive file in filesMain has that base name, ignoring case; if
                             // "report.txt" exists, "report" resolves to "report_2".
-                            while (essentialNameResolved)
+                            while (nameTaken)
                             {
                                 if (dblIndex > 1)
-                                    resovledDirName = destinationFileName + "_" + dblIndex.ToString();
-                                else resovledDirName = destinationFileName;
+                                    resolvedName = destinationFileName + "_" + dblIndex.ToString();
+                                else resolvedName = destinationFileName;
                                 dblIndex++;
-                                essentialNameResolved = false;
+                                nameTaken = false;
                                 //Try to find out , such name exists or not.
                                 foreach (var file in filesMain)
                                 {
                                     if (Path.GetExtension(file).ToLower().CompareTo(".elozip") != 0
                                         &&
-                                        string.Compare(Path.GetFileNameWithoutExtension(file), resovledDirName, true) == 0)
+                                        string.Compare(Path.GetFileNameWithoutExtension(file), resolvedName, true) == 0)
                                     {
-                                        essentialNameResolved = true;
+                                        nameTaken = true;
                                         break;
                                     }
                                 }
                                 //If no duplicates after whole turn - break while
 
                             }
-                            resolvedNames.Add(destinationFileName, resovledDirName);
+                            resolvedNames.Add(destinationFileName, resolvedName);
                         }
 
                         //get File name resolved.New FileName - with extension of content.
-                        var strNewFilePath = Path.Combine(m_postboxDir, resovledDirName) + specialInsertionPart +  Path.GetExtension(entry.FileName);
+                        var strNewFilePath = Path.Combine(m_postboxDir, resolvedName) + specialInsertionPart +  Path.GetExtension(entry.FileName);
 
                         
                         // The entry is streamed to resolved name plus kept insertion plus entry
@@ -166,13 +166,13 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                         {
 
                             // FileMode.Create replaces any existing file at the same path.
-                            using (FileStream elozipFileStream = new FileStream(strNewFilePath, FileMode.Create, FileAccess.Write))
+                            using (FileStream outputStream = new FileStream(strNewFilePath, FileMode.Create, FileAccess.Write))
                             {
                                 while (true)
                                 {
                                     int bytesRead = zipStream.Read(buffer, 0, buffer.Length);
                                     if (bytesRead > 0)
-                                        elozipFileStream.Write(buffer, 0, bytesRead);
+                                        outputStream.Write(buffer, 0, bytesRead);
                                     else
                                     {
                                         break;
@@ -194,8 +194,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             // The .es8 files are listed only after all archives are extracted, so the ones just
             // written are converted along with any already in the folder; each conversion adds one
             // to the count.
-            var files_2 = Directory.GetFiles(m_postboxDir, "*.es8");
-            foreach (var file in files_2)
+            var es8Files = Directory.GetFiles(m_postboxDir, "*.es8");
+            foreach (var file in es8Files)
             {
                 convertToWinClientESW(file);
                 count++;
