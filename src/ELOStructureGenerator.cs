@@ -52,7 +52,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 dic = new ExpressionDictionary();
 
             IXConnIXServicePortIF_2 srv = this.ixWrapper.IndexServer;
-            ExpressionParser p = new ExpressionParser();
+            ExpressionParser parser = new ExpressionParser();
             int i = 0;
             bool isNewElement = false;
             foreach (ELOStructureElement el in elements)
@@ -78,51 +78,51 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
 
                     if (el.Condition != null && el.Condition.Length > 0 && dic != null)
-                        condition = Convert.ToBoolean(p.Eval(el.Condition, dic));
+                        condition = Convert.ToBoolean(parser.Eval(el.Condition, dic));
 
                     if (condition == false)
                     {
                         continue;
                     }
 
-                    string[] s = new string[0];
+                    string[] values = new string[0];
                     bool[] emptyValues = new bool[0];
 
                     try
                     {
-                        object o;
+                        object rawValue;
                         if (el.IsValueExpression)
                         {
-                            o = p.Eval(el.Value, dic);
+                            rawValue = parser.Eval(el.Value, dic);
                         }
                         else
                         {
-                            o = el.Value;
+                            rawValue = el.Value;
                         }
                         
-                        if (o != null && o.GetType().IsArray)
+                        if (rawValue != null && rawValue.GetType().IsArray)
                         {
-                            Array oArray = (Array)o;
-                            s = new string[oArray.Length]; emptyValues = new bool[oArray.Length];
+                            Array oArray = (Array)rawValue;
+                            values = new string[oArray.Length]; emptyValues = new bool[oArray.Length];
                             for (int ix = 0; ix < oArray.Length; ix++)
                             {
                                 object oArraySingleValue = oArray.GetValue(ix);
-                                s[ix] = Convert.ToString(oArraySingleValue); emptyValues[ix] = oArraySingleValue == null;
+                                values[ix] = Convert.ToString(oArraySingleValue); emptyValues[ix] = oArraySingleValue == null;
                             }
                         }
                         else
                         {
-                            s = new string[] { Convert.ToString(o) }; emptyValues = new bool[] { o == null };
+                            values = new string[] { Convert.ToString(rawValue) }; emptyValues = new bool[] { rawValue == null };
                         }
                     }
                     catch (Exception ex)
                     {
                         throw new Exception("Error parsing structure element value '" + el.Value + "'", ex);
                     }
-                    for (int ii = 0; ii < s.Length; ii++)
+                    for (int ii = 0; ii < values.Length; ii++)
                     {
                         ELOStructureElement element = null;
-                        string value = s[ii];
+                        string value = values[ii];
                         string nextBaseObjectID = string.Empty;
                         if (el.EmptyFolderBehavior == EmptyFolderBehavior.IgnoreIfNull && emptyValues[ii])
                         {
@@ -209,7 +209,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                             }
                                         }
 
-                                        if (match && s1.type < 254)
+                                        if (match && s1.type < SordC.LBT_DOCUMENT)
                                         {
                                             sord = s1;
                                             acl = s1.acl;
@@ -247,7 +247,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                         NavigationInfo ni = new NavigationInfo();
                                         ni.startIDs = new string[] { el.TemplateId };
                                         JobState jsCopy = srv.processTrees(ni, pi);
-                                        while (1 != 0)
+                                        while (true)
                                         {
                                             jsCopy = srv.queryJobState(jsCopy.jobGuid, true, true, true);
 
@@ -330,7 +330,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                 string specifiedColorText = null;
                                 if (ExpressionParser.IsExpression(el.ColorId))
                                 {
-                                    specifiedColorText = Convert.ToString(p.Eval(el.ColorId, dic));
+                                    specifiedColorText = Convert.ToString(parser.Eval(el.ColorId, dic));
                                 }
                                 else
                                 {
@@ -389,7 +389,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                     bool skipItem = false;
                                     if (conditionItem != null && conditionItem.Length > 0)
                                     {
-                                        skipItem = !Convert.ToBoolean(p.Eval(conditionItem, dic));
+                                        skipItem = !Convert.ToBoolean(parser.Eval(conditionItem, dic));
                                     }
 
                                     if (skipItem)
@@ -399,7 +399,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
                                     if (ExpressionParser.IsExpression(userOrGroup))
                                     {
-                                        userOrGroup = Convert.ToString(p.Eval(userOrGroup, dic));
+                                        userOrGroup = Convert.ToString(parser.Eval(userOrGroup, dic));
                                     }
                                     if (userOrGroup == null || userOrGroup.Length == 0)
                                     {
