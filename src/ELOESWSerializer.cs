@@ -6,6 +6,8 @@ using System.Text;
 
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 
+using EloixClient.IndexServer;
+
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 {
     public class ELOESWSerializer
@@ -76,8 +78,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
             if (!string.IsNullOrEmpty(isoDate))
             {
-                var qsyskind = System.DateTime.ParseExact(isoDate, "yyyyMMddHHmmss", null);
-                qresult = System.DateTime.SpecifyKind(qsyskind, System.DateTimeKind.Utc).ToLocalTime();
+                var qparsed = System.DateTime.ParseExact(isoDate, "yyyyMMddHHmmss", null);
+                qresult = System.DateTime.SpecifyKind(qparsed, System.DateTimeKind.Utc).ToLocalTime();
             }
             else if (!string.IsNullOrEmpty(normalDate))
             {
@@ -111,7 +113,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             var qgeneral = qini["GENERAL"];
 
             qresult.ShortName = qgeneral.GetString("SHORTDESC", "Document");
-            qresult.Type = qgeneral.GetInteger("OBJTYPE", 254);
+            qresult.Type = qgeneral.GetInteger("OBJTYPE", SordC.LBT_DOCUMENT);
             qresult.GUID = qgeneral.GetString("GUID");
             qresult.ColorID = qgeneral.GetInteger("KIND", 0);
 
@@ -156,7 +158,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             var qmaskname = GetJsonString(json, "maskName");
 
             qresult.ShortName = string.IsNullOrEmpty(qname) ? "Document" : qname;
-            qresult.Type = GetJsonInteger(json, "type", 254);
+            qresult.Type = GetJsonInteger(json, "type", SordC.LBT_DOCUMENT);
             qresult.GUID = qguid;
             qresult.ColorID = GetJsonInteger(json, "kind", 0);
 
@@ -306,9 +308,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 qdocname + m_extension
             );
 
-            var qdelpath = new String[64];
+            var qreplset = new String[64];
 
-            for (int qi = 0; qi < qdelpath.Length; qi += 1) qdelpath[qi] = "0";
+            for (int qi = 0; qi < qreplset.Length; qi += 1) qreplset[qi] = "0";
 
             var qfiletype = Path.GetExtension(docFileName).ToLower();
             if (qfiletype.StartsWith(".")) qfiletype = qfiletype.Substring(1);
@@ -336,7 +338,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             qgeneral.Add("DELDATE", "0");
             qgeneral.Add("DELDATE2", "0");
             qgeneral.Add("SREG", String.Empty);
-            qgeneral.Add("REPLSET", String.Join(",", qdelpath));
+            qgeneral.Add("REPLSET", String.Join(",", qreplset));
             qgeneral.Add("MASKIDX", String.Empty);
             qgeneral.Add("DOCEXT", qfiletype);
             qgeneral.Add("DTPATH", "0");
