@@ -81,17 +81,17 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DataSetExt
                         throw new Exception("Duplicate field name "+lineName+" among aspects");
                 }
 
-                int c = repNode.GetAspectLineCount(aspectName);
+                int lineCount = repNode.GetAspectLineCount(aspectName);
 
-                for (int i = 0; i < c; i++)
+                for (int i = 0; i < lineCount; i++)
                 {
                     // Aspekte formatiert
-                    IndexValueType t = IndexValueType.AspectValues;
+                    IndexValueType valueType = IndexValueType.AspectValues;
 
                     if (!includeAspectNames)
-                        t |= IndexValueType.OmitAspectName;
+                        valueType |= IndexValueType.OmitAspectName;
 
-                    var data = repNode.GetMetaData(t, aspectName, i);
+                    var data = repNode.GetMetaData(valueType, aspectName, i);
 
                     if (data != null)
                     {
@@ -143,30 +143,30 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DataSetExt
                 Type type = l.GetNetType();
                 if (!currentTable.Columns.Contains(columnName))
                 {
-                    DataColumn column = currentTable.Columns.Add(columnName, type);
+                    currentTable.Columns.Add(columnName, type);
                 }
 
-                var obkKey = repNode.Keys.GetByIndex(l.Index);
-                if (obkKey != null && obkKey.HasData)
+                var objKey = repNode.Keys.GetByIndex(l.Index);
+                if (objKey != null && objKey.HasData)
                 {
                     if (type.Equals(typeof(System.DateTime)))
                     {
-                        var dt = ELOTools.ConvertISODateNullable(obkKey.Value);
+                        var dt = ELOTools.ConvertISODateNullable(objKey.Value);
                         if (dt.HasValue)
                             row[columnName] = dt;
                     }
                     else if (type.Equals(typeof(decimal)))
                     {
-                        var dc = ELOTools.ConvertToDecimalSafe(obkKey.Value);
+                        var dc = ELOTools.ConvertToDecimalSafe(objKey.Value);
                         if (dc.HasValue)
                             row[columnName] = dc;
                     }
                     else
                     {
-                        if (obkKey.IsMultiValue)
-                            row[columnName] = obkKey.MultiValueString;
+                        if (objKey.IsMultiValue)
+                            row[columnName] = objKey.MultiValueString;
                         else
-                            row[columnName] = obkKey.Value;
+                            row[columnName] = objKey.Value;
                     }
                 }
             }
@@ -285,7 +285,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DataSetExt
                 
                 if (!currentTable.Columns.Contains(colName))
                 {
-                    DataColumn column = currentTable.Columns.Add(colName, typeof(string));
+                    currentTable.Columns.Add(colName, typeof(string));
                 }
                 row[colName] = key.Value;
             }
@@ -304,7 +304,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DataSetExt
                     }
                     if (!currentTable.Columns.Contains(colName))
                     {
-                        DataColumn column = currentTable.Columns.Add(colName, typeof(string));
+                        currentTable.Columns.Add(colName, typeof(string));
                     }
                     row[colName] = keyValue.Value;
                 }
