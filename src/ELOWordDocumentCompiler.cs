@@ -37,8 +37,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
     /// </summary>
     public void Compile(string objectId, bool convertToPdf = false)
     {
-      ELORepositoryNode sord = m_ixWrapper.ReadNode(objectId);
-      Compile(sord, null, null, false, convertToPdf);
+      ELORepositoryNode node = m_ixWrapper.ReadNode(objectId);
+      Compile(node, null, null, false, convertToPdf);
     }
 
     public void Compile(EloixClient.IndexServer.Sord sord, string fileName, string dstFileName = null, bool includeMap = false,  bool convertToPdf = false)

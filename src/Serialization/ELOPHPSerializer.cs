@@ -321,10 +321,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Serialization
 			builder.AppendLine("<?php");
 			builder.AppendFormat("\tclass {0}\r\n", docType.ClassName);
 			builder.AppendFormat("\t{{\r\n");
-			StringCollection frpki = new StringCollection();
-			foreach (ELODocKey kapi in docType.Keys)
+			StringCollection declaredKeys = new StringCollection();
+			foreach (ELODocKey docKey in docType.Keys)
 			{
-				string strKey = kapi.Name;
+				string strKey = docKey.Name;
 				string strKeyDef = "";
 				PHPExportType exportType = PHPExportType.Text;
 				if (strKey.Contains("["))
@@ -332,7 +332,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Serialization
 					exportType = PHPExportType.Array;
 					strKey = strKey.Substring(0, strKey.IndexOf("["));
 				}
-				if (frpki.Contains(strKey))
+				if (declaredKeys.Contains(strKey))
 				{
 					continue;
 				}
@@ -346,7 +346,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Serialization
 						break;
 				}
 				builder.AppendFormat("\t\tvar ${0} = {1};\r\n", strKey, strKeyDef);
-				frpki.Add(strKey);
+				declaredKeys.Add(strKey);
 			}
 			builder.AppendFormat("\t}}\r\n");
 			builder.AppendLine("?>");
@@ -356,9 +356,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Serialization
 		{
 			Hashtable htReturn = new Hashtable();
 
-			foreach (ELODocKey kapi in docType.Keys)
+			foreach (ELODocKey docKey in docType.Keys)
 			{
-				string strKey = kapi.Name;
+				string strKey = docKey.Name;
 				ExportDescriptor expDesc = null;
 				PHPExportType exportType = PHPExportType.Text;
 				string strValueKey = "val";
@@ -377,7 +377,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Serialization
 					expDesc.ExportType = exportType;
 					htReturn.Add(strKey, expDesc);
 				}
-				expDesc.SourceFields[strValueKey] = kapi.GroupName;
+				expDesc.SourceFields[strValueKey] = docKey.GroupName;
 			}
 			return htReturn;
 		}
@@ -874,11 +874,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Serialization
 			Hashtable htExports = new Hashtable();
 
 			// in a loop serialize the exportable values
-			IDictionaryEnumerator dicEnum1 = htExportTypes.GetEnumerator();
-			while (dicEnum1.MoveNext())
+			IDictionaryEnumerator typeEnum = htExportTypes.GetEnumerator();
+			while (typeEnum.MoveNext())
 			{
-				string targetField = (string)dicEnum1.Key;
-				ExportDescriptor expDesc = (ExportDescriptor)dicEnum1.Value;
+				string targetField = (string)typeEnum.Key;
+				ExportDescriptor expDesc = (ExportDescriptor)typeEnum.Value;
 
 				if (expDesc.ExportType == PHPExportType.Text)
 				{
@@ -897,14 +897,14 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Serialization
 						continue;
 
 					string[] arrVals = new string[koVal.Values.Length * 2];
-					int cnt1 = 0;
-					int cnt2 = 0;
+					int pos = 0;
+					int autoIndex = 0;
 
 					for (int i = 0; i < koVal.Values.Length; i++)
 					{
-						if (koIdx == null) arrVals[cnt1++] = (cnt2++).ToString();
-						else arrVals[cnt1++] = koIdx.Values[i];
-						arrVals[cnt1++] = koVal.Values[i];
+						if (koIdx == null) arrVals[pos++] = (autoIndex++).ToString();
+						else arrVals[pos++] = koIdx.Values[i];
+						arrVals[pos++] = koVal.Values[i];
 					}
 					htExports.Add(targetField, arrVals);
 				}
