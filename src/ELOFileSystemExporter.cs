@@ -716,12 +716,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                                 tbl.TableName = sord.maskName;
 
                                                 DocMask docMask = m_ixWrapper.IndexServer.checkoutDocMask(sord.maskName, new DocMaskZ(2251799813685248L), LockC.NO);
-                                                Int32 idr = 0;
+                                                Int32 lineIndex = 0;
 
                                                 foreach (DocMaskLine line in docMask.lines)
                                                 {
                                                     System.Type columnType = typeof(String);
-                                                    String columnName = "L" + idr.ToString();
+                                                    String columnName = "L" + lineIndex.ToString();
 
                                                     switch (line.type)
                                                     {
@@ -731,21 +731,21 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                                     }
                                                     DataColumn column = tbl.Columns.Add(columnName, columnType);
                                                     column.Caption = line.name;
-                                                    idr++;
+                                                    lineIndex++;
                                                 }
 
                                                 options.Context.Metadata.Tables.Add(tbl);
                                             }
 
                                             DataRow dr = tbl.NewRow();
-                                            Int32 idx2 = 0;
+                                            Int32 columnIndex = 0;
 
-                                            while (idx2 < tbl.Columns.Count)
+                                            while (columnIndex < tbl.Columns.Count)
                                             {
-                                                DataColumn column = tbl.Columns[idx2];
-                                                ObjKey key = idx2 < sord.objKeys.Length ? sord.objKeys[idx2] : null;
+                                                DataColumn column = tbl.Columns[columnIndex];
+                                                ObjKey key = columnIndex < sord.objKeys.Length ? sord.objKeys[columnIndex] : null;
                                                 System.Object val = DBNull.Value;
-                                                String kname = "L" + idx2.ToString();
+                                                String kname = "L" + columnIndex.ToString();
                                                 if (key != null && key.data != null && key.data.Length > 0 && key.data[0] != null && key.data[0].Length > 0)
                                                 {
                                                     val = String.Join("¶", key.data);
@@ -760,7 +760,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                                     }
                                                 }
                                                 dr[kname] = val;
-                                                idx2++;
+                                                columnIndex++;
                                             }
                                             tbl.Rows.Add(dr);
                                         }
