@@ -189,10 +189,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                 {
                                     results = srv.findFirstSords(find, IX_FIND_LIST_SIZE, retrieveSordZ);
 
-                                    foreach (Sord s1 in results.sords)
+                                    foreach (Sord candidate in results.sords)
                                     {
                                         bool match = false;
-                                        string sName = s1.name;
+                                        string sName = candidate.name;
 
                                         if (el.PartialName)
                                         {
@@ -203,17 +203,17 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                         }
                                         else
                                         {
-                                            if (string.Compare(s1.name, value_part, true) == 0)
+                                            if (string.Compare(candidate.name, value_part, true) == 0)
                                             {
                                                 match = true;
                                             }
                                         }
 
-                                        if (match && s1.type < SordC.LBT_DOCUMENT)
+                                        if (match && candidate.type < SordC.LBT_DOCUMENT)
                                         {
-                                            sord = s1;
-                                            acl = s1.acl;
-                                            aclItems = s1.aclItems;
+                                            sord = candidate;
+                                            acl = candidate.acl;
+                                            aclItems = candidate.aclItems;
                                             break;
                                         }
                                     }
@@ -419,14 +419,14 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                         {
                                             if (log.IsInfoEnabled) log.Info("Creating user/group " + userOrGroup);
 
-                                            UserInfo u = ixWrapper.IndexServer.createUser(null);
-                                            u.name = userOrGroup;
-                                            u.type = isUser ? 1 : 0;
+                                            UserInfo newUser = ixWrapper.IndexServer.createUser(null);
+                                            newUser.name = userOrGroup;
+                                            newUser.type = isUser ? 1 : 0;
 
-                                            u.pwd = "<default-user-password>";
-                                            ixWrapper.IndexServer.checkinUsers(new UserInfo[] { u }, CheckinUsersC.NEW_USER, LockC.NO);
+                                            newUser.pwd = "<default-user-password>";
+                                            ixWrapper.IndexServer.checkinUsers(new UserInfo[] { newUser }, CheckinUsersC.NEW_USER, LockC.NO);
 
-                                            usrs = new UserInfo[1] { u };
+                                            usrs = new UserInfo[1] { newUser };
                                         }
                                         else
                                         {
