@@ -443,7 +443,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Serialization
 
 			foreach (ELORepositoryNode relNode in childNodes)
 			{
-				if (relNode.Type < 254)
+				if (relNode.Type < EloixClient.IndexServer.SordC.LBT_DOCUMENT)
 				{
 					if (relNode.ShortName.CompareTo("_Thumbs") == 0)
 					{
@@ -486,16 +486,16 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Serialization
 				string strFileExension = "";
 				int fileSize = 0;
 				string fileMD5 = string.Empty;
-				MemoryStream msDummy = new MemoryStream();
+				MemoryStream msImage = new MemoryStream();
 				// Execute the download of the content on the wrapper
-				m_wrapper.DownloadDocument(imageNode.GUID, msDummy, ref strFileExension, new ELOTransferStatus(), ref fileSize, ref fileMD5);
+				m_wrapper.DownloadDocument(imageNode.GUID, msImage, ref strFileExension, new ELOTransferStatus(), ref fileSize, ref fileMD5);
 				destPath += "." + strFileExension.ToLower();
 
-				msDummy.Position = 0;
+				msImage.Position = 0;
 				using (FileStream fs = new FileStream(destPath, FileMode.Create, FileAccess.Write))
 				{
-					msDummy.WriteTo(fs);
-					msDummy.Close();
+					msImage.WriteTo(fs);
+					msImage.Close();
 					fs.Flush();
 					fs.Close();
 				}
@@ -699,7 +699,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Serialization
 				ELODocMask relMask = m_wrapper.MaskCache[relNode.MaskID.ToString()];
 				ELODocType relDocType = m_schema.DocTypes[relMask.Name];
 
-				if (relNode.Type >= 254)
+				if (relNode.Type >= EloixClient.IndexServer.SordC.LBT_DOCUMENT)
 				{
 					if (strmContent == null)
 					{
