@@ -180,14 +180,14 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             EditInfo editInfo = null;
             LockZ lck = LockC.NO;
 
-            String LastModified = lastModified.ToString("yyyyMMddHHmm00");
+            String lastModifiedIso = lastModified.ToString("yyyyMMddHHmm00");
 
             if (foundSord != null)
             {
                 bool checkOut = true;
                 if (foundSord.docVersion != null)
                 {
-                    if (foundSord.docVersion.size == fileSize && LastModified.StartsWith(foundSord.XDateIso))
+                    if (foundSord.docVersion.size == fileSize && lastModifiedIso.StartsWith(foundSord.XDateIso))
                     {
                         checkOut = false;
                     }
@@ -215,7 +215,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             {
                 var sord = editInfo.sord;
 
-                sord.XDateIso = LastModified;
+                sord.XDateIso = lastModifiedIso;
 
                 sord.name = Path.GetFileNameWithoutExtension(fileName);
 
@@ -244,10 +244,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 objKey.data = new String[] { Path.GetFileName(fileName) };
 
                 var document = editInfo.document;
-                document.docs = new DocVersion[] { new DocVersion { createDateIso = LastModified, updateDateIso = LastModified, ext = ext } };
+                document.docs = new DocVersion[] { new DocVersion { createDateIso = lastModifiedIso, updateDateIso = lastModifiedIso, ext = ext } };
                 document = m_ixWrapper.IndexServer.checkinDocBegin(document);
-                document.docs[0].updateDateIso = LastModified;
-                document.docs[0].createDateIso = LastModified;
+                document.docs[0].updateDateIso = lastModifiedIso;
+                document.docs[0].createDateIso = lastModifiedIso;
                 document.docs[0].uploadResult = m_ixWrapper.Upload(document.docs[0].url,
                                                                     Path.GetFileName(fileName),
                                                                     stm,
