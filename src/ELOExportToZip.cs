@@ -28,7 +28,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         {
             foreach (DataTable qtable in this.Metadata.Tables)
             {
-                var qentry = zos.PutNextEntry(qtable.TableName + ".csv");
+                zos.PutNextEntry(qtable.TableName + ".csv");
 
                 using (var qmemStream = new MemoryStream())
                 {
