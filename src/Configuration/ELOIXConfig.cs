@@ -614,8 +614,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration
 
         public ELOIXConfig Clone()
         {
-            ELOIXConfig other = (ELOIXConfig)this.MemberwiseClone();
-            return other;
+            return (ELOIXConfig)this.MemberwiseClone();
         }
 
 
@@ -888,8 +887,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration
 
         public string ToJson()
         {
-            string json = JsonConvert.SerializeObject(this, Newtonsoft.Json.Formatting.Indented);
-            return json;
+            return JsonConvert.SerializeObject(this, Newtonsoft.Json.Formatting.Indented);
         }
     }
 

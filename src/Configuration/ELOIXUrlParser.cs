@@ -8,8 +8,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration
 
         public ELOIXUrlParser(string ixUrl)
         {
-            Uri uri = new Uri(ixUrl);
-            m_uri = uri;
+            m_uri = new Uri(ixUrl);
         }
 
         public string GetArcName()
