@@ -12,8 +12,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.AutomationService
     {
         protected override WebRequest GetWebRequest(Uri address)
         {
-            HttpWebRequest hwr = ((HttpWebRequest)base.GetWebRequest(address));
-            return hwr;
+            return (HttpWebRequest)base.GetWebRequest(address);
         }
     }
 
@@ -33,10 +32,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.AutomationService
         private WebClient getWebClient()
         {
             WebClientX webClient = new WebClientX();
-            string username = m_userName;
-            string password = m_password;
             string credentials = Convert.ToBase64String(
-                System.Text.Encoding.ASCII.GetBytes(username + ":" + password));
+                System.Text.Encoding.ASCII.GetBytes(m_userName + ":" + m_password));
 
             webClient.Headers[HttpRequestHeader.Authorization] = "Basic " + credentials;
 
@@ -46,8 +43,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.AutomationService
         private string getPage(string url)
         {
             HttpClient client = new HttpClient();
-            Uri uri = new Uri(url);
-            client.BaseAddress = uri;
+            client.BaseAddress = new Uri(url);
 
             client.DefaultRequestHeaders.Clear();
             client.DefaultRequestHeaders.ConnectionClose = false;
@@ -63,9 +59,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.AutomationService
 
             var response = client.SendAsync(httpRequest).Result;
             response.EnsureSuccessStatusCode();
-            var responseBodyAsText = response.Content.ReadAsStringAsync().Result;
-
-            return responseBodyAsText;
+            return response.Content.ReadAsStringAsync().Result;
         }
 
         public void ParseReloadUrls(IList<ELOASRuleset> rules)
@@ -74,11 +68,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.AutomationService
             {
                 try
                 {
-                    string str = getPage(m_baseURL + "/login.jsp/?cmd=status");
+                    string statusPage = getPage(m_baseURL + "/login.jsp/?cmd=status");
 
                     HtmlDocument doc = new HtmlDocument();
                     doc.OptionFixNestedTags = true;
-                    doc.LoadHtml(str);
+                    doc.LoadHtml(statusPage);
 
                     var links = doc.DocumentNode.SelectNodes("//a") ?? new HtmlNodeCollection(doc.DocumentNode);
 
@@ -120,8 +114,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.AutomationService
                 catch (WebException ex)
                 {
                     System.IO.StreamReader reader = new System.IO.StreamReader(ex.Response.GetResponseStream());
-                    string n = reader.ReadToEnd();
-                    Console.WriteLine(n);
+                    Console.WriteLine(reader.ReadToEnd());
                 }
             }
         }
