@@ -27,14 +27,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Builders
 
         public string GetIXWebAppUri()
         {
-            Uri uri = new Uri(GetIXWebAppUrl());
-            return uri.PathAndQuery;
+            return new Uri(GetIXWebAppUrl()).PathAndQuery;
         }
 
         public string GetIXWebHost()
         {
-            Uri uri = new Uri(GetIXWebAppUrl());
-            return uri.Host;
+            return new Uri(GetIXWebAppUrl()).Host;
         }
 
         public bool IsSecure()

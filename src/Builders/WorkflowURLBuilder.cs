@@ -51,9 +51,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Builders
             foreach (KeyValuePair<string, string> parameter in parameters)
                 query.Add(parameter.Key + "=" + Uri.EscapeDataString(parameter.Value));
 
-            string toReturn = baseUrl + fileName + "?" + String.Join("&", query.ToArray());
-
-            return toReturn;
+            return baseUrl + fileName + "?" + String.Join("&", query.ToArray());
         }
     }
 }
