@@ -30,10 +30,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Parsers
             switch (functionElement.FunctionName.ToUpper())
             {
                 case "COUNTWORKFLOWS":
-                    string mt = string.Empty;
+                    string templateName = string.Empty;
                     if (parameters.Count > 1)
-                        mt = Convert.ToString(parameters[1]);
-                    result = CountWorkflows(Convert.ToString(parameters[0]), mt);
+                        templateName = Convert.ToString(parameters[1]);
+                    result = CountWorkflows(Convert.ToString(parameters[0]), templateName);
                     break;
                 case "FINDBYINDEX":
                     result = FindByIndex((Array)parameters[0], (Array)parameters[1], Convert.ToString(parameters[2]));
@@ -69,13 +69,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Parsers
         {
             int result = 0;
             EloixClient.IndexServer.FindWorkflowInfo fi = new FindWorkflowInfo();
-            WFDiagramZ wfz = EloixClient.IndexServer.WFDiagramC.mbOnlyLock;
 
             fi.objId = guidObject;
             if (!string.IsNullOrEmpty(templateName))
                 fi.templateId = templateName;
 
-            EloixClient.IndexServer.FindResult res = m_ixWrapper.IndexServer.findFirstWorkflows(fi, 2000, wfz);
+            EloixClient.IndexServer.FindResult res = m_ixWrapper.IndexServer.findFirstWorkflows(fi, 2000, WFDiagramC.mbOnlyLock);
 
             if (res.workflows != null)
                 result = res.workflows.Length;
@@ -89,12 +88,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Parsers
 
         protected override string FindFirst(Array indexNames, Array indexValues, string maskName)
         {
-            Array mArray = FindByIndex( indexNames,  indexValues,  maskName);
+            Array ids = FindByIndex( indexNames,  indexValues,  maskName);
 
             string result = string.Empty;
-            if (mArray.Length > 0)
+            if (ids.Length > 0)
             {
-                result = Convert.ToString(mArray.GetValue(0));
+                result = Convert.ToString(ids.GetValue(0));
             }
 
             return result;
