@@ -14,20 +14,20 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.BusinessSolutions
 
         public string CreateItem(RecruitingItem item, string requisitionOrPostingGuid)
         {
-            RecruitingRequisition rq = new RecruitingRequisition();
+            RecruitingRequisition requisition = new RecruitingRequisition();
             string function = "RF_sol_recruiting_function_CreateCandidateHeadless";
-            rq.sordMetadata.mapKeys["RECRUITING_POSTING_GUID"] = requisitionOrPostingGuid;
+            requisition.sordMetadata.mapKeys["RECRUITING_POSTING_GUID"] = requisitionOrPostingGuid;
 
             foreach (var p in item.GetType().GetProperties())
             {
                 var val =p.GetValue(item);
                 if (val != null)
                 {
-                    rq.sordMetadata.objKeys["RECRUITING_CANDIDATE_" + p.Name.ToUpper()] = val.ToString();
+                    requisition.sordMetadata.objKeys["RECRUITING_CANDIDATE_" + p.Name.ToUpper()] = val.ToString();
                 }
             }
 
-            string pmString = JsonConvert.SerializeObject(rq);
+            string pmString = JsonConvert.SerializeObject(requisition);
 
             string result = ((IXServicePortIFAuth)m_ixWrapper.IndexServer).executeRegisteredFunctionString(function, pmString);
 

@@ -11,10 +11,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.DocumentHelpers
 
             using (FileStream fs = File.OpenRead(fileName))
             {
-                byte[] x = new byte[10];
-                fs.Read(x, 0, 10);
+                byte[] header = new byte[10];
+                fs.Read(header, 0, 10);
 
-                if ((x[0] == 0x25) && (x[1] == 0x50))
+                if ((header[0] == 0x25) && (header[1] == 0x50))
                 {
                     retVal = true;
                 }
