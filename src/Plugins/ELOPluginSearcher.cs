@@ -62,8 +62,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
                     foreach (var f in files)
                     {
                         string[] parts = System.IO.Path.GetFileNameWithoutExtension(f.Name).Split(new char[] { '_' }, 2);
-                        Version v;
-                        if (Version.TryParse(parts[1],out v))           
+                        Version version;
+                        if (Version.TryParse(parts[1],out version))           
                         {                 
                             if  (parts.Length == 2)
                             {
@@ -73,7 +73,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
                                     existing = new ELOPlugin() { Name = parts[0] };
                                     m_plugins.Add(existing);
                                 }
-                                existing.Versions.Add(v.ToString(), f.FullName);
+                                existing.Versions.Add(version.ToString(), f.FullName);
                             }
                         }
                     }

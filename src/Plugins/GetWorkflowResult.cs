@@ -28,23 +28,23 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
                 foreach (DataColumn dc in dt.Columns)
                 {
                     var dbValue = dr[dc.ColumnName];
-                    Int64 intervalue = (dbValue is int || dbValue is Int64 ? Convert.ToInt64(dbValue) : -1);
+                    Int64 intValue = (dbValue is int || dbValue is Int64 ? Convert.ToInt64(dbValue) : -1);
                     string stringvalue = Convert.ToString(dbValue);
                     switch (dc.ColumnName.ToLower())
                     {                      
                         case "wf_is_next":
-                            if  (intervalue == 1)
+                            if  (intValue == 1)
                                 task.wfNode.active = true;
                             break;
                         case "wf_department":
-                            if  (intervalue >= 0)
-                                task.wfNode.userId = Convert.ToInt32(intervalue);
+                            if  (intValue >= 0)
+                                task.wfNode.userId = Convert.ToInt32(intValue);
                             break;
                         case "wf_flowid": 
-                            task.wfNode.flowId = Convert.ToInt32(intervalue);
+                            task.wfNode.flowId = Convert.ToInt32(intValue);
                             break;
                         case "wf_nodeid": 
-                            task.wfNode.nodeId = Convert.ToInt32(intervalue);
+                            task.wfNode.nodeId = Convert.ToInt32(intValue);
                             break;
                         case "wf_flow_name":
                             task.wfNode.flowName = stringvalue;
@@ -53,10 +53,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
                             task.wfNode.nodeName = stringvalue;
                             break;
                         case "wf_eloobjid":
-                            task.wfNode.objId = Convert.ToInt32(intervalue);
+                            task.wfNode.objId = Convert.ToInt32(intValue);
                             break;
                         case "wf_prio":
-                            task.wfNode.prio = Convert.ToInt32(intervalue);
+                            task.wfNode.prio = Convert.ToInt32(intValue);
                             break;
                         case "objshort":
                             task.wfNode.objName = stringvalue;
@@ -65,7 +65,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
                             task.wfNode.objGuid = stringvalue;
                             break;
                         case "objtype":
-                            task.wfNode.objType = Convert.ToInt32(intervalue);
+                            task.wfNode.objType = Convert.ToInt32(intValue);
                             break;
                     }
 

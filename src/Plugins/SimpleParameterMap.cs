@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;  
 
 
-using System.Collections.Generic;
 using System.Net.Http;
 using log4net;
 
