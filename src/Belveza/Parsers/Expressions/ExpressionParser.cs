@@ -248,8 +248,8 @@ namespace Belveza.Parsers.Expressions
             public int Position;
         }
 
-        private static readonly string[] m_symbols2 = { "==", "<>", "!=", "<=", ">=", "&&", "||" };
-        private const string SYMBOLS1 = "(),+-*/%=<>!";
+        private static readonly string[] m_twoCharSymbols = { "==", "<>", "!=", "<=", ">=", "&&", "||" };
+        private const string ONE_CHAR_SYMBOLS = "(),+-*/%=<>!";
 
         private static Exception syntaxError(string expression, int position, string message)
         {
@@ -333,9 +333,9 @@ namespace Belveza.Parsers.Expressions
                 else
                 {
                     token.Kind = TokenKind.Symbol;
-                    if (i + 1 < expression.Length && Array.IndexOf(m_symbols2, expression.Substring(i, 2)) >= 0)
+                    if (i + 1 < expression.Length && Array.IndexOf(m_twoCharSymbols, expression.Substring(i, 2)) >= 0)
                         token.Text = expression.Substring(i, 2);
-                    else if (SYMBOLS1.IndexOf(c) >= 0)
+                    else if (ONE_CHAR_SYMBOLS.IndexOf(c) >= 0)
                         token.Text = c.ToString();
                     else
                         throw syntaxError(expression, i, "Unexpected character '" + c + "'");
