@@ -190,15 +190,15 @@ namespace AutomationServiceStub
             sb.Append("<tr><th>State</th><th>Ruleset</th><th>Interval</th><th>Mode</th><th></th><th></th></tr>\n");
             foreach (RulesetInfo r in GetRulesets())
             {
-                string q = Uri.EscapeDataString(r.Name);
+                string escapedName = Uri.EscapeDataString(r.Name);
                 sb.Append("<tr>");
                 sb.Append("<td>").Append(IsStopped(r.Name) ? "Stopped" : "Running").Append("</td>");
                 sb.Append("<td>").Append(Html(r.Name)).Append("</td>");
                 sb.Append("<td>").Append(Html(r.Interval)).Append("</td>");
                 sb.Append("<td>").Append(r.Direct ? "Direct" : "Treewalk").Append("</td>");
                 // Escaped names hold no HTML-special characters, so a raw '&' is safe here.
-                sb.Append("<td><a href=\"./login.jsp/?cmd=reload&ruleset=").Append(q).Append("\">Reload</a></td>");
-                sb.Append("<td><a href=\"./login.jsp/?cmd=stop&ruleset=").Append(q).Append("\">Stop</a></td>");
+                sb.Append("<td><a href=\"./login.jsp/?cmd=reload&ruleset=").Append(escapedName).Append("\">Reload</a></td>");
+                sb.Append("<td><a href=\"./login.jsp/?cmd=stop&ruleset=").Append(escapedName).Append("\">Stop</a></td>");
                 sb.Append("</tr>\n");
             }
             sb.Append("</table>\n");
