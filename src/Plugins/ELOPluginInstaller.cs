@@ -102,18 +102,18 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
             {
                 PluginParameters pars= new PluginParameters() { Name = plugin.Name };
                 string result = ((IXServicePortIFAuth)this.m_ixWrapper.IndexServer).executeRegisteredFunctionString("RF_GarteLor_OSGI_getPluginJARNames", pars.ToJson());
-                SimpleListResult r= SimpleListResult.FromJson(result);
+                SimpleListResult jarNames= SimpleListResult.FromJson(result);
 
-                foreach (string dv in r.Result.OfType<string>())
+                foreach (string jarName in jarNames.Result.OfType<string>())
                 {
-                    string str = getVersionFromFileName(dv);
-                    if (!string.IsNullOrEmpty(str))
+                    string versionText = getVersionFromFileName(jarName);
+                    if (!string.IsNullOrEmpty(versionText))
                     {                        
-                        Version v;
-                        if (System.Version.TryParse(str,out v))
+                        Version version;
+                        if (System.Version.TryParse(versionText,out version))
                         {
-                            if (ret == null || ret < v)
-                                ret = v;
+                            if (ret == null || ret < version)
+                                ret = version;
                             
                         }
                     }
@@ -175,16 +175,16 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
                     }
 
                     bool copied = false, replaced = false;
-                    foreach (var diru in validDirs)
+                    foreach (var validDir in validDirs)
                     {
-                        var targetFile = System.IO.Path.Combine(diru, System.IO.Path.GetFileName(fileOrUrl));
+                        var targetFile = System.IO.Path.Combine(validDir, System.IO.Path.GetFileName(fileOrUrl));
 
                         var fl = System.IO.Path.GetFileNameWithoutExtension(fileOrUrl);
                         var flparts = fl.Split('_');
                         string justName = flparts[0];
                         if(m_useHotfix)
                         {
-                            var files = Directory.GetFiles(diru, justName + "_*.jar");
+                            var files = Directory.GetFiles(validDir, justName + "_*.jar");
                             if (files.Length > 0)
                             {
                                 WriteVerbose("Hotfix mode patching the file " + files[0]);
@@ -225,15 +225,15 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
                         targetVersion = new Version(installVersion);
                     installedVersion = this.GetInstalledPluginVersion(plugin);   
                     
-                    ELOPluginInstallAction pia = ELOPluginInstallAction.NoAction;
+                    ELOPluginInstallAction installAction = ELOPluginInstallAction.NoAction;
                     if (installedVersion == null)
-                        pia = ELOPluginInstallAction.Install;
+                        installAction = ELOPluginInstallAction.Install;
                     else
                     {
                         if (targetVersion > installedVersion)
-                            pia = ELOPluginInstallAction.Update;
+                            installAction = ELOPluginInstallAction.Update;
                     }
-                    if (pia == ELOPluginInstallAction.Install || pia == ELOPluginInstallAction.Update)
+                    if (installAction == ELOPluginInstallAction.Install || installAction == ELOPluginInstallAction.Update)
                     {
                         if (!isUrl)
 
@@ -252,15 +252,15 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
 
                         try
                         {
-                            var installedPortal = this.m_ixWrapper.Connection.bclient.PluginService.getPlugin(plugin.Name);
+                            var installedPlugin = this.m_ixWrapper.Connection.bclient.PluginService.getPlugin(plugin.Name);
                             //uninstall, wenn Version höher
-                            if (installedPortal != null)
+                            if (installedPlugin != null)
                             {
                                 try
                                 {
-                                    if (installedPortal.state == PluginState.ACTIVE)
-                                        this.m_ixWrapper.Connection.bclient.PluginService.stop(installedPortal.id);
-                                    this.m_ixWrapper.Connection.bclient.PluginService.uninstall(installedPortal.id);
+                                    if (installedPlugin.state == PluginState.ACTIVE)
+                                        this.m_ixWrapper.Connection.bclient.PluginService.stop(installedPlugin.id);
+                                    this.m_ixWrapper.Connection.bclient.PluginService.uninstall(installedPlugin.id);
                                     WriteVerbose("Existing plugin " + plugin.Name + " uninstalled");
                                 }
                                 catch (Exception ex)
@@ -275,14 +275,14 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Plugins
 
 
 
-                            if (pia == ELOPluginInstallAction.Install)
+                            if (installAction == ELOPluginInstallAction.Install)
                             {
                                 WriteVerbose("Plugin with id (" + pluginId.ToString() + ") installed");
                                 if (res != null)
                                     res.PluginsInstalled.Add(plugin);
 
                             }
-                            else if (pia == ELOPluginInstallAction.Update)
+                            else if (installAction == ELOPluginInstallAction.Update)
                             {
                                 WriteVerbose("Plugin with id (" + pluginId.ToString() + ") updated");
                                 if (res != null)
