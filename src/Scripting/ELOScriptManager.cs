@@ -61,11 +61,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Scripting
 
         public string GetScriptMD5()
         {
-            string md5 = string.Empty;
-
-            md5 = ELOTools.MD5(m_path);
-
-            return md5;
+            return ELOTools.MD5(m_path);
         }
 
         public void LoadImages()
@@ -302,9 +298,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Scripting
 
         protected virtual string OnMatchEvaluate(Match m)
         {
-            string result = string.Empty;
-
-            return result;
+            return string.Empty;
         }
 
 
@@ -379,7 +373,6 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Scripting
             using (ZipOutputStream zipOut = new ZipOutputStream(outputStream, false))
             {
                 ELOMD5HashStore dHashes = new ELOMD5HashStore();
-                ZipEntry en;
 
                 foreach (ELOScript script in this.Scripts)
                 {
@@ -424,7 +417,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Scripting
                     }
                 }
 
-                en = zipOut.PutNextEntry("md5hashes.xml");
+                zipOut.PutNextEntry("md5hashes.xml");
 
                 using (MemoryStream ms = new MemoryStream())
                 {
@@ -707,12 +700,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Scripting
                     // avoid downloading if we'll find a cached copy with the same filename and MD5 hash
                     if (repNode.DocVersion != null)
                     {
-                        string extensionSeparator=repNode.DocVersion.Extension;
+                        string extension=repNode.DocVersion.Extension;
 
-                        if (!string.IsNullOrEmpty(extensionSeparator))
-                            extensionSeparator =  "."+extensionSeparator;
+                        if (!string.IsNullOrEmpty(extension))
+                            extension =  "."+extension;
 
-                        string cacheFileName=path +extensionSeparator;
+                        string cacheFileName=path +extension;
                         FileInfo fi=new FileInfo(cacheFileName);
 
 
