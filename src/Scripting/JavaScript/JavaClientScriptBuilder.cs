@@ -50,9 +50,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Scripting.JavaScript
 
             foreach (KeyValuePair<JavaClientScriptEvents, string> kvp in this.m_events)
             {
-                string ev = "function " + kvp.Key.ToString() + "()";
-
-                sb.AppendLine(ev);
+                sb.AppendLine("function " + kvp.Key.ToString() + "()");
                 sb.AppendLine("{");
 
                 if (!string.IsNullOrEmpty(kvp.Value))
