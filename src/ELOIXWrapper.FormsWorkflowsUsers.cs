@@ -9,9 +9,7 @@ using EloixClient.IndexServer;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Forms;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Shared.Objects;
-using NetException = System.Net.WebException;
 
-using Logger = log4net.ILog;
 using Newtonsoft.Json.Serialization;
 using Newtonsoft.Json;
 

@@ -7,7 +7,6 @@ using log4net;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Transport;
 using Belveza.Security;
-using MD = Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELODocMask;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 	/// <summary>
@@ -50,9 +49,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 				EditInfo einfo = eloix.checkoutDoc(objectId, version, _ezChkOut, LockC.NO);
 				Sord srcSord = einfo.sord;
 				bool isDoc = einfo.sord.type >= 254;
-				MD mdSrc = this.MaskCache[srcSord.mask.ToString()];
-				MD mdMapped = mdSrc;
-				MD mdDst = null;
+				ELODocMask mdSrc = this.MaskCache[srcSord.mask.ToString()];
+				ELODocMask mdMapped = mdSrc;
+				ELODocMask mdDst = null;
 				// check for mask translations
 				if (ctx.MaskTranslations != null && ctx.MaskTranslations.Count > 0) {
 					if (ctx.MaskTranslations.ContainsKey(mdSrc.GUID) || ctx.MaskTranslations.ContainsKey(mdSrc.Name)) {
@@ -109,7 +108,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 				Sord dstSord = einfoDst.sord;
 				resTransport.Created = !targetExists;
 				if (mdDst.GUID != mdMapped.GUID) {
-					MD mdChangeTo = targetWrapper.MaskCache[mdMapped.GUID];
+					ELODocMask mdChangeTo = targetWrapper.MaskCache[mdMapped.GUID];
 					if (mdChangeTo != null)
 						dstSord = dest.changeSordMask(dstSord, mdChangeTo.GUID, _ez).sord;
 				}
@@ -134,7 +133,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 				// copy metadata
 				if (ctx.Metadata != null && ctx.Metadata.Count > 0) {
 					List<ObjKey> newKeys = new List<ObjKey>(dstSord.objKeys);
-					MD destMd = targetWrapper.MaskCache[dstSord.maskName];
+					ELODocMask destMd = targetWrapper.MaskCache[dstSord.maskName];
 					foreach (DictionaryEntry de in ctx.Metadata) {
 						string Name = Convert.ToString(de.Key);
 						string Value = Convert.ToString(de.Value);
@@ -353,8 +352,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 					bool targetExists = true;
 					if (sordDst == null) {
 						// get source mask
-						MD srcMd = this.MaskCache[sordSrc.maskName];
-						MD dstMd = null;
+						ELODocMask srcMd = this.MaskCache[sordSrc.maskName];
+						ELODocMask dstMd = null;
 						// resolve target mask
 						try { 
 							dstMd = targetWrapper.MaskCache[srcMd.GUID]; 
