@@ -48,7 +48,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 				EditInfoZ _ezChkOut = new EditInfoZ(EditInfoC.mbSordDoc.bset, new SordZ(EditInfoC.mbSordDoc.sordZ.bset | 576460752303423488L));
 				EditInfo einfo = eloix.checkoutDoc(objectId, version, _ezChkOut, LockC.NO);
 				Sord srcSord = einfo.sord;
-				bool isDoc = einfo.sord.type >= 254;
+				bool isDoc = einfo.sord.type >= SordC.LBT_DOCUMENT;
 				ELODocMask mdSrc = this.MaskCache[srcSord.mask.ToString()];
 				ELODocMask mdMapped = mdSrc;
 				ELODocMask mdDst = null;
@@ -335,7 +335,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 					if (sordDst == null) {
 						foreach (Sord i in dstResult) {
 							if (string.Compare(i.name, sordSrc.name, true) == 0) {
-								if (i.type < 254) {
+								if (i.type < SordC.LBT_DOCUMENT) {
 									sordDst = i;
 								} else {
 									string iel = sordSrc.docVersion.ext;
@@ -364,7 +364,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 							dstMd = targetWrapper.MaskCache[srcMd.GUID];
 						}
 						// create target object
-						if (sordSrc.type < 254)
+						if (sordSrc.type < SordC.LBT_DOCUMENT)
 							einfoDst = targetWrapper.IndexServer.createSord(targetId, dstMd.GUID, _ez);
 						else
 							einfoDst = targetWrapper.IndexServer.createDoc(targetId, dstMd.GUID, null, _ez);
@@ -383,14 +383,14 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 						targetExists = false;
 					} else {
 						// get sord / einfo dest
-						if (sordSrc.type < 254)
+						if (sordSrc.type < SordC.LBT_DOCUMENT)
 							einfoDst = targetWrapper.IndexServer.checkoutSord(sordDst.guid, _ez, LockC.YES);
 						else
 							einfoDst = targetWrapper.IndexServer.checkoutDoc(sordDst.guid, "-1", _ez, LockC.YES);
 					} // if object not found ...
 					transportObjRes = this.TransportObject(sordSrc.guid, targetWrapper, einfoDst, targetExists, null, ctx);
 					// store matching separate folder in source folder
-					if (sordSrc.type < 254) {
+					if (sordSrc.type < SordC.LBT_DOCUMENT) {
 						if (transportObjRes.ResultCode == TransportObjectResultCode.OK) {
 							subfolders.Add(sordSrc.guid, einfoDst.sord.guid);
 						}
@@ -494,7 +494,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 			}
 			// estimate subworkflow user id references
 			foreach (WFNode n in srcTmpl.nodes) {
-				if (n.type == 9) {
+				if (n.type == (int)WorkflowNodeType.CallSubWorkflow) {
 					int[] swfids = this.TransportWorkflow(n.subTemplateId.ToString(), destWrapper);
 					n.subTemplateId = swfids[0];
 				} // workflow

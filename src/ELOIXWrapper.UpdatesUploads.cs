@@ -11,8 +11,6 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
     public partial class ELOIXWrapper : IELOIXWrapper, IELOHasIxInterface
     {
 
-        private const int LoginBlockedFlag = 134217728;
-
         public void SyncWorkflow(Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowDiagram diagSrc,
             Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowDiagram diagDst, bool syncAssocs = true)
         {
@@ -200,7 +198,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                     endNode.comment = comment;
                     endNode.posX = lastNode.posX + 200;
                     endNode.posY = lastNode.posY;
-                    endNode.type = 2;
+                    endNode.type = (int)WorkflowNodeType.PersonNode;
 
                     //prepare for workflow matrix
                     WFNode[] wfNodeArr = new WFNode[diag.nodes.Length + 1];
@@ -293,7 +291,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                         {
                             findResult.sords[i].aclItems = items;
                             m_eloix.checkinSord(findResult.sords[i], sordZ, LockC.NO);
-                            if (findResult.sords[i].type < 254)
+                            if (findResult.sords[i].type < SordC.LBT_DOCUMENT)
                                 subTrees.Add(findResult.sords[i].guid);
                             counter++;
                         }
@@ -748,8 +746,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                 userInfoArr = IndexServer.checkoutUsers(new String[] {  userNameOrId }, CheckoutUsersC.BY_IDS_RAW, LockC.YES);
 
                 mustCheckinOnFail = true;
-                if ((userInfoArr[0].flags & LoginBlockedFlag) == LoginBlockedFlag) {
-                    userInfoArr[0].flags = userInfoArr[0].flags ^ LoginBlockedFlag;
+                if ((userInfoArr[0].flags & UserInfoC.FLAG_LOGIN_BLOCKED) == UserInfoC.FLAG_LOGIN_BLOCKED) {
+                    userInfoArr[0].flags = userInfoArr[0].flags ^ UserInfoC.FLAG_LOGIN_BLOCKED;
                 }
                 IndexServer.checkinUsers(userInfoArr, CheckinUsersC.WRITE, LockC.YES);
                 mustCheckinOnFail = false;

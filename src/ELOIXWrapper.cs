@@ -425,7 +425,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                 for (int i = 0; i < sords.Length; i++)
                                 {
                                     int type = sords[i].type;
-                                    if (type >= 254) // hit
+                                    if (type >= SordC.LBT_DOCUMENT) // hit
                                     {
                                         docFound = true; // something found in the directory
                                         break;
