@@ -17,8 +17,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
         private ELOIXConfig m_config;
         private IXConnIXServicePortIF_2 m_eloix;
-        private IXConnection m_clientInfo;
-        private ELOIXConnFactoryBase m_cons;
+        private IXConnection m_connection;
+        private ELOIXConnFactoryBase m_connFactory;
         private ELOIXPoller m_poller;
         private bool m_backgroundLogin;
         private int m_duration;
@@ -54,8 +54,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 ELOIXConnFactoryBase factory = ELOIXConnFactoryBase.Create(m_config);
                 IXConnection connection = factory.GetConnection();
                 m_eloix = factory.GetInterface();
-                m_clientInfo = connection;
-                m_cons = factory;
+                m_connection = connection;
+                m_connFactory = factory;
                 if (connection != null)
                 {
                     m_activeUserId = connection.UserId;
@@ -68,7 +68,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         /// <summary>True while the session is alive.</summary>
         public bool CheckTicket()
         {
-            IXConnection connection = m_clientInfo;
+            IXConnection connection = m_connection;
             return connection != null && connection.alive();
         }
 
@@ -81,10 +81,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             }
             lock (this)
             {
-                if (m_clientInfo != null) m_clientInfo.logout();
-                m_clientInfo = null;
+                if (m_connection != null) m_connection.logout();
+                m_connection = null;
                 m_eloix = null;
-                m_cons = null;
+                m_connFactory = null;
             }
         }
 

@@ -18,7 +18,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 						if (omit == 1)
 							running = true;
 						else {
-							if (m_ixWrapper.m_backgroundLogin && m_ixWrapper.m_clientInfo == null) {
+							if (m_ixWrapper.m_backgroundLogin && m_ixWrapper.m_connection == null) {
 								// erweiterte Behandlung für Anmeldung bei Login == null
 								// versuchen erneut anzumelden, wenn es z.B. beim ersten
 								// Anmelden nicht geklappt hat!
@@ -37,11 +37,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 						}
 
 						// wenn Anmelden nicht erfolgreich war, die session am ELO wrapper löschen!
-						if (!running && m_ixWrapper.m_clientInfo != null) {
+						if (!running && m_ixWrapper.m_connection != null) {
 							lock(m_ixWrapper) {
 								m_ixWrapper.m_eloix = null;
-								m_ixWrapper.m_clientInfo = null;
-								m_ixWrapper.m_cons = null;
+								m_ixWrapper.m_connection = null;
+								m_ixWrapper.m_connFactory = null;
 								if(!m_ixWrapper.m_backgroundLogin) {
 									m_ixWrapper.m_poller = null;
 									break;
