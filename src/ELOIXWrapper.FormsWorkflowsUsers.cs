@@ -555,9 +555,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 					EditInfo eInfo = m_eloix.checkoutSord(guidObject, EditInfoC.mbSord, LockC.NO);
                     Sord ixSord = eInfo.sord;
                     var aclItems = ixSord.aclItems;
-                    for (int phyID = 0; phyID < userInfoArr.Length; phyID++)
+                    for (int userIndex = 0; userIndex < userInfoArr.Length; userIndex++)
                     {
-                        ELOUserInfo info = userInfoArr[phyID];
+                        ELOUserInfo info = userInfoArr[userIndex];
                         bool noAccess = true;
                         for (int aclCounter = 0; aclCounter < aclItems.Length; aclCounter++)
                         {
@@ -588,10 +588,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                 bool edit = ((aclItems[aclCounter].access & editAccess) == editAccess);
                                 bool delete = ((aclItems[aclCounter].access & deleteAccess) == deleteAccess);
                                 bool list = ((aclItems[aclCounter].access & listAccess) == listAccess);
-                                if (!userList.ContainsKey(phyID)) userList.Add(phyID, new ELOAccessResult(read, write, list, edit, delete, info));
+                                if (!userList.ContainsKey(userIndex)) userList.Add(userIndex, new ELOAccessResult(read, write, list, edit, delete, info));
                                 else
                                 {
-                                    var ar = userList[phyID];
+                                    var ar = userList[userIndex];
                                     if (read) ar.ReadAccess = true;
                                     if (write) ar.WriteAccess = true;
                                     if (list) ar.ListAccess = true;
@@ -601,7 +601,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                                 noAccess = false;
                             }
                         }
-                        if (!userList.ContainsKey(phyID)) userList.Add(phyID, new ELOAccessResult(false, false, false, false, false, info));
+                        if (!userList.ContainsKey(userIndex)) userList.Add(userIndex, new ELOAccessResult(false, false, false, false, false, info));
                     }
                 }
             }

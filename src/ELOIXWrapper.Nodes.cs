@@ -393,11 +393,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             return items.ToArray();
         }
 
-        /// <summary>The number at the end of a text, or -1; number gets the count of its digits.</summary>
-        private static int extractNumberRight(string text, ref int number)
+        /// <summary>The number at the end of a text, or -1; digitCount gets the count of its digits.</summary>
+        private static int extractNumberRight(string text, ref int digitCount)
         {
             System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(text ?? string.Empty, @"\d+$");
-            number = match.Length;
+            digitCount = match.Length;
             return match.Success ? int.Parse(match.Value) : -1;
         }
     }

@@ -411,8 +411,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             {
                 lock (IndexServer)
                 {
-                    WFDiagramZ WFDiagramZ = EloixClient.IndexServer.WFDiagramC.mbAll;
-                    WFDiagram wfDiagram = m_eloix.checkoutWorkFlow(workflowid.ToString(), EloixClient.IndexServer.WFTypeC.ACTIVE, WFDiagramZ, EloixClient.IndexServer.LockC.NO);
+                    WFDiagramZ diagramZ = EloixClient.IndexServer.WFDiagramC.mbAll;
+                    WFDiagram wfDiagram = m_eloix.checkoutWorkFlow(workflowid.ToString(), EloixClient.IndexServer.WFTypeC.ACTIVE, diagramZ, EloixClient.IndexServer.LockC.NO);
                     WFNode node = null;
                     for (int i = 0; i < wfDiagram.nodes.Length; i++)
                     {
@@ -427,7 +427,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                         throw new Exception(string.Format("NodeID := {0} not present in Workflow with id #{1}", nodeid, workflowid));
 
                     node.name = text;
-                    retVal = m_eloix.checkinWorkFlow(wfDiagram, WFDiagramZ, LockC.NO);
+                    retVal = m_eloix.checkinWorkFlow(wfDiagram, diagramZ, LockC.NO);
 
                     log.InfoFormat(string.Format("SetWorkflowText succeeded on WorkflowID:={0}, FlowID:={1} --> Retval := {2}", workflowid, nodeid, text));
                 }

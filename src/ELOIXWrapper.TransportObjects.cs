@@ -333,15 +333,15 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 					}
 					//compare with already existing sords ...
 					if (sordDst == null) {
-						foreach (Sord i in dstResult) {
-							if (string.Compare(i.name, sordSrc.name, true) == 0) {
-								if (i.type < SordC.LBT_DOCUMENT) {
-									sordDst = i;
+						foreach (Sord dstChild in dstResult) {
+							if (string.Compare(dstChild.name, sordSrc.name, true) == 0) {
+								if (dstChild.type < SordC.LBT_DOCUMENT) {
+									sordDst = dstChild;
 								} else {
-									string iel = sordSrc.docVersion.ext;
-									string oel = i.docVersion.ext;
-									if (string.Compare(iel, oel, true) == 0) {
-										sordDst = i;
+									string srcExt = sordSrc.docVersion.ext;
+									string dstExt = dstChild.docVersion.ext;
+									if (string.Compare(srcExt, dstExt, true) == 0) {
+										sordDst = dstChild;
 									}
 								}
 							}
@@ -413,19 +413,19 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 		/// Transports the ELO user.
 		/// </summary>
 		/// <param name="sourceUser">The source user.</param>
-		/// <param name="userId1">The user id1.</param>
+		/// <param name="sourceUserId">The source user id.</param>
 		/// <param name="destWrapper">The dest wrapper.</param>
 		/// <param name="targetUserPrefix">The target user prefix.</param>
 		/// <param name="newPassword">The new password.</param>
 		/// <returns>UserInfo.</returns>
-		internal UserInfo transportELOUser(string sourceUser, int userId1, ELOIXWrapper destWrapper, string targetUserPrefix = null, string newPassword = null) {
+		internal UserInfo transportELOUser(string sourceUser, int sourceUserId, ELOIXWrapper destWrapper, string targetUserPrefix = null, string newPassword = null) {
 			UserInfo userInfo = null;
-			if (!string.IsNullOrEmpty(sourceUser) && userId1 != -2) {
-				if (userId1 == 9999) {
-					sourceUser = userId1.ToString();
+			if (!string.IsNullOrEmpty(sourceUser) && sourceUserId != -2) {
+				if (sourceUserId == 9999) {
+					sourceUser = sourceUserId.ToString();
 				} else
-				if (userId1 == 9998) {
-					sourceUser = userId1.ToString();
+				if (sourceUserId == 9998) {
+					sourceUser = sourceUserId.ToString();
 				}
 				try {
 					// get user info from dest server to check if the user is already migrated
@@ -567,7 +567,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 			#endregion Copy Properties
 
 			// transport also wf users & new groups ...
-			List<AclItem> aclistt = new List<AclItem>();
+			List<AclItem> aclItemList = new List<AclItem>();
 			foreach (AclItem ai in dstTmpl.aclItems) {
 				// map mixed nodes
 				// ai.type == 2 is an object id
@@ -580,11 +580,11 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 							ai.access |= 16;
 						}
 					} // leave dynamic groups
-					aclistt.Add(ai);
+					aclItemList.Add(ai);
 				} // if user or group
 			} // foreach aclItem
 
-			dstTmpl.aclItems = aclistt.ToArray();
+			dstTmpl.aclItems = aclItemList.ToArray();
 			return dest.checkinWorkflowTemplate(dstTmpl, WFDiagramC.mbAll, lData);
 		} // TransportWorkflow
 		#endregion IELOIXWrapper implementation

@@ -144,7 +144,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                     // - checkout the workflow, create a new end node associated to all
                     // current open flows 
                     WFDiagram diag = checkoutWorkflowLock(wfId);
-                    System.Collections.ArrayList queryNodes = new System.Collections.ArrayList();
+                    System.Collections.ArrayList activeNodes = new System.Collections.ArrayList();
 
                     //find highest node id and current active nodes
                     int maxNodeId = 0;
@@ -152,7 +152,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 
                     foreach(WFNode node in diag.nodes) {
                         if (node.isNext == 1) {
-                            queryNodes.Add(node);
+                            activeNodes.Add(node);
 							if (!doTerminate) {
 								node.isNext = 0;
 								node.exitDateIso = getISODate(DateTime.Now);
@@ -167,7 +167,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 
                     maxNodeId++;
 
-                    WFNode[] queryNodeArr = (WFNode[])queryNodes.ToArray(typeof(WFNode)); 
+                    WFNode[] activeNodeArr = (WFNode[])activeNodes.ToArray(typeof(WFNode)); 
 
                     //create the new workflow node
 
@@ -207,12 +207,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                     diag.nodes = wfNodeArr;
 
                     //connect active nodes to new end node
-                    WFNodeAssoc[] wfAssocArr = new WFNodeAssoc[diag.matrix.assocs.Length + queryNodeArr.Length];
+                    WFNodeAssoc[] wfAssocArr = new WFNodeAssoc[diag.matrix.assocs.Length + activeNodeArr.Length];
                     Array.Copy(diag.matrix.assocs, 0, wfAssocArr, 0, diag.matrix.assocs.Length);
-                    for(int i=0; i < queryNodeArr.Length; i++) {
+                    for(int i=0; i < activeNodeArr.Length; i++) {
                         WFNodeAssoc assoc = new WFNodeAssoc();
                         assoc.done = true;
-                        assoc.nodeFrom = queryNodeArr[i].id;
+                        assoc.nodeFrom = activeNodeArr[i].id;
                         assoc.nodeTo = endNode.id;
                         wfAssocArr[diag.matrix.assocs.Length + i] = assoc;
                     }
@@ -373,7 +373,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                     wfd = checkoutWorkflowLock(nodes[0].FlowId);
                     mustCheckinOnFail = true;
 
-                    int IsNext = -1;
+                    int nextNodeId = -1;
                     int idx = 0;
 
                     foreach (Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowNode wfNode in nodes)
@@ -381,7 +381,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                         if (wfNode.IsNext == 2)
                         {
                             log.Info("Set as next workflow node code. Disable other nodes.");
-                            IsNext = wfNode.Id;
+                            nextNodeId = wfNode.Id;
                             wfNode.IsNext = 1;
                         }
                     }
@@ -402,8 +402,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                             }
                         }
 
-                        if (!mustUpdate && IsNext != -1) {
-                            if (wfn.isNext == 1 && wfn.id != IsNext) {
+                        if (!mustUpdate && nextNodeId != -1) {
+                            if (wfn.isNext == 1 && wfn.id != nextNodeId) {
                                 wfn.isNext = 0;
                                 wfn.exitDateIso = ELOTools.GetISODate(System.DateTime.Now);
                             }
