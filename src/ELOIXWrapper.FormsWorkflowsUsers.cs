@@ -39,7 +39,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     Sord parentDoc = IndexServer.checkoutSord(findOptions.ParentID, sordZ, LockC.NO);
                     if (parentDoc.refPaths != null && parentDoc.refPaths.Length > 0)
                     {
-                        ArcPath arcPath = (ArcPath)parentDoc.refPaths[0];
+                        ArcPath arcPath = parentDoc.refPaths[0];
                         if (arcPath.path.Length >= 4 && arcPath.path[arcPath.path.Length - 4].name.ToLower().Contains("business solutions"))
                         {
                             string solutionName = arcPath.path[arcPath.path.Length - 3].name;
@@ -238,8 +238,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     }
                     if (!string.IsNullOrEmpty(objectId)) wfinfo.objId = objectId;
                     int maxSearch = 200;
-                    WFDiagramZ wfz = WFDiagramC.mbLean;
-                    FindResult findResult = m_eloix.findFirstWorkflows(wfinfo, maxSearch, wfz);
+                    FindResult findResult = m_eloix.findFirstWorkflows(wfinfo, maxSearch, WFDiagramC.mbLean);
                     int findCount = 0;
                     if (findResult != null)
                     {
@@ -292,8 +291,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     wfinfo.type = WFTypeC.TEMPLATE;
                     if (!string.IsNullOrEmpty(nameFilter)) wfinfo.name = nameFilter;
                     int maxSearch = 200;
-                    WFDiagramZ wfz = WFDiagramC.mbLean;
-                    FindResult findResult = m_eloix.findFirstWorkflows(wfinfo, maxSearch, wfz);
+                    FindResult findResult = m_eloix.findFirstWorkflows(wfinfo, maxSearch, WFDiagramC.mbLean);
                     int findCount = 0;
                     if (findResult != null)
                     {
@@ -540,8 +538,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 		
         public ELOAccessResult HasAccess(ELOUserInfo userInfo, string guidObject)
 		{
-            ELOAccessResult[] results = HasAccess(new ELOUserInfo[] { userInfo }, guidObject);
-            return results[0];
+            return HasAccess(new ELOUserInfo[] { userInfo }, guidObject)[0];
 		}
 
         public ELOAccessResult[] HasAccess(ELOUserInfo[] userInfoArr, string guidObject)

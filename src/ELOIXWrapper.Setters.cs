@@ -518,8 +518,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         /// <returns>Workflow identification number</returns>
         public int StartWorkflow(string guid, string wfTemplate, string wfInstanceName)
         {
-            int iRetVal = m_eloix.startWorkFlow(wfTemplate, wfInstanceName, guid);
-            return iRetVal;
+            return m_eloix.startWorkFlow(wfTemplate, wfInstanceName, guid);
         }
 
         public string StoreDocument(string docFileName, string sigFileName, string shortName, string memoText, DateTime insertDate, DateTime externalDate, string keywordingFormName, string[] keywordingFormIndexes, string[] keywordingFormValues, string parentGuid, String aclItems)

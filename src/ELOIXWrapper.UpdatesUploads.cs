@@ -41,7 +41,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                                 i => i.nodeFrom == wfNodeAssoc.nodeFrom && i.nodeTo == wfNodeAssoc.nodeTo);
                     if (res == null)
                     {
-                        diagDst.Nodes.NewAssoc((int) wfNodeAssoc.nodeFrom, (int) wfNodeAssoc.nodeTo);
+                        diagDst.Nodes.NewAssoc(wfNodeAssoc.nodeFrom, wfNodeAssoc.nodeTo);
                         logInfo.Add("Adding new assoc from source "+wfNodeAssoc.ToString());
                     }
                 }
@@ -70,7 +70,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                                 i => i.nodeFrom == wfNodeAssoc.nodeFrom && i.nodeTo == wfNodeAssoc.nodeTo);
                     if (res == null)
                     {
-                        diagDst.Nodes.RemoveAssoc((int) wfNodeAssoc.nodeFrom, (int) wfNodeAssoc.nodeTo, true);
+                        diagDst.Nodes.RemoveAssoc(wfNodeAssoc.nodeFrom, wfNodeAssoc.nodeTo, true);
                         logInfo.Add("Removing assoc from destination "+wfNodeAssoc.ToString());
                     }
                 }
@@ -440,8 +440,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 
         public string Upload(string uploadUrl, string fileName)
         {
-            ELOTransferStatus transferStatus = new ELOTransferStatus();
-            return Upload(uploadUrl, fileName, transferStatus);
+            return Upload(uploadUrl, fileName, new ELOTransferStatus());
         }
 
         public string Upload(string uploadUrl, string fileName, ELOTransferStatus transferStatus)
@@ -451,8 +450,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 
         public string Upload(string uploadUrl, string fileName, System.IO.Stream fstream)
         {
-            ELOTransferStatus transferStatus = new ELOTransferStatus();
-            return Upload(uploadUrl, fileName, fstream, transferStatus);
+            return Upload(uploadUrl, fileName, fstream, new ELOTransferStatus());
         }
 
         public string Upload(string uploadUrl, string fileName, System.IO.Stream fstream, ELOTransferStatus transferStatus)
@@ -540,7 +538,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                         break;
                     }
 
-                    bytesRead += (long)read;
+                    bytesRead += read;
                     transferStatus.BytesTransferred = bytesRead;
 
                     if (transferStatus.Cancel)
@@ -670,7 +668,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                             lvl = currentLevel;
 
                         a = (int)Math.Floor((decimal)lvl / 26);
-                        b = lvl - (int)(a * 26);
+                        b = lvl - a * 26;
 
                         retVal += table.Substring(a, 1) +
                                   table.Substring(b, 1);

@@ -323,8 +323,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     if (aclItemValues.Count > 0)
                     {
                         string[] aclItems = (string[])aclItemValues.ToArray(typeof(string));
-                        AclItem[] mapped = castToAclItems(aclItems);
-                        wfDiag.aclItems = mapped;
+                        wfDiag.aclItems = castToAclItems(aclItems);
                     }
 
                     wfInstId = IndexServer.checkinWorkFlow(wfDiag, WFDiagramC.mbAll, LockC.YES);
@@ -577,7 +576,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 lock (IndexServer)
                 {
                     Note note = m_eloix.createNote(guidParent);
-                    repNote = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELONote(note, (IELOIXWrapper)this);
+                    repNote = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELONote(note, this);
                 }
             }
             catch (Exception generalError)
@@ -620,7 +619,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     if (localized)
                         repNode = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNodeLocalized(editinfo.sord, EditInfoC.mbSord.sordZ, null);
                     else
-                        repNode = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode(editinfo.sord, EditInfoC.mbSord.sordZ, (ELOIXWrapper)null);
+                        repNode = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode(editinfo.sord, EditInfoC.mbSord.sordZ, null);
 
                     repNode.IXWrapper = this;
                     setIxOmitFlag();
@@ -705,8 +704,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             {
                 lock (IndexServer)
                 {
-                    string parentId = guidParent;
-                    EditInfo editinfo = m_eloix.createDoc(parentId, "0", null, EditInfoC.mbSordDocAtt);
+                    EditInfo editinfo = m_eloix.createDoc(guidParent, "0", null, EditInfoC.mbSordDocAtt);
                     repNode = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode(editinfo.sord, EditInfoC.mbSordDocAtt.sordZ, this);
                     setIxOmitFlag();  // Prevent ELO from indexing the object
                 }
