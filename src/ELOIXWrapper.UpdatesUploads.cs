@@ -11,17 +11,17 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
     public partial class ELOIXWrapper : IELOIXWrapper, IELOHasIxInterface
     {
 
-        public void SyncWorkflow(Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowDiagram diagSrc,
-            Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowDiagram diagDst, bool syncAssocs = true)
+        public void SyncWorkflow(ELOWorkflowDiagram diagSrc,
+            ELOWorkflowDiagram diagDst, bool syncAssocs = true)
         {
 
             System.Collections.Generic.List<string> logInfo =
                 new System.Collections.Generic.List<string>();
 
             // find nodes to add...
-            foreach (Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowNode wfNode in diagSrc.Nodes)
+            foreach (ELOWorkflowNode wfNode in diagSrc.Nodes)
             {
-                Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowNode
+                ELOWorkflowNode
                     res = System.Linq.Enumerable.SingleOrDefault(diagDst.Nodes, i => i.Id == wfNode.Id);
                 if (res == null)
                 {
@@ -48,9 +48,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
             }
 
             // find nodes to remove...
-            foreach (Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowNode wfNode in diagDst.Nodes.ToArray())
+            foreach (ELOWorkflowNode wfNode in diagDst.Nodes.ToArray())
             {
-                Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowNode
+                ELOWorkflowNode
                     res = System.Linq.Enumerable.SingleOrDefault(diagSrc.Nodes, i => i.Id == wfNode.Id);
                 if (res == null)
                 {
@@ -349,12 +349,12 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                 log.DebugFormat("ELOIXWrapper::UndeleteSord() leaving");
         }
 
-        public void UpdateWorkflowNode(Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowNode node)
+        public void UpdateWorkflowNode(ELOWorkflowNode node)
         {
-            UpdateWorkflowNodes(new Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowNode[] { node });
+            UpdateWorkflowNodes(new ELOWorkflowNode[] { node });
         }
 
-        public void UpdateWorkflowNodes(Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowNode[] nodes)
+        public void UpdateWorkflowNodes(ELOWorkflowNode[] nodes)
         {
 
             if (log.IsDebugEnabled) log.Debug("ELOIXWrapper::updateWorkflowNode() entering");
@@ -376,7 +376,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
                     int nextNodeId = -1;
                     int idx = 0;
 
-                    foreach (Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowNode wfNode in nodes)
+                    foreach (ELOWorkflowNode wfNode in nodes)
                     {
                         if (wfNode.IsNext == 2)
                         {
@@ -684,7 +684,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
         private void collectDeletedModifiedKeywords(
             System.Collections.ArrayList alDeletedKeywords,
             System.Collections.ArrayList alModifiedKeywords,
-            Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOKeyword kwParent,
+            ELOKeyword kwParent,
             bool takeOverModified, bool takeOverDeleted,
             string groupName, int[] levelArray, int currentLevel) {
 
@@ -696,7 +696,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 
             levelArrayNew.SetValue(currentLevel, levelArrayNew.GetUpperBound(0));
 
-            foreach(Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOKeyword keyword in kwParent.Children) {
+            foreach(ELOKeyword keyword in kwParent.Children) {
                 if (keyword.IsDeleted || takeOverDeleted) {
                     if ((null != keyword.ID) && (keyword.ID != string.Empty)) {
                         alDeletedKeywords.Add(keyword);

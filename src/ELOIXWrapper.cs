@@ -9,6 +9,7 @@ using EloixClient.IndexServer;
 using EloixClient;
 using System.Text;
 using Belveza.Parsers.Expressions;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 
 namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 {
@@ -482,7 +483,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         /// </summary>
         /// <param name="repNode">A valid ELO-Object</param>
         /// <returns></returns>
-        public string CreateECDLink(Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode repNode)
+        public string CreateECDLink(ELORepositoryNode repNode)
         {
             return CreateECDLink(repNode.GUID, repNode.ID, null);
         }
@@ -567,16 +568,16 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             return guidSord;
         }
         /* Create an Post-IT-Note; the default Post-It-Note-Template will be used. Less options are available. */
-        public Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELONote CreateNote(string guidParent)
+        public ELONote CreateNote(string guidParent)
         {
-            Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELONote repNote = null;
+            ELONote repNote = null;
             if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::CreateNote(guidParent := {0}) entering", guidParent);
             try
             {
                 lock (IndexServer)
                 {
                     Note note = m_eloix.createNote(guidParent);
-                    repNote = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELONote(note, this);
+                    repNote = new ELONote(note, this);
                 }
             }
             catch (Exception generalError)
@@ -588,7 +589,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::CreateNote() leaving");
             return repNote;
         }
-        public Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode CreateNode(string guidParent)
+        public ELORepositoryNode CreateNode(string guidParent)
         {
             return CreateNode(guidParent, false);
         }
@@ -604,9 +605,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         /// <param name="localized"></param>
         /// <param name="maskId">NOTE: The parameter is available from 25.1.26051.1312 onwards</param>
         /// <returns></returns>
-        public Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode CreateNode(string guidParent, bool localized, string maskId)
+        public ELORepositoryNode CreateNode(string guidParent, bool localized, string maskId)
         {
-            Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode repNode = null;
+            ELORepositoryNode repNode = null;
 
             if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::CreateNode(" + guidParent + "," + guidParent + ") entering");
             try
@@ -617,9 +618,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                     EditInfo editinfo = m_eloix.createSord(guidParent, maskId, EditInfoC.mbSord);
 
                     if (localized)
-                        repNode = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNodeLocalized(editinfo.sord, EditInfoC.mbSord.sordZ, null);
+                        repNode = new ELORepositoryNodeLocalized(editinfo.sord, EditInfoC.mbSord.sordZ, null);
                     else
-                        repNode = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode(editinfo.sord, EditInfoC.mbSord.sordZ, null);
+                        repNode = new ELORepositoryNode(editinfo.sord, EditInfoC.mbSord.sordZ, null);
 
                     repNode.IXWrapper = this;
                     setIxOmitFlag();
@@ -641,7 +642,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         /// <param name="guidParent"></param>
         /// <param name="localized"></param>
         /// <returns></returns>
-        public Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode CreateNode(string guidParent, bool localized)
+        public ELORepositoryNode CreateNode(string guidParent, bool localized)
         {
             return CreateNode(guidParent, localized, null);
         }
@@ -663,8 +664,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
             try
             {
-                Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode sourceNode = ReadNode(sourceid.ToString());
-                Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode targetNode = ReadNode(targetid.ToString());
+                ELORepositoryNode sourceNode = ReadNode(sourceid.ToString());
+                ELORepositoryNode targetNode = ReadNode(targetid.ToString());
 
                 for (int i = 0; i < fieldList.Length; i++)
                 {
@@ -695,9 +696,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         /**
          * I know the following hack is not that nice as one could expect from a directory abstraction lib, but it works fine and we don't need to do a DB access.
          */
-        public Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode CreateDocument(string guidParent)
+        public ELORepositoryNode CreateDocument(string guidParent)
         {
-            Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode repNode = null;
+            ELORepositoryNode repNode = null;
 
             log.DebugFormat("ELOIXWrapper::CreateNode(" + guidParent + "," + guidParent + ") entering");
             try
@@ -705,7 +706,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 lock (IndexServer)
                 {
                     EditInfo editinfo = m_eloix.createDoc(guidParent, "0", null, EditInfoC.mbSordDocAtt);
-                    repNode = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode(editinfo.sord, EditInfoC.mbSordDocAtt.sordZ, this);
+                    repNode = new ELORepositoryNode(editinfo.sord, EditInfoC.mbSordDocAtt.sordZ, this);
                     setIxOmitFlag();  // Prevent ELO from indexing the object
                 }
             }
@@ -748,10 +749,10 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             if (log.IsDebugEnabled) log.DebugFormat("ELOIXWrapper::createReference() leaving");
         }
 
-        public Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOReminder CreateReminder(string guidParent)
+        public ELOReminder CreateReminder(string guidParent)
         {
             Reminder reminder = m_eloix.createReminder(guidParent);
-            Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOReminder result = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOReminder(reminder);
+            ELOReminder result = new ELOReminder(reminder);
             result.CreateDate = DateTime.Now;
             return result;
         }
