@@ -282,9 +282,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 			} catch (Exception) {
 				// no ...  must be an arcpath
 				if (targetId.StartsWith("ARCPATH:")) {
-					string p = targetId.Substring("ARCPATH:".Length);
+					string arcPath = targetId.Substring("ARCPATH:".Length);
 					int foldertype = this.GetSordType(sourceId);
-					string tpath = targetWrapper.CreateRepositoryPath(p, p.Substring(0, 1));
+					string tpath = targetWrapper.CreateRepositoryPath(arcPath, arcPath.Substring(0, 1));
 					dstTargetFolderId = targetWrapper.GetSordID(tpath);
 					targetWrapper.SetSordType(tpath, foldertype);
 				} // if not in form of ARCPATH:/...
@@ -434,9 +434,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 					if (!string.IsNullOrEmpty(targetUserPrefix)) {
 						users.Add(targetUserPrefix + sourceUser);
 					}
-					foreach (string idType in users) {
+					foreach (string userName in users) {
 						try {
-							userInfo = destWrapper.IndexServer.checkoutUser(idType, CheckoutUsersC.BY_IDS_RAW, LockC.NO);
+							userInfo = destWrapper.IndexServer.checkoutUser(userName, CheckoutUsersC.BY_IDS_RAW, LockC.NO);
 						} catch (Exception) { }
 					}// try match user ids
 					if (userInfo == null) {
@@ -482,13 +482,13 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 		public int[] TransportWorkflow(string sourceWorkflowId, ELOIXWrapper destWrapper) {
 			IXConnIXServicePortIF_2 eloix = this.IndexServer;
 			IXConnIXServicePortIF_2 dest = destWrapper.IndexServer;
-			LockZ lData = LockC.NO;
+			LockZ dstLock = LockC.NO;
 			WFDiagram srcTmpl = eloix.checkoutWorkflowTemplate(sourceWorkflowId, null, WFDiagramC.mbAll, LockC.NO);
 			WFDiagram dstTmpl = null;
 			// check if workflow already exists ...
 			try {
 				dstTmpl = dest.checkoutWorkflowTemplate(srcTmpl.guid, null, WFDiagramC.mbAll, LockC.YES);
-				lData = LockC.YES;
+				dstLock = LockC.YES;
 			} catch (Exception) {
 				dstTmpl = dest.createWorkFlow(srcTmpl.name, WFTypeC.TEMPLATE);
 			}
@@ -585,7 +585,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS {
 			} // foreach aclItem
 
 			dstTmpl.aclItems = aclItemList.ToArray();
-			return dest.checkinWorkflowTemplate(dstTmpl, WFDiagramC.mbAll, lData);
+			return dest.checkinWorkflowTemplate(dstTmpl, WFDiagramC.mbAll, dstLock);
 		} // TransportWorkflow
 		#endregion IELOIXWrapper implementation
 		#region IELOHasIxInterface implementation
