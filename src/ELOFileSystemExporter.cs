@@ -499,13 +499,22 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 ExportInternal(rootObjId, currentFolder, options);
             }
 
+            ExportAdditionalFiles(options);
+
+            if (options.IncludeMetadata) options.Context.ExportMetadata(options.ExportFileName);
+        }
+
+        /// <summary>
+        /// Hands each additional file of the export to the export's handler, once per export
+        /// </summary>
+        /// <param name="options">The export options</param>
+        private void ExportAdditionalFiles(ELOFileSystemExportOptions options)
+        {
             foreach (KeyValuePair<String, String> kp in options.AdditionalFiles)
             {
                 String s = String.Empty;
                 options.Handler(kp.Value, kp.Key, options, ref s);
             }
-
-            if (options.IncludeMetadata) options.Context.ExportMetadata(options.ExportFileName);
         }
 
         /// <summary>
@@ -551,11 +560,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                         }
                         if (options.IncludeMetadata) options.Context.ExportMetadata(outStream);
 
-                        foreach (KeyValuePair<String, String> kp in options.AdditionalFiles)
-                        {
-                            String s = String.Empty;
-                            options.Handler(kp.Value, kp.Key, options, ref s);
-                        }
+                        ExportAdditionalFiles(options);
                     }
                     if (File.Exists(options.ExportFileName))
                     {
