@@ -501,12 +501,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration
             string fileExt = Path.GetExtension(fileName);
             if (string.Compare(fileExt, ".json", true) == 0)
             {
-                ELOIXConfig saved = this.Clone();
-#pragma warning disable 0612
-                saved.m_password = Utils.EncryptPassword(m_password);
-#pragma warning restore 0612
-                string jsonText = saved.ToJson();
-                File.WriteAllText(fileName, jsonText, Encoding.UTF8);
+                File.WriteAllText(fileName, ToJsonWithEncryptedPassword(), Encoding.UTF8);
             }
             else
             {
@@ -515,6 +510,18 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration
                 ToXmlNode(rootNode);
                 doc.Save(fileName);
             }
+        }
+
+        /// <summary>
+        /// The profile as JSON text with its password encrypted, as a profile file stores it.
+        /// </summary>
+        protected string ToJsonWithEncryptedPassword()
+        {
+            ELOIXConfig saved = this.Clone();
+#pragma warning disable 0612
+            saved.m_password = Utils.EncryptPassword(m_password);
+#pragma warning restore 0612
+            return saved.ToJson();
         }
 
         /// <summary>
@@ -1031,12 +1038,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration
         /// </summary>
         public void Save(string fileName)
         {
-            ELOIXConfigXpo saved = (ELOIXConfigXpo)this.Clone();
-#pragma warning disable 0612
-            saved.m_password = Utils.EncryptPassword(m_password);
-#pragma warning restore 0612
-            string json = saved.ToJson();
-            File.WriteAllText(fileName, json, Encoding.UTF8);
+            File.WriteAllText(fileName, ToJsonWithEncryptedPassword(), Encoding.UTF8);
         }
     }
 
