@@ -58,6 +58,14 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             }
         }
 
+        /// <summary>
+        /// Puts a CSV value in the export's quotes; a quote inside the value is doubled, so the row stays whole.
+        /// </summary>
+        private String QuoteCSVValue(String value)
+        {
+            return this.Options.CSVQuotes + value.Replace(this.Options.CSVQuotes, this.Options.CSVQuotes + this.Options.CSVQuotes) + this.Options.CSVQuotes;
+        }
+
         public void ExportTableToWriter(StreamWriter writer, DataTable table)
         {
             var qcols = new String[table.Columns.Count];
@@ -68,7 +76,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
                 if (!string.IsNullOrEmpty(this.Options.CSVQuotes))
                 {
-                    qcols[qi] = this.Options.CSVQuotes + qcols[qi].Replace(this.Options.CSVQuotes, this.Options.CSVQuotes + this.Options.CSVQuotes) + this.Options.CSVQuotes;
+                    qcols[qi] = QuoteCSVValue(qcols[qi]);
                 }
             }
 
@@ -91,7 +99,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
                     if (!string.IsNullOrEmpty(this.Options.CSVQuotes))
                     {
-                        qcols[qi] = this.Options.CSVQuotes + qcols[qi].Replace(this.Options.CSVQuotes, this.Options.CSVQuotes + this.Options.CSVQuotes) + this.Options.CSVQuotes;
+                        qcols[qi] = QuoteCSVValue(qcols[qi]);
                     }
                 }
 
